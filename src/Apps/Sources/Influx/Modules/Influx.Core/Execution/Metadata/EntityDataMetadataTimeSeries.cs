@@ -1,0 +1,13 @@
+namespace FendaVia.Influx.Execution
+{
+   public class EntityDataMetadataTimeSeries : EntityDataMetadata
+    {
+        public EntityDataMetadataTimeSeries(string propertyName, string displayName)
+            : base(displayName)
+        {
+            this.PropertyName = propertyName;
+        }
+
+        public string PropertyName { get; private set; }
+    }
+}

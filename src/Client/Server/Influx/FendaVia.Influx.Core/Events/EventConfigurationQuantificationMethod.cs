@@ -1,0 +1,64 @@
+namespace FendaVia.Influx
+{
+    using FendaVia.Influx.Events;
+    using System;
+    using System.Runtime.Serialization;
+    using FendaVia.Em2s;
+
+    /// <summary>
+    /// Defines the quantification type of an event.
+    /// </summary>
+    [DataContract(Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
+    [LocalizableDisplayName(typeof(EventsResourcesUI), EventsResourcesUI.EventConfigurationQuantificationMethod)]
+    public enum EventConfigurationQuantificationMethod
+    {
+        /// <summary>
+        /// The average mean for data samples severities computed with simple mean and time weighted.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(EventsResourcesUI), EventsResourcesUI.Average)]
+        Average,
+
+        /// <summary>
+        /// The minimum of the data samples.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(EventsResourcesUI), EventsResourcesUI.Min)]
+        Min,
+
+        /// <summary>
+        /// The maximum of the data samples.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(EventsResourcesUI), EventsResourcesUI.Max)]
+        Max,
+
+        /// <summary>
+        /// The weighted mean of the data samples.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(EventsResourcesUI), EventsResourcesUI.WeightedMean)]
+        WeightedMean,
+
+        /// <summary>
+        /// The sum of the data samples.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(EventsResourcesUI), EventsResourcesUI.Sum)]
+        Sum,
+
+        /// <summary>
+        /// The number of the data samples.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(EventsResourcesUI), EventsResourcesUI.Count)]
+        Count,
+
+        /// <summary>
+        /// The integral of the data samples.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(EventsResourcesUI), EventsResourcesUI.Integral)]
+        Integral
+    }
+}

@@ -1,0 +1,48 @@
+namespace FendaVia.Influx
+{
+    using FendaVia.Em2s;
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Time step unit for multiple time step adater.
+    /// </summary>
+    [DataContract(Name = "ComputePeriodUnit", Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
+    [LocalizableDisplayName(typeof(ServiceResources), ServiceResources.ComputePeriodUnit)]
+    public enum ComputePeriodUnit
+    {
+        /// <summary>
+        /// Hour time step unit.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Hour)]
+        Hour = 0,
+
+        /// <summary>
+        /// Day time step unit.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Day)]
+        Day = 1,
+
+        /// <summary>
+        /// Week time step unit.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Week)]
+        Week = 2,
+
+        /// <summary>
+        /// Month time step unit.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Month)]
+        Month = 3,
+
+        /// <summary>
+        /// Year time step unit.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Year)]
+        Year = 4,
+    }
+}

@@ -1,0 +1,5 @@
+namespace FendaVia.Influx.Client.DataSources;
+
+public class TableDataSourceWebDataQuery : WebDataQuery<TableDataSource>
+{
+}

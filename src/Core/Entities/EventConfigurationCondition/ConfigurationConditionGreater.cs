@@ -1,0 +1,38 @@
+using System.Runtime.Serialization;
+
+using FendaVia.Em2s;
+using FendaVia.Em2s.Configuration;
+
+namespace FendaVia.Influx.Entities;
+
+/// <summary>
+/// ConfigurationConditionGreater.
+/// </summary>
+[DataContract(Namespace = WellKnownNames.EntitiesXmlNamespace)]
+[LocalizableDisplayName(typeof(EntitiesResources), nameof(EntitiesResources.ConfigurationConditionGreater))]
+public class ConfigurationConditionGreater : ConfigurationCondition
+{
+    /// <summary>
+    ///     Gets or sets the threshold
+    /// </summary>
+    [DataMember]
+    [ConfigurationPersistable]
+    [LocalizableDisplayName(typeof(EntitiesResources), nameof(EntitiesResources.Threshold))]
+    public double Threshold { get; set; }
+
+    /// <summary>
+    ///     MaxValue
+    /// </summary>
+    public override double MaxValue => Threshold;
+
+    /// <summary>
+    /// IsVerified
+    /// </summary>
+    /// <param name="value">
+    /// The value.
+    /// </param>
+    /// <returns>
+    /// Bool
+    /// </returns>
+    protected override bool IsVerified(double value) => value > Threshold;
+}

@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+using FendaVia.Em2s;
+using FendaVia.Em2s.Configuration;
+
+namespace FendaVia.Influx.Entities;
+
+/// <summary>
+/// ThresholdConfigurationCondition
+/// </summary>
+[DataContract(Namespace = WellKnownNames.EntitiesXmlNamespace)]
+[LocalizableDisplayName(typeof(EntitiesResources), nameof(EntitiesResources.ThresholdConfigurationCondition))]
+public abstract class ThresholdConfigurationCondition { }

@@ -1,0 +1,35 @@
+using System.Linq;
+using System.Runtime.Serialization;
+using FendaVia.Em2s;
+
+namespace FendaVia.Influx
+{
+    /// <summary>
+    /// The severity level filtering for Alert data.
+    /// </summary>
+    [DataContract(Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
+    [LocalizableDisplayName(typeof(SystemResources), SystemResources.AlertQueryAlarmGroupLevel)]
+    public enum AlertQueryAlarmGroupLevel
+    {
+        /// <summary>
+        /// All alert severity levels.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(SystemResources), SystemResources.All)]
+        All = 0,
+
+        /// <summary>
+        /// Alert with warning severity.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(SystemResources), SystemResources.Warning)]
+        Warning,
+
+        /// <summary>
+        /// Alert with critical severity.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(SystemResources), SystemResources.Critical)]
+        Critical
+    }
+}

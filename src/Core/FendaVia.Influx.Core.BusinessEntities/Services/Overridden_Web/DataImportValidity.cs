@@ -1,0 +1,27 @@
+namespace FendaVia.Influx
+{
+    using FendaVia.Em2s;
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Enumeration of all validity.
+    /// </summary>
+    [DataContract(Name = "DataImportValidity", Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
+    [LocalizableDisplayName(typeof(SystemResourcesUI), SystemResourcesUI.Validity)]
+    public enum DataImportValidity
+    {
+        /// <summary>
+        /// Raw data coming directly from import
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(SystemResourcesUI), SystemResourcesUI.Raw)]
+        Raw,
+
+        /// <summary>
+        /// Valid data.
+        /// </summary>
+        [EnumMember]
+        [LocalizableEnumMemberDisplayName(typeof(SystemResourcesUI), SystemResourcesUI.Valid)]
+        Valid,
+    }
+}

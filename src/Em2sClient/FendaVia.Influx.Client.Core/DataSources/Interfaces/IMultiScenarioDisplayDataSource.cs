@@ -1,0 +1,6 @@
+namespace FendaVia.Influx.Client;
+
+public interface IMultiScenarioDisplayDataSource
+{
+    bool MultiScenarioDisplay { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace FendaVia.Influx.Client;
+
+public enum RainIndicatorPeriod
+{
+    Day,
+    Hour,
+    Intensity
+}

@@ -1,0 +1,13 @@
+using FendaVia.Em2s;
+using FendaVia.Influx.Client;
+
+using System.Diagnostics.CodeAnalysis;
+
+namespace FendaVia.Influx.Em2sExtensions.Hierarchies
+{
+    [ExcludeFromCodeCoverage]
+    public class HierarchyEmptyDataSource : DataSource
+    {
+        public LocalizableString Name { get; set; }
+    }
+}

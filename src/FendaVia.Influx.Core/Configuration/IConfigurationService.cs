@@ -1,0 +1,8 @@
+using FendaVia.Em2s.Configuration;
+
+namespace FendaVia.Influx.Configuration;
+
+public interface IConfigurationService
+{
+    ConfigurationVersion[] FindVersions(ConfigurationVersionCriteria criteria);
+}

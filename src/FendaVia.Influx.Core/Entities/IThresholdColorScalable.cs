@@ -1,0 +1,6 @@
+namespace FendaVia.Influx.Entities;
+
+public interface IThresholdColorScalable
+{
+    TimeSeriesThresholdColorScaleDefinition GetTimeSeriesThresholdColorScaleDefinition(string timeSeriesName);
+}

@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace FendaVia.Influx.TimeSeries
+{
+    [DataContract(Namespace = "http://schemas.influx.example/influx/1.0.0")]
+    public enum SpatialDoubleToSpatialInterpoler
+    {
+        [EnumMember]
+        None = 0
+    }
+}

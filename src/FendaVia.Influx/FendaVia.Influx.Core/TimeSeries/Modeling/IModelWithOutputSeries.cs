@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Execution;
+
+namespace FendaVia.Influx.TimeSeries
+{
+    public interface IModelWithOutputSeries
+    {
+        IReadOnlyList<ITimeSeriesBase> GetOutputTimeSeries(IExecutionEntityStore entityStore);
+    }
+}

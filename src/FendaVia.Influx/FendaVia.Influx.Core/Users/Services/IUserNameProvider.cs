@@ -1,0 +1,8 @@
+namespace FendaVia.Influx.Users
+{
+    public interface IUserNameProvider
+    {
+        string GetUserName();
+        void SetUserName(string userName);
+    }
+}

@@ -1,0 +1,7 @@
+namespace FendaVia.Influx.Utils
+{
+    public interface IObjectWriter
+    {
+        string Write();
+    }
+}

@@ -1,0 +1,10 @@
+using FendaVia.Em2s;
+using FendaVia.Em2s.Configuration;
+using FendaVia.Influx.Entities.APIModel;
+
+namespace FendaVia.Influx.Entities
+{
+    public abstract class RainArea : InfluxEntity, IRainArea
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace FendaVia.Influx
+{
+    public interface ILocalizedEntityWithScalarValue : ILocalizableEntity
+    {
+        Em2s.TimeSeries.ScalarTimeSeries ScalarValueTimeSeries { get; }
+    }
+}

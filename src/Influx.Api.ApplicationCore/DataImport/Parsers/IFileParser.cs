@@ -1,0 +1,7 @@
+namespace FendaVia.Influx
+{
+    public interface IFileParser
+    {
+        DataImportedResult Parse(byte[] content);
+    }
+}

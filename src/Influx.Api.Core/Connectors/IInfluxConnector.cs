@@ -1,0 +1,9 @@
+using FendaVia.Em2s.Connectors;
+
+namespace FendaVia.Influx
+{
+    public interface IInfluxConnector : IEntityBase
+    {
+        ConnectorStatus Status { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FendaVia.Influx
+{
+    public interface IExternalReference : IInfluxEntity
+    {
+        string ExternalId { get; }
+    }
+}

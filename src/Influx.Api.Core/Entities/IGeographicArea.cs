@@ -1,0 +1,11 @@
+using FendaVia.Influx.Spatial;
+
+namespace FendaVia.Influx
+{
+    public interface IGeographicArea : IArea, IInfluxEntity
+    {
+        Polygon Polygon { get; }
+
+        Location Location { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net.Mail;
+
+namespace FendaVia.Influx
+{
+    public interface ISmtpMailSender
+    {
+        void SendMailMessage(MailMessage message);
+    }
+}

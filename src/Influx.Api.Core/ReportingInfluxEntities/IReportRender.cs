@@ -1,0 +1,9 @@
+namespace FendaVia.Influx
+{
+    public interface IReportRender
+    {
+        string GetReportFileName(ReportRenderQuery renderQuery);
+
+        byte[] RenderReport(ReportRenderQuery renderQuery);
+    }
+}

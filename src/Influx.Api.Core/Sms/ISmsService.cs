@@ -1,0 +1,7 @@
+namespace FendaVia.Influx
+{
+    public interface ISmsService
+    {
+        void SendSmsCampaign(SmsMessage message);
+    }
+}

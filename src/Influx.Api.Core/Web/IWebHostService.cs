@@ -1,0 +1,9 @@
+namespace FendaVia.Influx
+{
+    public interface IWebHostService
+    {
+        void Start(string name, WebHostConfiguration configuration);
+
+        void Stop(string name);
+    }
+}

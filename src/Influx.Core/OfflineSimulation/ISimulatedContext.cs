@@ -1,0 +1,10 @@
+using System;
+
+namespace FendaVia.Influx.OfflineSimulation
+{
+    public interface ISimulatedContext
+    {
+        string BasePath { get; }
+        DateTime? SimulationEndTime { get; }
+    }
+}

@@ -1,0 +1,22 @@
+namespace FendaVia.Influx.Entities.PerformanceIndicator
+{
+	using System.Globalization;
+	using System.IO;
+	using FendaVia.Influx.Execution;
+	using FendaVia.Influx.Scheduler;
+
+	public class PerformanceIndicatorExecutionScheduler : ModelExecution<PerformanceIndicatorScheduler>
+	{
+		public PerformanceIndicatorExecutionScheduler() : base()
+		{
+		}
+
+		public override bool UseFileStorage => false;
+
+		public override string RunDirectory => Path.Combine(
+			InfluxEnvironment.DataDirectory,
+			"Performance",
+			this.Model.Name.GetValidStringForFileName(),
+			string.Format(CultureInfo.InvariantCulture, "{0:00000000}", this.Id));
+	}
+}

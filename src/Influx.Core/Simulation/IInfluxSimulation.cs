@@ -1,0 +1,7 @@
+namespace FendaVia.Influx.Simulation
+{
+    public interface IReadOnlyInfluxSimulation
+    {
+        bool IsReadOnly { get;  }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using FendaVia.Em2s.TimeSeries;
+using FendaVia.Em2s.TimeSeries.Sql;
+using FendaVia.Em2s.TimeSeries.Sql.TimeSeriesTracker;
+
+namespace FendaVia.Influx.SpecializedRepositories
+{
+    public interface ITimeSeriesTrackerRepository
+    {
+        IEnumerable<TimeSeriesDataTrackerDatabase> GetValues();
+        void Save(IEnumerable<TimeSeriesDataTrackerDatabase> changes);
+    }
+}

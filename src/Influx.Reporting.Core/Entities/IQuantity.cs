@@ -1,0 +1,7 @@
+namespace FendaVia.Influx
+{
+    public interface IQuantity
+    {
+        string DisplayFormat { get; set; }
+    }
+}

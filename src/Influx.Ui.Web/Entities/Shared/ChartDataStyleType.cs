@@ -1,0 +1,13 @@
+namespace FendaVia.Influx.Client
+{
+    public enum ChartDataStyleType
+    { 
+        Measure,
+
+        Model,
+
+        Forecast,
+
+        Threshold
+    }
+}

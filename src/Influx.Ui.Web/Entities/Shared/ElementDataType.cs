@@ -1,0 +1,16 @@
+using System.Runtime.Serialization;
+
+namespace FendaVia.Influx.Client
+{
+    public enum ElementDataType
+    {
+        [EnumMember]
+        Primary,
+
+        [EnumMember]
+        Secondary,
+
+        [EnumMember]
+        Tertiary
+    }
+}

@@ -1,0 +1,14 @@
+using Lordetro.Em2s.Application.TimeSeries;
+using Lordetro.Em2s.Application.Web.API.Abstractions.Unit.Extensions;
+using FendaVia.Influx.Execution;
+using FendaVia.Influx.TimeSeries;
+
+namespace FendaVia.Influx.Client;
+
+public interface IDataEditTimeSeriesManager
+{
+    Task<IReadOnlyList<FormDetailsResponse>> GetTimeSeriesFromFormsAsync(IEnumerable<Guid> formIds, IEnumerable<FormColumnRequest> formColumns, TimeContext timeContext,
+        DateTime startTime, DateTime? endTime = null, CancellationToken cancellationToken = default);
+
+    Task SaveTimeSeriesAsync(FormItemsTimeContextRequest timeContext, IEnumerable<FormTimeSeriesRequest> formTimeSeriesList, CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,6 @@
+namespace FendaVia.Influx.Client;
+
+public interface IUIElementContainer
+{
+    UIElement[] Children { get; }
+}

@@ -1,0 +1,7 @@
+namespace FendaVia.Influx.Client;
+
+public interface IUIElementContent
+{
+    IClientCompositionContext Context { get; }
+    UIElement Content { get; set; }
+}

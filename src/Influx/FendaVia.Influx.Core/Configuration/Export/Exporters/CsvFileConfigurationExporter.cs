@@ -1,0 +1,37 @@
+using System.IO;
+using System.Text;
+using FendaVia.Em2s;
+
+namespace FendaVia.Influx.Configuration.Export.Exporters;
+
+internal class CsvFileConfigurationExporter
+{
+    public const string TimeStampFormat = "yyyyMMddHHmmssffff";
+    public MimeType MimeType { get; } = new MimeType("application", "vnd.openxmlformats-officedocument.spreadsheetml.sheet");
+
+    private readonly string cellsSeparator;
+    private readonly Encoding encoding = Encoding.UTF8;
+
+    public CsvFileConfigurationExporter(string cellsSeparator)
+    {
+        this.cellsSeparator = cellsSeparator;
+    }
+
+    public byte[] ExportStream(ConfigurationExport export)
+    {
+        ValidationHelper.IsNotNull(export, nameof(export));
+
+        using (MemoryStream memoryStream = new MemoryStream())
+        {
+            using (StreamWriter streamWriter = new StreamWriter(memoryStream, encoding))
+            {
+                foreach (string line in export.Lines
+                    .SelectNonNull(line => string.Join(cellsSeparator, line.Cells.SelectNonNull())))
+                {
+                    streamWriter.WriteLine(line);
+                }
+            }
+            return memoryStream.ToArray();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace FendaVia.Influx.Configuration;
+
+public interface IConfigurationImport
+{
+    void Import(IConfigurationImportContext context, byte[] fileContent);
+
+    void Update(IConfigurationImportContext context, Guid entityTargetId, byte[] fileContent);
+}

@@ -1,0 +1,7 @@
+namespace FendaVia.Influx.SpecializedRepositories
+{
+    public interface ISpecializedRepositoriesFactory
+    {
+        ISpecializedRepositoriesDataContext CreateDataContext();
+    }
+}

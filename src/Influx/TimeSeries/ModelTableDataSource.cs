@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+using FendaVia.Em2s;
+using FendaVia.Em2s.TimeSeries;
+
+namespace FendaVia.Influx.TimeSeries;
+
+/// <summary>
+/// Represents a model time series source feeding a tabular time series.
+/// </summary>
+[DataContract(Namespace = "http://schemas.vendor.example/influx/1.0.0")]
+[LocalizableDisplayName(typeof(TimeSeriesResourcesUI), "ModelTableDataSource")]
+public class ModelTableDataSource : ModelDataSource<TableField>
+{
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace FendaVia.Influx.Events
+{
+    public class EventChangeArg : EventArgs
+    {
+        public EventChangeArg(IEventPersistenceInfo @event)
+        {
+            Event = @event;
+        }
+
+        public IEventPersistenceInfo Event { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FendaVia.Influx.TimeSeries
+{
+  public class CombinedTimeSeriesQueryContext
+  {
+    public Guid? ObservedTimeSeriesId { get; internal set; }
+  }
+}

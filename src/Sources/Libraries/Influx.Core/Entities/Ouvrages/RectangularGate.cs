@@ -1,0 +1,9 @@
+namespace FendaVia.Influx.Entities
+{
+    [LocalizableDisplayName(typeof(EntitiesResources), nameof(RectangularGate))]
+    [DataContract(Namespace = NamespaceConstant.Value)]
+    public class RectangularGate : Gate
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace FendaVia.Influx.Client
+{
+	public class WebNamedValuesQuery : WebDataQuery<INamedValueDataSource>
+	{
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using FendaVia.Em2s.Configuration;
+using FendaVia.Em2s.TimeSeries;
+using System.Runtime.Serialization;
+
+namespace FendaVia.Influx.Client
+{
+	/// <summary>
+	/// Classe échantillon de valeur numérique
+	/// </summary>
+	[DataContract(Namespace = "http://schemas.fendavia.com/influx/client/1.0.0")]
+	public class ClientDoubleDataSample : ClientDataSample
+	{
+		#region Constructeurs
+
+		public ClientDoubleDataSample(FormattedDataSample<double> dataSample)
+			: base(dataSample)
+		{
+			this.Value = new ClientFormattedDoubleValue(dataSample);
+		}
+
+		public ClientDoubleDataSample(DateTime time, TimeSpan offset, ClientFormattedDoubleValue value, ClientDataSampleValidity validity, DateTime arrivalTime)
+			: base(time, offset, validity, arrivalTime)
+		{
+			this.Value = value;
+		}
+
+		#endregion
+
+		#region Propriétés
+
+		[DataMember]
+		public ClientFormattedDoubleValue Value { get; set; }
+
+		#endregion
+	}
+}

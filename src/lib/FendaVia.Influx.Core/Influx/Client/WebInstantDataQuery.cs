@@ -1,0 +1,9 @@
+using System;
+
+namespace FendaVia.Influx.Client
+{
+	public class WebInstantDataQuery : WebDataQuery
+	{
+		public DateTime Time { get; set; }
+	}
+}

@@ -1,0 +1,17 @@
+using FendaVia.Em2s.TimeSeries;
+
+namespace FendaVia.Influx.Entities
+{
+    public static class RainExtensions
+    {
+        public static ScalarTimeSeries GetRawRainTimeSeries(this RainArea area)
+        {
+            return area.GetAttachedScalarTimeSeries("Raw Rain");
+        }
+
+        public static ScalarTimeSeries GetWeatherTimeSeries(this RainArea area)
+        {
+            return area.GetAttachedScalarTimeSeries("WetWeather");
+        }
+    }
+}
