@@ -1,4 +1,5 @@
 using FendaVia.Em2s;
+using IServiceProvider = System.IServiceProvider;
 using FendaVia.Em2s.Hierarchies;
 
 using System;

@@ -1,4 +1,5 @@
 using FendaVia.Em2s;
+using IServiceProvider = FendaVia.Em2s.IServiceProvider;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Influx.Em2sExtensions.Hierarchies;
 using System.Collections.Generic;

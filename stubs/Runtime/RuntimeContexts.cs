@@ -66,3 +66,26 @@ namespace FendaVia.Em2s.Runtime
         public FendaVia.Em2s.IServiceProvider Application { get; }
     }
 }
+
+namespace FendaVia.Em2s.Runtime
+{
+    /// <summary>The platform features a module configures in OnInitialize; each feature area adds its own
+    /// extension methods (Configurator, Shell, MessageBus, Hierarchy, DataSources, ...), which return this
+    /// object for chaining.</summary>
+    public partial class Em2sFeatures
+    {
+        public Em2sFeatures(IServiceCollection services)
+        {
+            Services = services;
+        }
+
+        public IServiceCollection Services { get; }
+    }
+
+    public partial class RuntimeInitializationContext
+    {
+        private Em2sFeatures features;
+
+        public Em2sFeatures Features => features ??= new Em2sFeatures(Services);
+    }
+}

@@ -1,4 +1,5 @@
 using FendaVia.Em2s;
+using IServiceProvider = FendaVia.Em2s.IServiceProvider;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.Metadata;
 using FendaVia.Influx.Hierarchies;

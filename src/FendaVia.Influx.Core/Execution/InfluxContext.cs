@@ -1,6 +1,7 @@
 using System.Security.Claims;
 using System.Threading;
 using FendaVia.Em2s;
+using IServiceProvider = FendaVia.Em2s.IServiceProvider;
 using FendaVia.Em2s.Alarms;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.Metadata;

@@ -1,6 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using FendaVia.Em2s;
+using IServiceProvider = System.IServiceProvider;
 using FendaVia.Em2s.Reporting.TimeSeries;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;

@@ -1,4 +1,5 @@
 using FendaVia.Em2s;
+using IServiceProvider = FendaVia.Em2s.IServiceProvider;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 

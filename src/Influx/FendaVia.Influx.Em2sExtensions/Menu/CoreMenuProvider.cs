@@ -2,6 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Menu;
 using FendaVia.Em2s;
+using IServiceProvider = System.IServiceProvider;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Security;
 using FendaVia.Influx.Execution;
