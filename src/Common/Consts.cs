@@ -42,6 +42,36 @@ namespace FendaVia.Influx
 		public const string ClientDataContractNamespace = "http://schemas.fendavia.com/influx/client/1.0.0";
 
 		/// <summary>
+		///   Namespace URI of the entities' DataContract (same as <see cref="DataContractNamespace"/>).
+		/// </summary>
+		public const string NamespaceUri = DataContractNamespace;
+
+		/// <summary>
+		///   Namespace URI of the version 1 entities' DataContract.
+		/// </summary>
+		public const string NamespaceUriV1 = DataContractNamespace;
+
+		/// <summary>
+		///   Namespace of the Influx DataContract (alias used by compute methods).
+		/// </summary>
+		public const string InfluxNamespace = DataContractNamespace;
+
+		/// <summary>
+		///   Namespace of the Influx DataContract (short alias).
+		/// </summary>
+		public const string Namespace = DataContractNamespace;
+
+		/// <summary>
+		///   XML namespace of the Influx DataContract.
+		/// </summary>
+		public const string XmlNamespace = DataContractNamespace;
+
+		/// <summary>
+		///   Namespace for the models' DataContract (model inputs, forecast horizons, imports).
+		/// </summary>
+		public const string ModelNamespace = "http://schemas.fendavia.com/influx/1.0.0/model";
+
+		/// <summary>
 		///   Create a trace source
 		/// </summary>
 		public static TraceSource CreateTraceSource()

@@ -21,7 +21,7 @@ public class StandardEventTypesConfiguration : InfluxSettingsEntity, IContextual
     public Collection<StandardEventTypesConfigurationItem>
         EventTypesItems { get; set; }
 
-    private void Validate(IObjectValidationContext context)
+    public void Validate(IObjectValidationContext context)
     {
         foreach (var eventTypesConfigurationItem in EventTypesItems)
         {

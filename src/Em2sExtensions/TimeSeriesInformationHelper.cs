@@ -32,6 +32,7 @@ using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.TimeSeries;
 using Lordetro.Em2s.Entity;
 using IOFile = System.IO.File;
+using EntitiesResources = FendaVia.Influx.Entities.EntitiesResources;
 
 namespace FendaVia.Influx.Em2sExtensions
 {

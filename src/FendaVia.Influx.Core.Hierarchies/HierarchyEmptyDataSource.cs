@@ -1,5 +1,6 @@
 using FendaVia.Em2s;
 using FendaVia.Influx.Client;
+using Lordetro.Em2s.Application.TimeSeries;
 
 using System.Diagnostics.CodeAnalysis;
 

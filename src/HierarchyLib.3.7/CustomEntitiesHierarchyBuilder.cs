@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace FendaVia.Influx.Hierarchies
 {
-    public class CustomEntitiesHierarchyBuilder : CustomBaseHierarchyBuilder, IHierarchyBuilder
+    public class CustomEntitiesHierarchyBuilder : CustomBaseHierarchyBuilder, Em2s.Hierarchies.IHierarchyBuilder
     {
         private static readonly string SuffixCustomEntityHierarchy = "___$Entities";
 

@@ -7,7 +7,6 @@ using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.Reporting.Core;
 using Lordetro.Em2s.Application.TimeSeries;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared;
-using Lordetro.Em2s.Hierarchy.Reflection;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Em2s.Metadata;
@@ -17,6 +16,8 @@ using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 using FendaVia.Influx.Indicators;
+using EntityHierarchyNode = FendaVia.Em2s.Hierarchies.EntityHierarchyNode;
+using HierarchyNode = FendaVia.Em2s.Hierarchies.HierarchyNode;
 
 namespace FendaVia.Influx.Em2sExtensions.Hierarchies
 {

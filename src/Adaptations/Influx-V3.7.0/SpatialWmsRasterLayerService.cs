@@ -90,9 +90,6 @@ public class SpatialWmsRasterLayerService : ISpatialWmsRasterLayerService, IServ
         {
             switch (layerItem.Layer.DataSamplesType)
             {
-                case DataSamplesTypes.ContinuousHindcast:
-                case DataSamplesTypes.ContinuousBackcast:
-                case DataSamplesTypes.ContinuousForecast:
                 case DataSamplesTypes.HindcastAndForecast:
                     if (time > layerItem.TimeOfTheLastDataSample)
                     {

@@ -24,7 +24,7 @@ public static class ComputeMethodHelper
         return null;
     }
 
-    public static DataSampleQuality ComputeDefaultDataSampleQualityMethod<TValue>(IReadOnlyCollection<DataSample<TValue>> dataSamples)
+    public static DataSampleQuality ComputeDefaultDataSampleQualityMethod<TValue>(this IReadOnlyCollection<DataSample<TValue>> dataSamples)
     {
         return new DefaultDataSampleQualityMethod { }
             .Compute(dataSamples.Where(d => d != null).ToList());
@@ -35,7 +35,7 @@ public static class ComputeMethodHelper
         return method.Compute(dataSamples.ToList());
     }
 
-    public static bool GetMergedValidity(IEnumerable<DataSample> dataSamples)
+    public static bool GetMergedValidity(this IEnumerable<DataSample> dataSamples)
     {
         return GetMergedValidity(dataSamples.Where(s => s != null).Select(d => d.IsValid));
     }

@@ -20,6 +20,11 @@ namespace FendaVia.Influx
 	[DataContract(Name = "InfluxEntity", Namespace = Consts.NamespaceUri )]
 	public abstract class InfluxEntity : EntityBase, IInfluxEntity, ITimeSeriesDependency, IEntityConfigurationChanges, ISimulationInitialization, IClientEntityDetailsContent, IClientEntityComposer, IClientEntityTooltip
     {
+		/// <summary>
+		/// XML namespace of the DataContract of the Influx entities and settings.
+		/// </summary>
+		public const string InfluxXmlNamespace = Consts.DataContractNamespace;
+
 		private static readonly TraceSource TraceSource = Consts.CreateTraceSource();
 		private Dictionary<string, AttachedEntityMapping> attachedEntities;
 

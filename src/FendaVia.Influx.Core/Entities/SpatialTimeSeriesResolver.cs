@@ -45,7 +45,7 @@ namespace FendaVia.Influx.TimeSeries
                     {
                         if (field[x,y,z].HasValue)
                         {
-                            if (Condition == ForecastConditionThresholdCondition.SuperiorTo)
+                            if (Condition == ForecastConditionThresholdCondition.GreaterOrEqual)
                             {
                                 if (field[x, y, z].Value >= Value)
                                 {

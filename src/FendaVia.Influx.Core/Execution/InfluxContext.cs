@@ -12,6 +12,8 @@ using DateTime = System.DateTime;
 
 namespace FendaVia.Influx.Execution
 {
+    using Simulation = FendaVia.Em2s.Execution.Simulation;
+
     /// <summary>
     /// It is the context shared with all application modules. You can cast it to some application module context depending of which processes the calculation.
     /// </summary>

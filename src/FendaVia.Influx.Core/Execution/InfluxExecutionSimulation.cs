@@ -4,6 +4,8 @@ using System;
 
 namespace FendaVia.Influx.Execution
 {
+    using Simulation = FendaVia.Em2s.Execution.Simulation;
+
     /// <summary>
     /// Influx implementation of <see cref="FendaVia.Em2s.Execution.Simulation"/>
     /// </summary>

@@ -5,6 +5,8 @@ using FendaVia.Em2s.Hierarchies;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 using FendaVia.Em2s.Metadata;
+using EntityHierarchyNode = FendaVia.Em2s.Hierarchies.EntityHierarchyNode;
+using HierarchyNode = FendaVia.Em2s.Hierarchies.HierarchyNode;
 
 namespace FendaVia.Influx.Em2sExtensions.Hierarchies
 {

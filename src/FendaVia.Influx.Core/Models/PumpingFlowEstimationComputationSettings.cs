@@ -97,7 +97,7 @@ namespace FendaVia.Influx.Entities.Models
         {
             base.OnSaveInfluxEntity(context);
 
-            ConfigurationApplicationExtensions.CreateOrDeleteEmbeddedTimeSeries(ExecutionFaultTimeSeriesReference, SystemResourcesUI.ExecutionFaultTimeSeries, isStateTimeSeries: true);
+            ConfigurationApplicationExtensions.CreateOrDeleteEmbeddedTimeSeries(ExecutionFaultTimeSeriesReference, SystemResourcesUI.ExecutionFaultTimeSeries, createTimeSeries: true);
 
             ConfigurationApplicationExtensions.CreatePerformanceTimeSeries(PerformanceTimeSeriesReference, Name);
         }

@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Influx.Indicators;
 using Lordetro.Em2s.Application.Reporting.Dynamic;
-using Lordetro.Em2s.Hierarchy;
 
 namespace FendaVia.Influx.Reporting;
 

@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 using FendaVia.Em2s.Connectors;
 
 namespace FendaVia.Influx

@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 using FendaVia.Influx.Entities;
 
 namespace FendaVia.Influx

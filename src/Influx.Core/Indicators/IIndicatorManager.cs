@@ -40,8 +40,8 @@ namespace FendaVia.Influx.Indicators
             Guid entityId,
             DateTime startTime,
             DateTime endTime,
-            TimeSpan? aggregationPeriod,
-            DateTime? snapshotTime);
+            TimeSpan? aggregationPeriod = null,
+            DateTime? snapshotTime = null);
 
         /// <summary>
         ///     Return the value of the indicator that correspond to a single instant

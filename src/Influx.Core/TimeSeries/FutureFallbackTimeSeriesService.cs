@@ -152,7 +152,7 @@ namespace FendaVia.Influx.TimeSeries
     /// <param name="timeSeriesId">The id.</param>
     private TimeSeriesBase<double> GetModeledTimeSeries(Guid timeSeriesId)
     {
-      CombinedTimesSeriesReading combinedTimesSeries = combinedTimesSeriesService.GetCombinedTimeSeries(timeSeriesId);
+      CombinedTimeSeries<double> combinedTimesSeries = combinedTimesSeriesService.GetCombinedTimeSeries(timeSeriesId);
 
       return combinedTimesSeries?.ModelTimeSeries;
     }

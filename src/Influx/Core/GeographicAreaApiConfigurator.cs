@@ -62,7 +62,7 @@ namespace FendaVia.Influx.PublicationService
                         : null;
                 });
 
-            _ = context.WebService.PublishFromDefaultHierarchy(AreasEndpointName, identifiableDataSourceOptions =>
+            _ = context.WebService.PublishFromDefaultHierarchy<TArea>(AreasEndpointName, identifiableDataSourceOptions =>
             {
                 _ = identifiableDataSourceOptions.WithSummary(LocalizableString.FromString("Area"));
                 _ = identifiableDataSourceOptions.WithIdentifierDescription(LocalizableString.FromString("Id"));

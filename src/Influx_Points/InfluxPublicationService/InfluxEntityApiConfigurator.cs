@@ -90,7 +90,7 @@ public class InfluxEntityApiConfigurator<TEntity> : IPublicationWebServiceConfig
             areaDescription.Property("availability").BindToTimeSeries(al => (al as ActiveEquipment)!.AvailabilityTimeSeries);
         }
 
-        context.WebService.PublishFromDefaultHierarchy(this.name.ToLower(), identifiableDataSourceOptions =>
+        context.WebService.PublishFromDefaultHierarchy<TEntity>(this.name.ToLower(), identifiableDataSourceOptions =>
         {
                 identifiableDataSourceOptions.WithSummary(LocalizableString.FromString("Identifier"));
                 identifiableDataSourceOptions.WithIdentifierDescription(LocalizableString.FromString("Id"));

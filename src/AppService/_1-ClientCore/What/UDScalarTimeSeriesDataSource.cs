@@ -21,7 +21,7 @@ namespace FendaVia.Influx.Client;
 /// <summary>
 /// Data source for getting data from a scalar timeseries that supports aggregation and simulation
 /// </summary>
-public class UDScalarTimeSeriesDataSource : ScalarDataSource, ISimulationDataSource, IScalarTimeSeriesDataSource, IMultiScenarioDisplayDataSource
+public class UDScalarTimeSeriesDataSource : Lordetro.Em2s.Application.TimeSeries.ScalarDataSource, ISimulationDataSource, IScalarTimeSeriesDataSource, IMultiScenarioDisplayDataSource
 {
     private const int DataSimplificationSampleCount = 1000;
     private const double DoubleComparisonTolerance = 0.00000001;

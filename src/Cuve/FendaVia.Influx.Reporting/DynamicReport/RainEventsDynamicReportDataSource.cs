@@ -6,6 +6,8 @@ using FendaVia.Influx.SpecializedRepositories;
 using Lordetro.Em2s.Application.Reporting.Dynamic;
 
 using IServiceProvider = FendaVia.Em2s.IServiceProvider;
+using IHierarchyService = FendaVia.Influx.Hierarchies.IHierarchyService;
+using HierarchyNodeView = FendaVia.Influx.Hierarchies.HierarchyNodeView;
 
 namespace FendaVia.Influx.Reporting.DynamicReport;
 

@@ -172,7 +172,7 @@ namespace FendaVia.Influx.Entities
                     }
                 }
 
-                if (Condition == ForecastConditionThresholdCondition.ValueGreaterOrEqualThanThreshold
+                if (Condition == ForecastConditionThresholdCondition.GreaterOrEqual
                     ? value.Value >= thresholdValue
                     : value.Value <= thresholdValue)
                 {

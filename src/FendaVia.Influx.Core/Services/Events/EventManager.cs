@@ -72,7 +72,7 @@ namespace FendaVia.Influx.Events
                 var dataGeneratorProperties = generator.GetTimeSeriesDependencies(this.configuration, this.entityStore);
                 var dependencies = dataGeneratorProperties.TimeSeriesDependencies;
                 this.timeSeriesTrackerManager.RegisterDependencies(
-                    generator.Id, dependencies, keepInHistory: false);
+                    generator.Id, dependencies);
                 this.registeredDependencies.AddRange(dependencies);
                 this.contentProviders.AddRange(dataGeneratorProperties.ContentProviders);
             }

@@ -2,7 +2,6 @@ using Microsoft.Data.SqlClient;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Alarms;
 using FendaVia.Em2s.Data.Sql;
-using FendaVia.Influx.Execution.Properties;
 
 namespace FendaVia.Influx.Execution;
 

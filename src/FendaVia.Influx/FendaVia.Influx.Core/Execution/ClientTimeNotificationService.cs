@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Diagnostics;
-using FendaVia.Influx.Execution.Properties;
 
 namespace FendaVia.Influx.Execution
 {

@@ -11,7 +11,7 @@ namespace FendaVia.Influx.Hierarchies
 	    /// <summary>Current URS authorization checker</summary>
         private readonly IAuthorizationChecker authorizationChecker;
 	    /// <summary>Application hierarchy service</summary>
-        private readonly IHierarchyService hierarchyService;
+        private readonly FendaVia.Em2s.Hierarchies.IHierarchyService hierarchyService;
 	    /// <summary>Current URS user management service</summary>
         private readonly IUserManagementService userManagementService;
 
@@ -20,7 +20,7 @@ namespace FendaVia.Influx.Hierarchies
 		/// <param name="authorizationChecker">AuthorizationChecker in URS</param>
 		/// <param name="hierarchyService">Hierarchy service in URS</param>
 		/// <param name="userManagementService">UserManagement service in URS</param>
-        public UDHierarchyView(IHierarchyView hierarchyView, IAuthorizationChecker authorizationChecker, IHierarchyService hierarchyService, IUserManagementService userManagementService)
+        public UDHierarchyView(IHierarchyView hierarchyView, IAuthorizationChecker authorizationChecker, FendaVia.Em2s.Hierarchies.IHierarchyService hierarchyService, IUserManagementService userManagementService)
         {
             this.authorizationChecker = authorizationChecker;
             this.hierarchyService = hierarchyService;
@@ -30,7 +30,7 @@ namespace FendaVia.Influx.Hierarchies
 		/// <summary>Filter hierarchy NodeView with user authorization.</summary>
 		/// <param name="root">NodeView</param>
 		/// <returns>A NodeView filter with user authorization.</returns>
-		public HierarchyNodeView Filter(HierarchyNodeView root)
+		public FendaVia.Em2s.Hierarchies.HierarchyNodeView Filter(FendaVia.Em2s.Hierarchies.HierarchyNodeView root)
 		{
 			if (AsyncHelper.RunSynchronously(() => authorizationChecker.IsCurrentUserAdmin()))
 			{
@@ -38,7 +38,7 @@ namespace FendaVia.Influx.Hierarchies
 			}
 
 			var visibleNodesForUser = GetUserAuthorizedIds();
-			var nodesToFilter = new Queue<HierarchyNodeView>();
+			var nodesToFilter = new Queue<FendaVia.Em2s.Hierarchies.HierarchyNodeView>();
 
 			if (root.HasChildren)
 			{
@@ -49,8 +49,8 @@ namespace FendaVia.Influx.Hierarchies
 				nodesToFilter.Enqueue(root);
 			}
 
-			var notAuthorizedNodes = new List<HierarchyNodeView>();
-			var authorizedNodes = new List<HierarchyNodeView>();
+			var notAuthorizedNodes = new List<FendaVia.Em2s.Hierarchies.HierarchyNodeView>();
+			var authorizedNodes = new List<FendaVia.Em2s.Hierarchies.HierarchyNodeView>();
 
 			while (nodesToFilter.Count > 0)
 			{
@@ -74,7 +74,7 @@ namespace FendaVia.Influx.Hierarchies
 					if (authorizedNode.HasChildren)
 					{
 						var childrenNodesNotSpecialAndNotContainer = authorizedNode.Children.Where(x => x.Id != StandardNodes.GeographicNodeId && x.Id != StandardNodes.SystemNodeId && x.Id != StandardNodes.ModelsNodeId).ToList();
-						notAuthorizedNodes.Add(new HierarchyNodeView(authorizedNode.Node, childrenNodesNotSpecialAndNotContainer));
+						notAuthorizedNodes.Add(new FendaVia.Em2s.Hierarchies.HierarchyNodeView(authorizedNode.Node, childrenNodesNotSpecialAndNotContainer));
 					}
 					else
 					{
@@ -92,9 +92,9 @@ namespace FendaVia.Influx.Hierarchies
 				case 0:
 					return null;
 				case 1:
-					return new HierarchyNodeView(notAuthorizedNodes[0].Node, notAuthorizedNodes[0].Children.ToList());
+					return new FendaVia.Em2s.Hierarchies.HierarchyNodeView(notAuthorizedNodes[0].Node, notAuthorizedNodes[0].Children.ToList());
 				default:
-					return new HierarchyNodeView(root.Node, notAuthorizedNodes);
+					return new FendaVia.Em2s.Hierarchies.HierarchyNodeView(root.Node, notAuthorizedNodes);
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace FendaVia.Influx.Hierarchies
 		/// <summary>Get recursively children entities.</summary>
 		/// <param name="nodeView">NodeView</param>
 		/// <returns>Get recursively children entities.</returns>
-		public IReadOnlyList<EntityBase> GetDescendantsEntities(HierarchyNodeView nodeView)
+		public IReadOnlyList<EntityBase> GetDescendantsEntities(FendaVia.Em2s.Hierarchies.HierarchyNodeView nodeView)
         {
             if (nodeView == null)
             {
@@ -136,15 +136,15 @@ namespace FendaVia.Influx.Hierarchies
             }
 
             var descendantsEntities = nodeView.Children.RecursiveSelect(n => n.Children)
-                .Where(n => n.Node is EntityHierarchyNode entityNode && entityNode.Entity != null)
-                .Select(n => ((EntityHierarchyNode)n.Node).Entity)
+                .Where(n => n.Node is FendaVia.Em2s.Hierarchies.EntityHierarchyNode entityNode && entityNode.Entity != null)
+                .Select(n => ((FendaVia.Em2s.Hierarchies.EntityHierarchyNode)n.Node).Entity)
                 .Distinct()
                 .ToArray();
 
             return descendantsEntities;
         }
 
-        private bool UserHasAccessToNode(HierarchyNodeView nodeView, List<Guid> visibleNodesForUser)
+        private bool UserHasAccessToNode(FendaVia.Em2s.Hierarchies.HierarchyNodeView nodeView, List<Guid> visibleNodesForUser)
         {
             var listNodeSelf = nodeView.GetAncestors().Nodes;
             var isCollectionOrSubCollection = listNodeSelf.Any(n => visibleNodesForUser.Contains(n.Id));

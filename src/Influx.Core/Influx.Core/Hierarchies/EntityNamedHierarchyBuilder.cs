@@ -9,7 +9,7 @@ using Em2sHierarchy = FendaVia.Em2s.Hierarchies;
 
 namespace FendaVia.Influx.Hierarchies
 {
-    internal class EntityNamedHierarchyBuilder : INamedHierarchyBuilder, IHierarchyBuilder
+    internal class EntityNamedHierarchyBuilder : INamedHierarchyBuilder, Em2sHierarchy.IHierarchyBuilder
     {
         private readonly IExecutionEntityStore store;
         public EntityNamedHierarchyBuilder(IExecutionEntityStore store)

@@ -7,7 +7,6 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities.Models;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Execution.TasksManagement;
-using Lordetro.Em2s.Hierarchy;
 
 namespace FendaVia.Influx.Entities
 {

@@ -22,10 +22,10 @@ internal sealed class SewageSystemNamedHierarchyBuilder : INamedHierarchyBuilder
 
     public string Name => UDHierarchyDefinitions.UDSewageSystemHierarchy;
 
-    public HierarchyNode Build(IHierarchyBuilderContext context)
+    public FendaVia.Em2s.Hierarchies.HierarchyNode Build(IHierarchyBuilderContext context)
     {
         var parentEntities = store.GetEntities<OrganizationalEntity>().Where(e => e.Parent == null).OrderBy(e => e.Name).ToList();
-        var rootChildren = new List<HierarchyNode>();
+        var rootChildren = new List<FendaVia.Em2s.Hierarchies.HierarchyNode>();
         foreach (var parentEntity in parentEntities)
         {
             rootChildren.AddRange(GetSewageSystemEntities(parentEntity));
@@ -48,11 +48,11 @@ internal sealed class SewageSystemNamedHierarchyBuilder : INamedHierarchyBuilder
         return Guid.Empty;
     }
 
-    private List<HierarchyNode> GetSewageSystemEntities(EntityBase parent)
+    private List<FendaVia.Em2s.Hierarchies.HierarchyNode> GetSewageSystemEntities(EntityBase parent)
     {
         var sewageSystemEntities = store.GetEntities<CollectionSewageSystem>().Where(area => this.GetParentOrganizationalEntity(area) == parent.Id)
                                         .OrderBy(e => e.Name).ToList();
-        var rootChildren = new List<HierarchyNode>();
+        var rootChildren = new List<FendaVia.Em2s.Hierarchies.HierarchyNode>();
 
         foreach (var sewageSystemEntity in sewageSystemEntities)
         {
@@ -63,16 +63,16 @@ internal sealed class SewageSystemNamedHierarchyBuilder : INamedHierarchyBuilder
         return rootChildren;
     }
 
-    private HierarchyNode ConvertToNode(EntityBase entity, ref HashSet<Guid> parentVisited)
+    private FendaVia.Em2s.Hierarchies.HierarchyNode ConvertToNode(EntityBase entity, ref HashSet<Guid> parentVisited)
     {
         if ((entity is CollectionSewageSystem c) == false && (entity is CollectionSystem s) == false)
         {
             return null;
         }
 
-        List<HierarchyNode> children = new List<HierarchyNode>();
+        List<FendaVia.Em2s.Hierarchies.HierarchyNode> children = new List<FendaVia.Em2s.Hierarchies.HierarchyNode>();
         HashSet<Guid> allChildren = new HashSet<Guid>();
-        var node = new EntityHierarchyNode(entity);
+        var node = new FendaVia.Em2s.Hierarchies.EntityHierarchyNode(entity);
 
         foreach (var childVectorEntity in store.Entities.OfType<CollectionSystem>().Where(e => e.Parent == entity).OrderBy(e =>
                  e.Name))

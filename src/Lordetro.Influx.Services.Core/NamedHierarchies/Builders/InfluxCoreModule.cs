@@ -87,6 +87,8 @@ using HierarchyService = FendaVia.Influx.Hierarchies.HierarchyService;
 using IServiceProvider = FendaVia.Em2s.IServiceProvider;
 using TimeSeriesDataSource = FendaVia.Influx.Client.TimeSeriesDataSource;
 using UDScalarTimeSeriesDataSource = FendaVia.Influx.Client.UDScalarTimeSeriesDataSource;
+using InstantIndicatorIntervalDataSource = FendaVia.Influx.Em2sExtensions.DataSources.InstantIndicatorIntervalDataSource;
+using ScalarTimeSeriesIntervalDataSource = FendaVia.Influx.Em2sExtensions.DataSources.ScalarTimeSeriesIntervalDataSource;
 
 namespace FendaVia.Influx
 {

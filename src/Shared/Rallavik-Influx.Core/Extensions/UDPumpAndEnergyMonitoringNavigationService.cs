@@ -3,10 +3,6 @@ using FendaVia.Em2s.Application;
 using FendaVia.Em2s.Core;
 using FendaVia.Em2s.Core.Entities;
 using FendaVia.Em2s.Hierarchies;
-using FendaVia.Em2s.Hierarchies.Definitions;
-using FendaVia.Em2s.Hierarchies.Extensions;
-using FendaVia.Em2s.Hierarchies.OrganizationalEntityHierarchies.Entities;
-using FendaVia.Em2s.Location;
 using FendaVia.Influx.Em2sExtensions.Hierarchies;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
@@ -15,10 +11,10 @@ using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Services;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Waste.Entities;
 using Lordetro.Em2s.Application.Entities;
-using Lordetro.Em2s.Application.OrganizationalEntityHierarchies.Entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EntityHierarchyNode = FendaVia.Em2s.Hierarchies.EntityHierarchyNode;
 
 namespace FendaVia.Influx.Em2sExtensions;
 

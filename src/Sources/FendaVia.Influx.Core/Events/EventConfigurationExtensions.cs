@@ -50,7 +50,7 @@ public static class EventConfigurationExtensions
         eventDefinition.Register();
 
         dependencies
-           .RegisterEvent(eventConfiguration, eventDefinition)
+           .RegisterEvent(eventConfiguration, eventDefinition, (entity, context) => Enumerable.Empty<EventData>())
            .SetMinimalDetectionDuration(eventConfiguration.MinimalDetectionDuration)
            .SetCloseDuration(eventConfiguration.AutoCloseDuration);
 

@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 
+using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Events;

@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Reflection;
 using FendaVia.Em2s;
-using FendaVia.Influx.Client.Localization;
 using FendaVia.Influx.Entities;
 using Lordetro.Em2s.Globalization;
 

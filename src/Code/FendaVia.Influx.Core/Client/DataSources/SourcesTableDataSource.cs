@@ -255,8 +255,8 @@ namespace FendaVia.Influx.Client
             {
                 var scalarValues = await computeContext.IndicatorManager.GetScalarIndicatorDataAsync(
                     column.PropertyName, entity.Id,
-                    fromStartDate: GetStartDate(column),
-                    toEndDate: GetEndDate(column),
+                    startTime: GetStartDate(column),
+                    endTime: GetEndDate(column),
                     aggregationPeriod: GetAggregationPeriod(column),
                     snapshotTime: TimeContext.SnapshotTime);
 

@@ -8,7 +8,7 @@ namespace FendaVia.Influx
     /// The data sample types used for DataEdit.
     /// </summary>
     [DataContract(Name = "DataEditFormDataSamplesTypes", Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
-    [LocalizableDisplayName(typeof(ServiceResources), ServiceResources.DataSamplesTypes)]
+    [LocalizableDisplayName(typeof(ServiceResources), nameof(ServiceResources.DataSamplesTypes))]
     [Flags]
     public enum DataEditFormDataSamplesTypes
     {
@@ -16,7 +16,7 @@ namespace FendaVia.Influx
         /// Observed data samples
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Observed)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Observed))]
         Observed = 0,
 
 
@@ -24,7 +24,7 @@ namespace FendaVia.Influx
         /// Last forecast data samples
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.LastForecast)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.LastForecast))]
         LastForecast = 1 << 1,
     }
 }

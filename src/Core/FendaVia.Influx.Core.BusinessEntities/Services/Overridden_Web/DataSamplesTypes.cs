@@ -7,7 +7,7 @@ namespace FendaVia.Influx
     /// The data sample types used for combined data sources.
     /// </summary>
     [DataContract(Name = "DataSamplesTypes", Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
-    [LocalizableDisplayName(typeof(ServiceResources), ServiceResources.DataSamplesTypes)]
+    [LocalizableDisplayName(typeof(ServiceResources), nameof(ServiceResources.DataSamplesTypes))]
     [System.Flags]
     public enum DataSamplesTypes
     {
@@ -15,42 +15,42 @@ namespace FendaVia.Influx
         /// Observed data samples.
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Observed)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Observed))]
         Observed = 0,
 
         /// <summary>
         /// Best forecast (both precise forecast and last foreast).
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Best)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Best))]
         Best = Observed | 1,
 
         /// <summary>
         /// Last forecast (exclude precise forecast).
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.LastForecast)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.LastForecast))]
         LastForecast = 1 << 1,
 
         /// <summary>
         /// Precise forecast (exclude last forecast).
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.PreciseForecast)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.PreciseForecast))]
         PreciseForecast = 3,
 
         /// <summary>
         /// Hindcast data samples.
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Hindcast)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Hindcast))]
         Hindcast = 4,
 
         /// <summary>
         /// Hindcast and forecast data samples.
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.HindcastAndForecast)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.HindcastAndForecast))]
         HindcastAndForecast = 5
     }
 }

@@ -2,7 +2,6 @@ using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 
-using FendaVia.Em2s.Hierarchy;
 using FendaVia.Em2s.Metadata;
 
 namespace FendaVia.Influx.Client

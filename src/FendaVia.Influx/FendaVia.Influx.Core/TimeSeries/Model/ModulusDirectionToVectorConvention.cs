@@ -8,10 +8,10 @@ namespace FendaVia.Influx.TimeSeries
     LocalizableDisplayName(typeof(TimeSeriesResourcesUI), nameof(TimeSeriesResourcesUI.ModulusDirectionToVectorConvention)), Flags]
     public enum ModulusDirectionToVectorConvention
     {
-        [EnumMember, LocalizableEnumMemberDisplayName(typeof(TimeSeriesResources), nameof(TimeSeriesResources.Meteo))]
+        [EnumMember, LocalizableEnumMemberDisplayName(typeof(TimeSeriesResourcesUI), nameof(TimeSeriesResourcesUI.Meteo))]
         Meteo,
 
-        [EnumMember, LocalizableEnumMemberDisplayName(typeof(TimeSeriesResources), nameof(TimeSeriesResources.Cartesian))]
+        [EnumMember, LocalizableEnumMemberDisplayName(typeof(TimeSeriesResourcesUI), nameof(TimeSeriesResourcesUI.Cartesian))]
         Cartesian
     }
 }

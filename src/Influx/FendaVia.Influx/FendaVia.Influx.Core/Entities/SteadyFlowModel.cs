@@ -9,7 +9,6 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Connectors.Em2sWebApi;
 using FendaVia.Em2s.Diagnostics;
-using FendaVia.Em2s.Hierarchy;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Execution.TasksManagement;

@@ -7,42 +7,42 @@ namespace FendaVia.Influx
     /// Time step unit for multiple time step adater.
     /// </summary>
     [DataContract(Name = "ComputePeriodUnit", Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
-    [LocalizableDisplayName(typeof(ServiceResources), ServiceResources.ComputePeriodUnit)]
+    [LocalizableDisplayName(typeof(ServiceResources), nameof(ServiceResources.ComputePeriodUnit))]
     public enum ComputePeriodUnit
     {
         /// <summary>
         /// Hour time step unit.
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Hour)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Hour))]
         Hour = 0,
 
         /// <summary>
         /// Day time step unit.
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Day)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Day))]
         Day = 1,
 
         /// <summary>
         /// Week time step unit.
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Week)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Week))]
         Week = 2,
 
         /// <summary>
         /// Month time step unit.
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Month)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Month))]
         Month = 3,
 
         /// <summary>
         /// Year time step unit.
         /// </summary>
         [EnumMember]
-        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), ServiceResources.Year)]
+        [LocalizableEnumMemberDisplayName(typeof(ServiceResources), nameof(ServiceResources.Year))]
         Year = 4,
     }
 }

@@ -3,7 +3,6 @@ using FendaVia.Em2s.Abstractions.Configuration;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Entities.Serialization;
 using FendaVia.Em2s.Execution;
-using FendaVia.Em2s.Quantity;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Configuration;

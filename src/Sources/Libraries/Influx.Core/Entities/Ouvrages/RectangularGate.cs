@@ -1,3 +1,5 @@
+using FendaVia.Em2s;
+
 namespace FendaVia.Influx.Entities
 {
     [LocalizableDisplayName(typeof(EntitiesResources), nameof(RectangularGate))]

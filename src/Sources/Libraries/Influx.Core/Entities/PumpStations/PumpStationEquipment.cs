@@ -2,6 +2,8 @@ using System.Collections.Generic;
 
 
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;
+using FendaVia.Em2s;
+using FendaVia.Em2s.TimeSeries;
 
 namespace FendaVia.Influx.Entities
 {

@@ -1,3 +1,6 @@
+using FendaVia.Em2s;
+using FendaVia.Em2s.TimeSeries;
+
 namespace FendaVia.Influx.Entities
 {
     [LocalizableDisplayName(typeof(EntitiesResources), nameof(PumpingStationTimeSeriesLevel))]

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using FendaVia.Em2s;
+using FendaVia.Em2s.TimeSeries;
 
 namespace FendaVia.Influx.Entities
 {

@@ -13,6 +13,7 @@ namespace FendaVia.Influx.DataServices
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using Lordetro.Em2s.Application.Authorization;
+    using IHierarchyService = FendaVia.Influx.Hierarchies.IHierarchyService;
 
     /// <summary>
     /// Manages synoptic views file in the file system.

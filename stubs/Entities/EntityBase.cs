@@ -1,0 +1,242 @@
+// Stand-in for the Em2s platform's entity base class and entity contract: every configured object
+// (entity) has an identifier, a name, an optional parent, attached properties and validation / save hooks.
+using System.Collections.ObjectModel;
+using System.Reflection;
+using System.Runtime.Serialization;
+using FendaVia.Em2s.Configuration;
+
+namespace FendaVia.Em2s
+{
+    /// <summary>What every entity exposes.</summary>
+    public partial interface IEntityBase
+    {
+        Guid Id { get; }
+
+        string Name { get; }
+
+        string Description { get; }
+
+        Guid? ParentId { get; }
+    }
+
+    /// <summary>The data contract namespace of the platform's entity types.</summary>
+    public static class Em2sDataContract
+    {
+        public const string Namespace = "http://schemas.fendavia.com/em2s/entities";
+    }
+
+    [DataContract(Namespace = Em2sDataContract.Namespace)]
+    public abstract partial class EntityBase : IEntityBase, IContextualValidatableObject
+    {
+        [DataMember(Name = "Parent", EmitDefaultValue = false)]
+        private EntityReference<EntityBase> parentReference;
+
+        [DataMember(Name = "AttachedProperties", EmitDefaultValue = false)]
+        private Collection<AttachedProperty> attachedProperties;
+
+        protected EntityBase()
+        {
+            Id = Guid.NewGuid();
+        }
+
+        [DataMember]
+        [ConfigurationPersistable]
+        public Guid Id { get; set; }
+
+        [DataMember]
+        [ConfigurationPersistable]
+        public string Name { get; set; }
+
+        [DataMember(EmitDefaultValue = false)]
+        [ConfigurationPersistable]
+        public string Mnemonic { get; set; }
+
+        [DataMember(EmitDefaultValue = false)]
+        [ConfigurationPersistable]
+        public string Description { get; set; }
+
+        /// <summary>The parent entity (organisation, model, owner...), resolved through the entity store.</summary>
+        public EntityBase Parent
+        {
+            get => parentReference?.Instance;
+            set
+            {
+                parentReference ??= new EntityReference<EntityBase>();
+                parentReference.Instance = value;
+            }
+        }
+
+        public Guid? ParentId => parentReference?.Id;
+
+        /// <summary>The entity that embeds this one (set by the store / repository that holds both).</summary>
+        public EntityBase EmbeddingOwner { get; internal set; }
+
+        /// <summary>The top of the entity's ancestors (through parents and embedding owners); the entity itself when it has none.</summary>
+        public EntityBase GetRoot()
+        {
+            EntityBase current = this;
+            var visited = new HashSet<EntityBase>();
+            while (visited.Add(current) && (current.Parent ?? current.EmbeddingOwner) is EntityBase up)
+            {
+                current = up;
+            }
+            return current;
+        }
+
+        /// <summary>The names of the entity's ancestors and its own, joined by " / ".</summary>
+        public string GetFullName()
+        {
+            var names = new List<string>();
+            var visited = new HashSet<EntityBase>();
+            for (EntityBase current = this; current != null && visited.Add(current); current = current.Parent ?? current.EmbeddingOwner)
+            {
+                names.Insert(0, current.Name ?? current.GetType().Name);
+            }
+            return string.Join(" / ", names);
+        }
+
+        /// <summary>The properties attached to the entity by other modules.</summary>
+        public Collection<AttachedProperty> AttachedProperties => attachedProperties ??= new Collection<AttachedProperty>();
+
+        /// <summary>The services of the application the entity lives in (set by the entity store or repository).</summary>
+        public IServiceProvider ServiceProvider { get; private set; }
+
+        /// <summary>Called by the store / repository that holds the entity.</summary>
+        protected internal void SetServiceProvider(IServiceProvider serviceProvider)
+        {
+            ServiceProvider = serviceProvider;
+            foreach (AttachedProperty property in AttachedProperties.Where(p => p != null))
+            {
+                property.Attach(this);
+            }
+        }
+
+        /// <summary>Validates the entity on its own and adds the errors to the context.</summary>
+        public void Validate(IObjectValidationContext context)
+        {
+            ValidationHelper.IsNotNull(context);
+            var errors = new List<ObjectValidationError>();
+            OnValidate(errors);
+            foreach (ObjectValidationError error in errors)
+            {
+                context.AddError(error);
+            }
+            OnValidate(context);
+            foreach (AttachedProperty property in AttachedProperties.Where(p => p != null))
+            {
+                property.Validate(context);
+            }
+        }
+
+        /// <summary>Validates the entity within the whole configuration version.</summary>
+        public void Validate(IConfigurationVersionObjectValidationContext context)
+        {
+            ValidationHelper.IsNotNull(context);
+            var errors = new List<ObjectValidationError>();
+            OnValidateVersionContext(new ReadOnlyCollection<IEntityBase>(context.EntityStore.Cast<IEntityBase>().ToList()), errors);
+            foreach (ObjectValidationError error in errors)
+            {
+                context.AddError(error);
+            }
+            OnValidate(context);
+        }
+
+        /// <summary>Runs the entity's own saving hook (and its attached properties').</summary>
+        public void Save(IEntitySavingContext context)
+        {
+            OnSave(context);
+            foreach (AttachedProperty property in AttachedProperties.Where(p => p != null))
+            {
+                property.Save(context);
+            }
+        }
+
+        protected virtual void OnValidate(ICollection<ObjectValidationError> errors)
+        {
+        }
+
+        protected virtual void OnValidate(IObjectValidationContext context)
+        {
+        }
+
+        protected virtual void OnValidate(IConfigurationVersionObjectValidationContext context)
+        {
+        }
+
+        protected virtual void OnValidateVersionContext(ReadOnlyCollection<IEntityBase> entities, ICollection<ObjectValidationError> errors)
+        {
+        }
+
+        protected virtual void OnSave(IEntitySavingContext context)
+        {
+        }
+
+        public override string ToString() => Name ?? GetType().Name;
+
+        /// <summary>Every entity reference the entity holds (its data members), for the store to resolve.</summary>
+        internal IEnumerable<IEntityReference> GetEntityReferences()
+        {
+            return EntityReflection.GetReferences(this);
+        }
+    }
+
+    /// <summary>Finds the entity references held by an object's data members.</summary>
+    internal static class EntityReflection
+    {
+        private static readonly Dictionary<Type, MemberInfo[]> MembersByType = new Dictionary<Type, MemberInfo[]>();
+
+        public static IEnumerable<object> GetDataMemberValues(object instance)
+        {
+            foreach (MemberInfo member in GetDataMembers(instance.GetType()))
+            {
+                yield return member is PropertyInfo p ? (p.GetIndexParameters().Length == 0 ? p.GetValue(instance) : null) : ((FieldInfo)member).GetValue(instance);
+            }
+        }
+
+        public static IEnumerable<IEntityReference> GetReferences(object instance)
+        {
+            foreach (MemberInfo member in GetDataMembers(instance.GetType()))
+            {
+                object value = member is PropertyInfo p ? (p.GetIndexParameters().Length == 0 ? p.GetValue(instance) : null) : ((FieldInfo)member).GetValue(instance);
+                if (value is IEntityReference reference)
+                {
+                    yield return reference;
+                }
+                else if (value is System.Collections.IEnumerable items && value is not string)
+                {
+                    foreach (object item in items)
+                    {
+                        if (item is IEntityReference itemReference)
+                        {
+                            yield return itemReference;
+                        }
+                    }
+                }
+            }
+        }
+
+        private static MemberInfo[] GetDataMembers(Type type)
+        {
+            lock (MembersByType)
+            {
+                if (!MembersByType.TryGetValue(type, out MemberInfo[] members))
+                {
+                    var list = new List<MemberInfo>();
+                    for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                    {
+                        foreach (MemberInfo member in t.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        {
+                            if ((member is PropertyInfo || member is FieldInfo) && member.IsDefined(typeof(DataMemberAttribute), true))
+                            {
+                                list.Add(member);
+                            }
+                        }
+                    }
+                    members = list.ToArray();
+                    MembersByType[type] = members;
+                }
+                return members;
+            }
+        }
+    }
+}

@@ -1,0 +1,505 @@
+// Stand-in for the Em2s platform's time-series storage (FendaVia.Em2s.TimeSeries): data containers and
+// the time-series / forecast managers. Samples are kept in memory per data container and series,
+// returned in time order, and a saved sample replaces the one at the same time.
+using System.Collections.Concurrent;
+using System.Runtime.Serialization;
+using FendaVia.Em2s.TimeSeries.ForecastData;
+
+namespace FendaVia.Em2s.TimeSeries
+{
+    /// <summary>A set of time-series data (the operational data, a simulation, an offline run...).</summary>
+    [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
+    public partial class TimeSeriesDataContainer : IEquatable<TimeSeriesDataContainer>
+    {
+        public const int DefaultId = 1;
+
+        public const string DefaultName = "Default";
+
+        public TimeSeriesDataContainer(int id, string name, TimeSeriesDataContainer parent = null)
+        {
+            Id = id;
+            Name = name;
+            Parent = parent;
+        }
+
+        [DataMember]
+        public int Id { get; private set; }
+
+        [DataMember]
+        public string Name { get; private set; }
+
+        /// <summary>The container this one derives from (a simulation's base data), if any.</summary>
+        [DataMember(EmitDefaultValue = false)]
+        public TimeSeriesDataContainer Parent { get; private set; }
+
+        public bool IsDefault => Id == DefaultId;
+
+        public bool Equals(TimeSeriesDataContainer other) => other is not null && other.Id == Id;
+
+        public override bool Equals(object obj) => Equals(obj as TimeSeriesDataContainer);
+
+        public override int GetHashCode() => Id;
+
+        public override string ToString() => $"{Name} ({Id})";
+    }
+
+    /// <summary>Filters of <see cref="ITimeSeriesDataContainerManager.FindAsync"/>; an empty criteria finds all.</summary>
+    public partial class TimeSeriesDataContainerCriteria
+    {
+        public string Name { get; set; }
+
+        public string NameStartsWith { get; set; }
+
+        public int? ParentId { get; set; }
+
+        internal bool Matches(TimeSeriesDataContainer container)
+        {
+            return (Name == null || container.Name == Name)
+                && (NameStartsWith == null || (container.Name ?? string.Empty).StartsWith(NameStartsWith, StringComparison.Ordinal))
+                && (!ParentId.HasValue || container.Parent?.Id == ParentId);
+        }
+    }
+
+    public partial interface ITimeSeriesDataContainerManager
+    {
+        Task<TimeSeriesDataContainer> GetDefaultAsync(CancellationToken cancellationToken = default);
+
+        Task<IReadOnlyList<TimeSeriesDataContainer>> FindAsync(TimeSeriesDataContainerCriteria criteria, CancellationToken cancellationToken = default);
+
+        Task<TimeSeriesDataContainer> GetAsync(int id, CancellationToken cancellationToken = default);
+
+        Task<TimeSeriesDataContainer> CreateAsync(string name, TimeSeriesDataContainer parent = null, CancellationToken cancellationToken = default);
+
+        Task DeleteAsync(TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+    }
+
+    /// <summary>Keeps the data containers in memory; the default one always exists.</summary>
+    public partial class TimeSeriesDataContainerManager : ITimeSeriesDataContainerManager
+    {
+        private static readonly TimeSeriesDataContainer DefaultContainer = new TimeSeriesDataContainer(TimeSeriesDataContainer.DefaultId, TimeSeriesDataContainer.DefaultName);
+
+        private readonly ConcurrentDictionary<int, TimeSeriesDataContainer> containers = new ConcurrentDictionary<int, TimeSeriesDataContainer>();
+
+        private int lastId = TimeSeriesDataContainer.DefaultId;
+
+        public TimeSeriesDataContainerManager()
+        {
+            containers[DefaultContainer.Id] = DefaultContainer;
+        }
+
+        public static TimeSeriesDataContainer Default => DefaultContainer;
+
+        public Task<TimeSeriesDataContainer> GetDefaultAsync(CancellationToken cancellationToken = default)
+            => Task.FromResult(DefaultContainer);
+
+        public Task<IReadOnlyList<TimeSeriesDataContainer>> FindAsync(TimeSeriesDataContainerCriteria criteria, CancellationToken cancellationToken = default)
+        {
+            IReadOnlyList<TimeSeriesDataContainer> result = containers.Values
+                .Where(c => criteria == null || criteria.Matches(c))
+                .OrderBy(c => c.Id)
+                .ToList();
+            return Task.FromResult(result);
+        }
+
+        public Task<TimeSeriesDataContainer> GetAsync(int id, CancellationToken cancellationToken = default)
+            => Task.FromResult(containers.TryGetValue(id, out TimeSeriesDataContainer container) ? container : null);
+
+        public Task<TimeSeriesDataContainer> CreateAsync(string name, TimeSeriesDataContainer parent = null, CancellationToken cancellationToken = default)
+        {
+            var container = new TimeSeriesDataContainer(Interlocked.Increment(ref lastId), name, parent);
+            containers[container.Id] = container;
+            return Task.FromResult(container);
+        }
+
+        public Task DeleteAsync(TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            if (dataContainer != null && !dataContainer.IsDefault)
+            {
+                containers.TryRemove(dataContainer.Id, out _);
+                TimeSeriesManager.Default.Store.RemoveContainer(dataContainer.Id);
+            }
+            return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>Properties stored with the data of a series (not in its configuration).</summary>
+    public partial interface ITimeSeriesProperties
+    {
+        IReadOnlyDictionary<string, string> Values { get; }
+    }
+
+    public partial interface ITimeSeriesPersistableProperties
+    {
+        IReadOnlyDictionary<string, string> Values { get; }
+    }
+
+    public partial class TimeSeriesProperties : ITimeSeriesProperties, ITimeSeriesPersistableProperties
+    {
+        public TimeSeriesProperties(IDictionary<string, string> values = null)
+        {
+            Values = new Dictionary<string, string>(values ?? new Dictionary<string, string>());
+        }
+
+        public IReadOnlyDictionary<string, string> Values { get; }
+    }
+
+    public partial class TimeSeriesManagerOptions
+    {
+        /// <summary>Samples saved with a time that has milliseconds are rounded down to the second.</summary>
+        public bool RoundTimesToSeconds { get; set; } = true;
+    }
+
+    public partial interface ITimeSeriesManager
+    {
+        Task<ITimeSeriesProperties> GetPropertiesAsync<TValue>(TimeSeriesBase<TValue> timeSeries, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+
+        Task SavePropertiesAsync<TValue>(TimeSeriesBase<TValue> timeSeries, ITimeSeriesPersistableProperties properties, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+
+        Task<SavedDataSamplesResult<TValue>> SaveDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesDataSamples<TValue>> timeSeriesDataSamples, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+
+        Task<DeletedDataSamplesResult> DeleteDataSamplesAsync(TimeSeriesDataSamplesDeletionCriteria criteria, TimeSeriesDataSamplesDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+
+        Task DeleteDataSamplesStatusRecordsAsync(TimeSeriesDataSamplesStatusRecordsDeletionCriteria criteria, TimeSeriesDataSamplesStatusRecordsDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+
+        Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, InstantTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+
+        Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, IntervalTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+    }
+
+    /// <summary>In-memory samples: per data container, per series, ordered by time, plus the replaced versions.</summary>
+    public sealed partial class InMemoryTimeSeriesStore
+    {
+        private readonly ConcurrentDictionary<(int Container, Guid Series), SeriesData> series = new ConcurrentDictionary<(int, Guid), SeriesData>();
+
+        public sealed class SeriesData
+        {
+            public readonly SortedDictionary<DateTime, DataSample> Samples = new SortedDictionary<DateTime, DataSample>();
+
+            public readonly List<DataSample> History = new List<DataSample>();
+
+            public readonly Dictionary<string, string> Properties = new Dictionary<string, string>();
+        }
+
+        public SeriesData Get(int container, Guid seriesId)
+            => series.GetOrAdd((container, seriesId), _ => new SeriesData());
+
+        public bool TryGet(int container, Guid seriesId, out SeriesData data)
+            => series.TryGetValue((container, seriesId), out data);
+
+        public void RemoveContainer(int container)
+        {
+            foreach (var key in series.Keys.Where(k => k.Container == container).ToList())
+            {
+                series.TryRemove(key, out _);
+            }
+        }
+
+        internal static int ContainerId(TimeSeriesDataContainer dataContainer) => dataContainer?.Id ?? TimeSeriesDataContainer.DefaultId;
+    }
+
+    /// <summary>The time-series manager: samples in memory per data container and series.</summary>
+    public partial class TimeSeriesManager : ITimeSeriesManager
+    {
+        private static readonly Lazy<TimeSeriesManager> DefaultInstance = new Lazy<TimeSeriesManager>(() => new TimeSeriesManager());
+
+        public TimeSeriesManager()
+            : this(new InMemoryTimeSeriesStore())
+        {
+        }
+
+        public TimeSeriesManager(InMemoryTimeSeriesStore store)
+        {
+            Store = store ?? throw new ArgumentNullException(nameof(store));
+        }
+
+        /// <summary>The manager used by series that are not attached to a service provider.</summary>
+        public static TimeSeriesManager Default => DefaultInstance.Value;
+
+        public InMemoryTimeSeriesStore Store { get; }
+
+        public TimeSeriesManagerOptions Options { get; set; } = new TimeSeriesManagerOptions();
+
+        public Task<ITimeSeriesProperties> GetPropertiesAsync<TValue>(TimeSeriesBase<TValue> timeSeries, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            var data = Store.Get(InMemoryTimeSeriesStore.ContainerId(dataContainer), timeSeries.Id);
+            lock (data)
+            {
+                return Task.FromResult<ITimeSeriesProperties>(new TimeSeriesProperties(data.Properties));
+            }
+        }
+
+        public Task SavePropertiesAsync<TValue>(TimeSeriesBase<TValue> timeSeries, ITimeSeriesPersistableProperties properties, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            var data = Store.Get(InMemoryTimeSeriesStore.ContainerId(dataContainer), timeSeries.Id);
+            lock (data)
+            {
+                data.Properties.Clear();
+                foreach (var pair in properties?.Values ?? new Dictionary<string, string>())
+                {
+                    data.Properties[pair.Key] = pair.Value;
+                }
+            }
+            return Task.CompletedTask;
+        }
+
+        public Task<SavedDataSamplesResult<TValue>> SaveDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesDataSamples<TValue>> timeSeriesDataSamples, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
+            var result = new List<SavedTimeSeriesDataSamples<TValue>>();
+            foreach (TimeSeriesDataSamples<TValue> item in timeSeriesDataSamples ?? Array.Empty<TimeSeriesDataSamples<TValue>>())
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                var data = Store.Get(containerId, item.TimeSeries.Id);
+                var saved = new List<SavedDataSample<TValue>>();
+                lock (data)
+                {
+                    foreach (DataSample<TValue> sample in item.DataSamples.Where(s => s != null))
+                    {
+                        DataSample<TValue> final = Normalize(sample);
+                        data.Samples.TryGetValue(final.Time, out DataSample previous);
+                        if (previous != null)
+                        {
+                            data.History.Add(previous);
+                        }
+                        data.Samples[final.Time] = final;
+                        saved.Add(new SavedDataSample<TValue>(final, previous as DataSample<TValue>));
+                    }
+                }
+                result.Add(new SavedTimeSeriesDataSamples<TValue>(item.TimeSeries, saved));
+            }
+            return Task.FromResult(new SavedDataSamplesResult<TValue>(result));
+        }
+
+        public Task<DeletedDataSamplesResult> DeleteDataSamplesAsync(TimeSeriesDataSamplesDeletionCriteria criteria, TimeSeriesDataSamplesDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
+            int count = 0;
+            foreach (TimeSeriesDataSamplesDeletion deletion in criteria?.TimeSeries ?? new List<TimeSeriesDataSamplesDeletion>())
+            {
+                if (deletion.TimeSeries == null || !Store.TryGet(containerId, deletion.TimeSeries.Id, out var data))
+                {
+                    continue;
+                }
+                lock (data)
+                {
+                    foreach (DateTime time in data.Samples.Keys.Where(deletion.Matches).ToList())
+                    {
+                        data.Samples.Remove(time);
+                        count++;
+                    }
+                    if (options?.DeleteStatusRecords ?? true)
+                    {
+                        data.History.RemoveAll(s => deletion.Matches(s.Time));
+                    }
+                }
+            }
+            return Task.FromResult(new DeletedDataSamplesResult(count));
+        }
+
+        public Task DeleteDataSamplesStatusRecordsAsync(TimeSeriesDataSamplesStatusRecordsDeletionCriteria criteria, TimeSeriesDataSamplesStatusRecordsDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
+            foreach (ITimeSeries timeSeries in criteria?.TimeSeries ?? new List<ITimeSeries>())
+            {
+                if (!Store.TryGet(containerId, timeSeries.Id, out var data))
+                {
+                    continue;
+                }
+                lock (data)
+                {
+                    data.History.RemoveAll(s => (!criteria.StartTime.HasValue || s.Time >= criteria.StartTime) && (!criteria.EndTime.HasValue || s.Time <= criteria.EndTime));
+                }
+            }
+            return Task.CompletedTask;
+        }
+
+        public Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, InstantTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
+            var result = new List<TimeSeriesDataSamples<TValue>>();
+            foreach (TimeSeriesBase<TValue> series in timeSeries ?? Array.Empty<TimeSeriesBase<TValue>>())
+            {
+                var samples = new List<DataSample<TValue>>();
+                if (Store.TryGet(containerId, series.Id, out var data))
+                {
+                    lock (data)
+                    {
+                        IEnumerable<DataSample> candidates = query.AfterTime
+                            ? data.Samples.Where(p => p.Key >= query.Time).Select(p => p.Value)
+                            : data.Samples.Where(p => p.Key <= query.Time).Select(p => p.Value).Reverse();
+                        DataSample<TValue> found = candidates.Select(s => Snapshot(data, s, query.SnapshotTime)).OfType<DataSample<TValue>>().FirstOrDefault(query.Accepts);
+                        if (found != null)
+                        {
+                            samples.Add(found);
+                        }
+                    }
+                }
+                result.Add(new TimeSeriesDataSamples<TValue>(series, samples));
+            }
+            return Task.FromResult<IReadOnlyList<TimeSeriesDataSamples<TValue>>>(result);
+        }
+
+        public Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, IntervalTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
+            var result = new List<TimeSeriesDataSamples<TValue>>();
+            foreach (TimeSeriesBase<TValue> series in timeSeries ?? Array.Empty<TimeSeriesBase<TValue>>())
+            {
+                var samples = new List<DataSample<TValue>>();
+                if (Store.TryGet(containerId, series.Id, out var data))
+                {
+                    lock (data)
+                    {
+                        samples.AddRange(data.Samples
+                            .Where(p => query.Contains(p.Key))
+                            .Select(p => Snapshot(data, p.Value, query.SnapshotTime))
+                            .OfType<DataSample<TValue>>()
+                            .Where(query.Accepts));
+                    }
+                }
+                result.Add(new TimeSeriesDataSamples<TValue>(series, samples));
+            }
+            return Task.FromResult<IReadOnlyList<TimeSeriesDataSamples<TValue>>>(result);
+        }
+
+        /// <summary>The version of the sample known at the snapshot time (the current one without snapshot).</summary>
+        private static DataSample Snapshot(InMemoryTimeSeriesStore.SeriesData data, DataSample current, DateTime? snapshotTime)
+        {
+            if (!snapshotTime.HasValue || current.UpdatedTime <= snapshotTime.Value)
+            {
+                return current;
+            }
+            return data.History
+                .Where(h => h.Time == current.Time && h.UpdatedTime <= snapshotTime.Value)
+                .OrderByDescending(h => h.UpdatedTime)
+                .FirstOrDefault();
+        }
+
+        private DataSample<TValue> Normalize<TValue>(DataSample<TValue> sample)
+        {
+            DataSampleBuilder<TValue> builder = null;
+            if (sample.Time.Kind != DateTimeKind.Utc)
+            {
+                builder = new DataSampleBuilder<TValue>(sample).WithTime(DateTime.SpecifyKind(sample.Time, DateTimeKind.Utc));
+            }
+            if (Options.RoundTimesToSeconds && sample.Time.Ticks % TimeSpan.TicksPerSecond != 0)
+            {
+                builder ??= new DataSampleBuilder<TValue>(sample);
+                builder.WithTime(new DateTime(builder.Time.Ticks - builder.Time.Ticks % TimeSpan.TicksPerSecond, DateTimeKind.Utc));
+            }
+            return builder?.Build() ?? sample;
+        }
+    }
+
+    public partial interface ITimeSeriesForecastDataManager
+    {
+        Task<IReadOnlyList<TimeSeriesForecastDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, TimeSeriesForecastDataIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+
+        Task<SavedForecastDataSamplesResult<TValue>> SaveDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesForecastDataSamples<TValue>> timeSeriesForecastDataSamples, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+
+        Task<IReadOnlyList<TimeSeriesForecasts>> GetForecastsAsync(IReadOnlyList<TimeSeriesBase> timeSeries, ForecastIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
+    }
+
+    /// <summary>The forecast manager: forecast samples in memory per data container, series and forecast time.</summary>
+    public partial class TimeSeriesForecastDataManager : ITimeSeriesForecastDataManager
+    {
+        private static readonly Lazy<TimeSeriesForecastDataManager> DefaultInstance = new Lazy<TimeSeriesForecastDataManager>(() => new TimeSeriesForecastDataManager());
+
+        private readonly ConcurrentDictionary<(int Container, Guid Series), SortedDictionary<DateTime, SortedDictionary<DateTime, DataSample>>> forecasts
+            = new ConcurrentDictionary<(int, Guid), SortedDictionary<DateTime, SortedDictionary<DateTime, DataSample>>>();
+
+        public TimeSeriesForecastDataManager()
+        {
+        }
+
+        public static TimeSeriesForecastDataManager Default => DefaultInstance.Value;
+
+        public Task<IReadOnlyList<TimeSeriesForecastDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, TimeSeriesForecastDataIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
+            var result = new List<TimeSeriesForecastDataSamples<TValue>>();
+            foreach (TimeSeriesBase<TValue> series in timeSeries ?? Array.Empty<TimeSeriesBase<TValue>>())
+            {
+                var samples = new List<DataSample<TValue>>();
+                if (forecasts.TryGetValue((containerId, series.Id), out var byForecast))
+                {
+                    lock (byForecast)
+                    {
+                        if (byForecast.TryGetValue(query.ForecastTime, out var forecastSamples))
+                        {
+                            samples.AddRange(forecastSamples
+                                .Where(p => query.Query.Contains(p.Key))
+                                .Select(p => p.Value)
+                                .OfType<DataSample<TValue>>()
+                                .Where(query.Query.Accepts));
+                        }
+                    }
+                }
+                result.Add(new TimeSeriesForecastDataSamples<TValue>(series, new ForecastDataSamples<TValue>(new Forecast(query.ForecastTime), samples)));
+            }
+            return Task.FromResult<IReadOnlyList<TimeSeriesForecastDataSamples<TValue>>>(result);
+        }
+
+        public Task<SavedForecastDataSamplesResult<TValue>> SaveDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesForecastDataSamples<TValue>> timeSeriesForecastDataSamples, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
+            var result = new List<SavedTimeSeriesForecastDataSamples<TValue>>();
+            foreach (TimeSeriesForecastDataSamples<TValue> item in timeSeriesForecastDataSamples ?? Array.Empty<TimeSeriesForecastDataSamples<TValue>>())
+            {
+                var byForecast = forecasts.GetOrAdd((containerId, item.TimeSeries.Id), _ => new SortedDictionary<DateTime, SortedDictionary<DateTime, DataSample>>());
+                var saved = new List<SavedDataSample<TValue>>();
+                lock (byForecast)
+                {
+                    if (!byForecast.TryGetValue(item.Forecast.Time, out var forecastSamples))
+                    {
+                        forecastSamples = new SortedDictionary<DateTime, DataSample>();
+                        byForecast[item.Forecast.Time] = forecastSamples;
+                    }
+                    foreach (DataSample<TValue> sample in item.DataSamples.Where(s => s != null))
+                    {
+                        forecastSamples.TryGetValue(sample.Time, out DataSample previous);
+                        forecastSamples[sample.Time] = sample;
+                        saved.Add(new SavedDataSample<TValue>(sample, previous as DataSample<TValue>));
+                    }
+                }
+                result.Add(new SavedTimeSeriesForecastDataSamples<TValue>(item.TimeSeries, item.Forecast, saved));
+            }
+            return Task.FromResult(new SavedForecastDataSamplesResult<TValue>(result));
+        }
+
+        public Task<IReadOnlyList<TimeSeriesForecasts>> GetForecastsAsync(IReadOnlyList<TimeSeriesBase> timeSeries, ForecastIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
+            var result = new List<TimeSeriesForecasts>();
+            foreach (TimeSeriesBase series in timeSeries ?? Array.Empty<TimeSeriesBase>())
+            {
+                var times = new List<Forecast>();
+                if (forecasts.TryGetValue((containerId, series.Id), out var byForecast))
+                {
+                    lock (byForecast)
+                    {
+                        times.AddRange(byForecast.Keys.Where(t => t >= query.StartTime && t <= query.EndTime).Select(t => new Forecast(t)));
+                    }
+                }
+                result.Add(new TimeSeriesForecasts(series, times));
+            }
+            return Task.FromResult<IReadOnlyList<TimeSeriesForecasts>>(result);
+        }
+
+        /// <summary>Deletes the forecasts of a series made between two times (all when no time is given).</summary>
+        public Task DeleteForecastsAsync(TimeSeriesBase timeSeries, DateTime? startTime, DateTime? endTime, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            if (forecasts.TryGetValue((InMemoryTimeSeriesStore.ContainerId(dataContainer), timeSeries.Id), out var byForecast))
+            {
+                lock (byForecast)
+                {
+                    foreach (DateTime time in byForecast.Keys.Where(t => (!startTime.HasValue || t >= startTime) && (!endTime.HasValue || t <= endTime)).ToList())
+                    {
+                        byForecast.Remove(time);
+                    }
+                }
+            }
+            return Task.CompletedTask;
+        }
+    }
+}
