@@ -6,10 +6,10 @@ namespace FendaVia.Influx.Hierarchies
 {
     public class CustomEntityHierarchyNameResolver : ICustomEntityHierarchyNameResolver
     {
-        private readonly IHierarchyService em2sHierarchyService;
+        private readonly FendaVia.Em2s.Hierarchies.IHierarchyService em2sHierarchyService;
         
         public CustomEntityHierarchyNameResolver(
-            IHierarchyService em2sHierarchyService)
+            FendaVia.Em2s.Hierarchies.IHierarchyService em2sHierarchyService)
         {
             this.em2sHierarchyService = em2sHierarchyService;
         }

@@ -46,7 +46,7 @@ namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Service.Dto
     }
 }
 
-namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Waste.Entities
+namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities
 {
     using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Service.Dto;
 
@@ -58,6 +58,15 @@ namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Waste.Entities
         ScalarTimeSeries OverflowFlowTimeSeries { get; }
 
         IRainfall RainfallEntity { get; }
+    }
+}
+
+namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Waste.Entities
+{
+    /// <summary>Marker of the waste-water pump monitoring entities namespace (the module imports it only).</summary>
+    public static class WasteWaterEntities
+    {
+        public const string ProductName = "PumpAndEnergyMonitoring.Waste";
     }
 }
 

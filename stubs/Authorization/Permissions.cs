@@ -42,11 +42,6 @@ namespace Lordetro.Em2s.Application.Authorization
         public static readonly HierarchicalPermission ViewData = new HierarchicalPermission("Platform.ViewData");
         public static readonly HierarchicalPermission DataValidation = new HierarchicalPermission("Platform.DataValidation");
         public static readonly HierarchicalPermission TimeSeriesManualDataEntry = new HierarchicalPermission("Platform.TimeSeriesManualDataEntry");
-
-        public static IReadOnlyList<HierarchicalPermission> All { get; } = new[]
-        {
-            WorkspaceAccess, ViewData, DataValidation, TimeSeriesManualDataEntry
-        };
     }
 
     /// <summary>The profiles the platform declares.</summary>

@@ -108,7 +108,29 @@ namespace FendaVia.Em2s.TimeSeries
     {
         public override bool IsPeriodic => false;
 
-        public abstract DataSample<TValue> Compute(TimeSeriesInputsDataSamples dataSamples, DateTime time, IInstantComputeContext context);
+        /// <summary>Computes the sample at <paramref name="time"/>; by default from the inputs' samples at that time (see the other overload).</summary>
+        public virtual DataSample<TValue> Compute(TimeSeriesInputsDataSamples dataSamples, DateTime time, IInstantComputeContext context)
+            => Compute(new TimeSeriesInputsDataSample(dataSamples, time), time);
+
+        /// <summary>Computes the sample at <paramref name="time"/> from the inputs' samples at that time; a method that computes nothing gives missing samples.</summary>
+        protected virtual DataSample<TValue> Compute(TimeSeriesInputsDataSample dataSamples, DateTime time)
+            => DataSample<TValue>.CreateMissing(time);
+    }
+
+    /// <summary>The samples of the inputs at one time (the last one at or before it).</summary>
+    public partial class TimeSeriesInputsDataSample
+    {
+        private readonly TimeSeriesInputsDataSamples dataSamples;
+
+        public TimeSeriesInputsDataSample(TimeSeriesInputsDataSamples dataSamples, DateTime time)
+        {
+            this.dataSamples = dataSamples ?? new TimeSeriesInputsDataSamples();
+            Time = time;
+        }
+
+        public DateTime Time { get; }
+
+        public DataSample<T> Get<T>(TimeSeriesBase<T> timeSeries) => dataSamples.Get(timeSeries, Time);
     }
 
     /// <summary>A method computing one sample per period from windows of input samples.</summary>

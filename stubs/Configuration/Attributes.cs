@@ -45,3 +45,12 @@ namespace FendaVia.Em2s
         }
     }
 }
+
+namespace FendaVia.Em2s.Configuration
+{
+    /// <summary>Marks a type the configurator must not offer to create (kept only for existing configurations).</summary>
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public sealed class ClientInstantiationDisabledAttribute : Attribute
+    {
+    }
+}

@@ -165,11 +165,6 @@ namespace FendaVia.Em2s.Configuration
         T[] GetAttachedEntitiesMappings<T>(EntityBase owner) where T : AttachedEntityMapping;
     }
 
-    /// <summary>Creates the repositories of the configuration versions.</summary>
-    public partial interface IConfigurationRepositoriesFactory
-    {
-        IConfigurationRepository GetRepository();
-    }
 
     /// <summary>In-memory configuration repository.</summary>
     public partial class ConfigurationRepository : IConfigurationRepository, IConfigurationRepositoriesFactory
@@ -210,8 +205,6 @@ namespace FendaVia.Em2s.Configuration
             }
             IsLoaded = true;
         }
-
-        public IConfigurationRepository GetRepository() => this;
 
         public EntityBase FindEntity(Guid id)
         {

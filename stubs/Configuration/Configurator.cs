@@ -102,6 +102,15 @@ namespace Lordetro.Em2s.Application.Configurator
         public void RegisterAutoConfigurator<T>() where T : IConfigurationVersionAutoConfigurator
             => AddOnce(autoConfigurators, typeof(T));
 
+        /// <summary>Registers an auto-configurator to run before those at and after the index.</summary>
+        public void InsertAutoConfigurator(int index, Type type)
+        {
+            if (!autoConfigurators.Contains(type))
+            {
+                autoConfigurators.Insert(Math.Min(index, autoConfigurators.Count), type);
+            }
+        }
+
         public void RegisterEntityNodeConverterBehavior<T>() where T : IEntityNodeConverterBehavior
             => AddOnce(entityNodeConverterBehaviors, typeof(T));
 
@@ -141,6 +150,7 @@ namespace Lordetro.Em2s.Application.Configurator
             services.TryAddSingleton<IEntityStore>(sp => sp.GetRequiredService<EntityStore>());
             services.TryAddSingleton<ConfigurationRepository>(sp => new ConfigurationRepository(new ServiceProviderAdapter(sp)));
             services.TryAddSingleton<IConfigurationRepository>(sp => sp.GetRequiredService<ConfigurationRepository>());
+            services.TryAddSingleton<IEntityRepository>(sp => sp.GetRequiredService<ConfigurationRepository>());
             services.TryAddSingleton<ExecutionApplication>(sp => new ExecutionApplication(sp.GetRequiredService<IEntityStore>(), sp.GetRequiredService<IModelMetadata>()));
             services.TryAddSingleton<IExecutionApplication>(sp => sp.GetRequiredService<ExecutionApplication>());
             services.TryAddSingleton<IExecutionRepository>(sp => sp.GetRequiredService<ExecutionApplication>());
@@ -149,12 +159,18 @@ namespace Lordetro.Em2s.Application.Configurator
             services.TryAddSingleton<ConfigurationVersionManager>(sp => new ConfigurationVersionManager(
                 sp.GetRequiredService<ConfigurationRepository>(), options, new ServiceProviderAdapter(sp)));
             services.TryAddSingleton<IConfigurationVersionManager>(sp => sp.GetRequiredService<ConfigurationVersionManager>());
+            services.TryAddSingleton<FendaVia.Em2s.Configuration.App.ConfigurationApplication>(sp => new FendaVia.Em2s.Configuration.App.ConfigurationApplication(sp));
+            services.TryAddSingleton<IConfigurationApplication>(sp => sp.GetRequiredService<FendaVia.Em2s.Configuration.App.ConfigurationApplication>());
+            services.TryAddSingleton<Lordetro.Em2s.Application.Configuration.ConfigurationStartup>(sp => new Lordetro.Em2s.Application.Configuration.ConfigurationStartup(
+                sp.GetRequiredService<ConfigurationRepository>(), sp.GetRequiredService<ConfigurationVersionManager>(), sp.GetRequiredService<EntityStore>()));
+            services.TryAddSingleton<Lordetro.Em2s.Application.Configuration.Abstractions.IConfigurationStartup>(sp => sp.GetRequiredService<Lordetro.Em2s.Application.Configuration.ConfigurationStartup>());
             services.TryAddSingleton<IFormMetadataService>(sp => FormMetadataService.Build(options.FormMetadataBuilders.Select(t => (IFormMetadataBuilder)ActivatorUtilities.CreateInstance(sp, t))));
             services.TryAddSingleton<IConfigurationTreeService>(sp => ConfigurationTreeService.Build(options.TreeBuilders.Select(t => (IConfigurationTreeServiceBuilder)ActivatorUtilities.CreateInstance(sp, t))));
             return services;
         }
 
-        internal static Em2sConfiguratorFeatureOptions GetOrAddOptions(IServiceCollection services)
+        /// <summary>The configurator options of the service collection (added on first use).</summary>
+        public static Em2sConfiguratorFeatureOptions GetOrAddOptions(IServiceCollection services)
         {
             var descriptor = services.FirstOrDefault(d => d.ServiceType == typeof(Em2sConfiguratorFeatureOptions) && d.ImplementationInstance != null);
             if (descriptor != null)

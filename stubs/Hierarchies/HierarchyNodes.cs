@@ -55,14 +55,13 @@ namespace FendaVia.Em2s.Hierarchies
         }
 
         /// <param name="id">The node's id; a new one when null.</param>
-        /// <param name="isGroup">True for a node that only groups its children (e.g. "Series"); it takes
-        /// an id made from its name and its children's ids, so the same group built twice has one id.</param>
+        /// <param name="isGroup">True for a node that only groups its children (e.g. "Series").</param>
         public HierarchyNode(LocalizableString name, IEnumerable<HierarchyNode> children, Guid? id, bool isGroup)
         {
             Name = name ?? throw new ArgumentNullException(nameof(name));
             this.children = (children ?? Enumerable.Empty<HierarchyNode>()).Where(c => c != null).ToList();
             IsGroup = isGroup;
-            Id = id ?? (isGroup ? GroupId(name, this.children) : Guid.NewGuid());
+            Id = id ?? Guid.NewGuid();
         }
 
         public Guid Id { get; protected set; }
@@ -105,13 +104,6 @@ namespace FendaVia.Em2s.Hierarchies
                     pending.Push(child);
                 }
             }
-        }
-
-        private static Guid GroupId(LocalizableString name, IReadOnlyList<HierarchyNode> children)
-        {
-            string key = name.Value + "|" + string.Join(",", children.Select(c => c.Id));
-            byte[] hash = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(key));
-            return new Guid(hash);
         }
     }
 

@@ -76,7 +76,7 @@ namespace FendaVia.Em2s.Hierarchies
         private readonly object sync = new object();
         private readonly System.IServiceProvider serviceProvider;
         private readonly IReadOnlyList<NamedHierarchyBuilderRegistration> registrations;
-        private readonly Dictionary<string, IHierarchyBuilder> builders = new Dictionary<string, IHierarchyBuilder>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, Func<IHierarchyBuilder>> builders = new Dictionary<string, Func<IHierarchyBuilder>>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, HierarchyDefinition> definitions = new Dictionary<string, HierarchyDefinition>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, HierarchyNode> builtRoots = new Dictionary<string, HierarchyNode>(StringComparer.OrdinalIgnoreCase);
         private bool registeredBuildersCreated;
@@ -93,7 +93,7 @@ namespace FendaVia.Em2s.Hierarchies
             ArgumentNullException.ThrowIfNull(builder);
             lock (sync)
             {
-                builders[name] = builder;
+                builders[name] = () => builder;
                 definitions[name] = new HierarchyDefinition(name, builder.GetType());
                 builtRoots.Remove(name);
             }
@@ -166,7 +166,7 @@ namespace FendaVia.Em2s.Hierarchies
 
         private HierarchyNode GetBuiltRoot(string name)
         {
-            IHierarchyBuilder builder;
+            Func<IHierarchyBuilder> createBuilder;
             HierarchyDefinition definition;
             lock (sync)
             {
@@ -175,14 +175,15 @@ namespace FendaVia.Em2s.Hierarchies
                 {
                     return built;
                 }
-                if (!builders.TryGetValue(name, out builder))
+                if (!builders.TryGetValue(name, out createBuilder))
                 {
                     throw new HierarchyNotFoundException($"Hierarchy {name} has not been found");
                 }
                 definition = definitions[name];
             }
 
-            HierarchyNode root = builder.Build(new HierarchyBuilderContext(definition, serviceProvider))
+            // A builder registered by type is made anew for each build, so it reads the entities as they are now.
+            HierarchyNode root = createBuilder().Build(new HierarchyBuilderContext(definition, serviceProvider))
                 ?? new VirtualRootHierarchyNode(LocalizableString.FromString(name), Enumerable.Empty<HierarchyNode>());
             root.SetHierarchy(definition);
             lock (sync)
@@ -201,12 +202,24 @@ namespace FendaVia.Em2s.Hierarchies
             registeredBuildersCreated = true;
             foreach (NamedHierarchyBuilderRegistration registration in registrations)
             {
-                var builder = (INamedHierarchyBuilder)(serviceProvider.GetService(registration.BuilderType)
-                    ?? ActivatorUtilities.CreateInstance(serviceProvider, registration.BuilderType));
-                if (!builders.ContainsKey(builder.Name))
+                Type builderType = registration.BuilderType;
+                Func<IHierarchyBuilder> createBuilder = () => (INamedHierarchyBuilder)(serviceProvider.GetService(builderType)
+                    ?? ActivatorUtilities.CreateInstance(serviceProvider, builderType));
+                string name;
+                try
                 {
-                    builders[builder.Name] = builder;
-                    definitions[builder.Name] = new HierarchyDefinition(builder.Name, registration.BuilderType);
+                    name = ((INamedHierarchyBuilder)createBuilder()).Name;
+                }
+                catch (Exception exception)
+                {
+                    // One builder that cannot be made must not hide the other hierarchies.
+                    System.Diagnostics.Trace.TraceError($"Hierarchy builder {builderType} could not be created: {exception}");
+                    continue;
+                }
+                if (!builders.ContainsKey(name))
+                {
+                    builders[name] = createBuilder;
+                    definitions[name] = new HierarchyDefinition(name, builderType);
                 }
             }
         }

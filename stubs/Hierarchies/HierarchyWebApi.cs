@@ -312,13 +312,6 @@ namespace Lordetro.Em2s.Application.Web.API.Hierarchy
             return model;
         }
 
-        /// <summary>The models of the node's children.</summary>
-        public IReadOnlyList<HierarchyNodeModel> CreateChildModels(HierarchyNodeView nodeView)
-        {
-            ArgumentNullException.ThrowIfNull(nodeView);
-            return nodeView.Children.Select(CreateModel).ToList();
-        }
-
         private object Resolve(Type type) =>
             serviceProvider.GetService(type) ?? ActivatorUtilities.CreateInstance(serviceProvider, type);
     }

@@ -94,6 +94,16 @@ namespace FendaVia.Em2s.TimeSeries
         public static bool operator !=(DataSampleStatus left, DataSampleStatus right) => !(left == right);
     }
 
+    /// <summary>The status of a sample as carried by messages.</summary>
+    [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
+    public enum DataSampleStatusInfo
+    {
+        [EnumMember] Raw = 0,
+        [EnumMember] User = 1,
+        [EnumMember] Reconstructed = 2,
+        [EnumMember] Estimated = 3,
+    }
+
     /// <summary>A tag put on a sample: a name and an optional value.</summary>
     [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
     public sealed partial class DataSampleTag : IEquatable<DataSampleTag>, IComparable<DataSampleTag>, IComparable
@@ -174,6 +184,10 @@ namespace FendaVia.Em2s.TimeSeries
         public DateTime UpdatedTime { get; private set; }
 
         public IReadOnlyList<DataSampleTag> Tags => tagList ??= new List<DataSampleTag>();
+
+        /// <summary>True for a sample kept in the history but not used (ignored) by computations.</summary>
+        [DataMember(EmitDefaultValue = false)]
+        public bool IsIgnored { get; private set; }
 
         public bool HasTag(string name) => Tags.Any(t => t.Name == name);
 

@@ -180,6 +180,9 @@ namespace FendaVia.Em2s.TimeSeries
             public readonly Dictionary<string, string> Properties = new Dictionary<string, string>();
         }
 
+        /// <summary>The store of the process.</summary>
+        public static InMemoryTimeSeriesStore Shared { get; } = new InMemoryTimeSeriesStore();
+
         public SeriesData Get(int container, Guid seriesId)
             => series.GetOrAdd((container, seriesId), _ => new SeriesData());
 
@@ -202,9 +205,20 @@ namespace FendaVia.Em2s.TimeSeries
     {
         private static readonly Lazy<TimeSeriesManager> DefaultInstance = new Lazy<TimeSeriesManager>(() => new TimeSeriesManager());
 
+        /// <summary>A manager over the process-wide store (all managers of the process see the same samples).</summary>
         public TimeSeriesManager()
-            : this(new InMemoryTimeSeriesStore())
+            : this(InMemoryTimeSeriesStore.Shared)
         {
+        }
+
+        /// <summary>The platform's constructor: the samples stay in the process-wide memory store.</summary>
+        public TimeSeriesManager(ITimeSeriesDataContainerManager dataContainerManager, ITimeSeriesRepositoryManager repositoryManager, FendaVia.Em2s.Execution.IExecutionApplication executionApplication, Microsoft.Extensions.Options.IOptions<TimeSeriesManagerOptions> options)
+            : this(InMemoryTimeSeriesStore.Shared)
+        {
+            DataContainerManager = dataContainerManager;
+            RepositoryManager = repositoryManager;
+            Options = options?.Value ?? new TimeSeriesManagerOptions();
+            this.executionApplication = executionApplication;
         }
 
         public TimeSeriesManager(InMemoryTimeSeriesStore store)
@@ -218,6 +232,22 @@ namespace FendaVia.Em2s.TimeSeries
         public InMemoryTimeSeriesStore Store { get; }
 
         public TimeSeriesManagerOptions Options { get; set; } = new TimeSeriesManagerOptions();
+
+        public ITimeSeriesDataContainerManager DataContainerManager { get; }
+
+        /// <summary>The SQL repositories of the platform (not used: the samples stay in memory).</summary>
+        public ITimeSeriesRepositoryManager RepositoryManager { get; }
+
+        /// <summary>When set, an <see cref="IScalarTimeSeriesDataSamplesSaved"/> event is published after scalar samples are saved.</summary>
+        public Lordetro.Em2s.Bus.IInternalEventBus EventBus
+        {
+            get => eventBus ?? executionApplication?.ExecutionManager?.EntityStore?.TryGetService(typeof(Lordetro.Em2s.Bus.IInternalEventBus)) as Lordetro.Em2s.Bus.IInternalEventBus;
+            set => eventBus = value;
+        }
+
+        private readonly FendaVia.Em2s.Execution.IExecutionApplication executionApplication;
+
+        private Lordetro.Em2s.Bus.IInternalEventBus eventBus;
 
         public Task<ITimeSeriesProperties> GetPropertiesAsync<TValue>(TimeSeriesBase<TValue> timeSeries, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
@@ -267,7 +297,21 @@ namespace FendaVia.Em2s.TimeSeries
                 }
                 result.Add(new SavedTimeSeriesDataSamples<TValue>(item.TimeSeries, saved));
             }
-            return Task.FromResult(new SavedDataSamplesResult<TValue>(result));
+            return PublishAsync(new SavedDataSamplesResult<TValue>(result), dataContainer, cancellationToken);
+        }
+
+        private async Task<SavedDataSamplesResult<TValue>> PublishAsync<TValue>(SavedDataSamplesResult<TValue> result, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken)
+        {
+            Lordetro.Em2s.Bus.IInternalEventBus bus = typeof(TValue) == typeof(double) ? EventBus : null;
+            if (bus != null && result.TimeSeries.Any(t => t.DataSamples.Count > 0))
+            {
+                TimeSeriesDataContainer container = dataContainer ?? TimeSeriesDataContainerManager.Default;
+                var saved = new ScalarTimeSeriesDataSamplesSaved(
+                    result.TimeSeries.Where(t => t.DataSamples.Count > 0).Select(t => new SavedTimeSeriesDataSamplesInfo(t.TimeSeries.Id, t.DataSamples.Select(d => d.Final.Time))),
+                    new DataContainers.TimeSeriesDataContainerInfo(container.Id, container.Name));
+                await bus.PublishAsync<IScalarTimeSeriesDataSamplesSaved>(saved, cancellationToken).ConfigureAwait(false);
+            }
+            return result;
         }
 
         public Task<DeletedDataSamplesResult> DeleteDataSamplesAsync(TimeSeriesDataSamplesDeletionCriteria criteria, TimeSeriesDataSamplesDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
@@ -405,12 +449,27 @@ namespace FendaVia.Em2s.TimeSeries
     {
         private static readonly Lazy<TimeSeriesForecastDataManager> DefaultInstance = new Lazy<TimeSeriesForecastDataManager>(() => new TimeSeriesForecastDataManager());
 
-        private readonly ConcurrentDictionary<(int Container, Guid Series), SortedDictionary<DateTime, SortedDictionary<DateTime, DataSample>>> forecasts
+        private static readonly ConcurrentDictionary<(int Container, Guid Series), SortedDictionary<DateTime, SortedDictionary<DateTime, DataSample>>> SharedForecasts
             = new ConcurrentDictionary<(int, Guid), SortedDictionary<DateTime, SortedDictionary<DateTime, DataSample>>>();
 
+        private readonly ConcurrentDictionary<(int Container, Guid Series), SortedDictionary<DateTime, SortedDictionary<DateTime, DataSample>>> forecasts = SharedForecasts;
+
+        /// <summary>A manager over the process-wide forecast store.</summary>
         public TimeSeriesForecastDataManager()
         {
         }
+
+        /// <summary>The platform's constructor: the forecasts stay in the process-wide memory store.</summary>
+        public TimeSeriesForecastDataManager(ITimeSeriesDataContainerManager dataContainerManager, ITimeSeriesForecastDataRepositoryManager repositoryManager)
+        {
+            DataContainerManager = dataContainerManager;
+            RepositoryManager = repositoryManager;
+        }
+
+        public ITimeSeriesDataContainerManager DataContainerManager { get; }
+
+        /// <summary>The SQL repositories of the platform (not used: the forecasts stay in memory).</summary>
+        public ITimeSeriesForecastDataRepositoryManager RepositoryManager { get; }
 
         public static TimeSeriesForecastDataManager Default => DefaultInstance.Value;
 

@@ -5,23 +5,14 @@ using FendaVia.Em2s.TimeSeries.DataSamples;
 
 namespace FendaVia.Em2s.TimeSeries
 {
+    /// <summary>A 3D grid of values (x, y, z); two-dimensional fields have a z length of 1.</summary>
     [Serializable]
-    [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
-    public partial class SpatialField
+    [DataContract(Name = "SpatialFieldOf{0}", Namespace = TimeSeriesXmlNamespaces.Em2s)]
+    public partial class SpatialField<TValue>
     {
         [NonSerialized]
         [IgnoreDataMember]
-        private double?[,,] values;
-
-        public SpatialField(int xLength)
-            : this(xLength, 1)
-        {
-        }
-
-        public SpatialField(int xLength, int yLength)
-            : this(xLength, yLength, 1)
-        {
-        }
+        private TValue[,,] values;
 
         public SpatialField(int xLength, int yLength, int zLength)
         {
@@ -37,15 +28,7 @@ namespace FendaVia.Em2s.TimeSeries
             {
                 throw new ArgumentOutOfRangeException(nameof(zLength));
             }
-            values = new double?[xLength, yLength, zLength];
-        }
-
-        /// <summary>The serialised form (see <see cref="SerializeData"/>), used by the data contract.</summary>
-        [DataMember(Name = "Values")]
-        private byte[] SerializedValues
-        {
-            get => SerializeData();
-            set => values = Deserialize(value).values;
+            values = new TValue[xLength, yLength, zLength];
         }
 
         public int XLength => values.GetLength(0);
@@ -54,22 +37,22 @@ namespace FendaVia.Em2s.TimeSeries
 
         public int ZLength => values.GetLength(2);
 
-        public int Count => XLength * YLength * ZLength;
+        public int Count => values.Length;
 
-        public double? this[int x, int y, int z]
+        public TValue this[int x, int y, int z]
         {
             get => values[x, y, z];
             set => values[x, y, z] = value;
         }
 
-        public double? this[int x, int y]
+        public TValue this[int x, int y]
         {
             get => values[x, y, 0];
             set => values[x, y, 0] = value;
         }
 
-        /// <summary>The values of the cells that have one.</summary>
-        public IEnumerable<double> AllValues
+        /// <summary>Every cell value, x then y then z.</summary>
+        public IEnumerable<TValue> Cells
         {
             get
             {
@@ -79,23 +62,56 @@ namespace FendaVia.Em2s.TimeSeries
                     {
                         for (int z = 0; z < ZLength; z++)
                         {
-                            if (values[x, y, z].HasValue)
-                            {
-                                yield return values[x, y, z].Value;
-                            }
+                            yield return values[x, y, z];
                         }
                     }
                 }
             }
         }
 
-        public bool HasSameDimension(SpatialField other)
-            => other != null && other.XLength == XLength && other.YLength == YLength && other.ZLength == ZLength;
+        /// <summary>Replaces the grid (same lengths or not) by a copy of the given values.</summary>
+        protected void SetValues(TValue[,,] newValues) => values = newValues ?? throw new ArgumentNullException(nameof(newValues));
+
+        protected TValue[,,] GetValues() => values;
+    }
+
+    /// <summary>
+    /// The value of a spatial time series at one time: a grid of optional doubles, DataContract-serialisable
+    /// (as the bytes of <see cref="SerializeData"/>).
+    /// </summary>
+    [Serializable]
+    [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
+    public partial class SpatialField : SpatialField<double?>
+    {
+        public SpatialField(int xLength)
+            : this(xLength, 1)
+        {
+        }
+
+        public SpatialField(int xLength, int yLength)
+            : this(xLength, yLength, 1)
+        {
+        }
+
+        public SpatialField(int xLength, int yLength, int zLength)
+            : base(xLength, yLength, zLength)
+        {
+        }
+
+        [DataMember(Name = "Values")]
+        private byte[] SerializedValues
+        {
+            get => SerializeData();
+            set => SetValues(Deserialize(value).GetValues());
+        }
+
+        /// <summary>The values of the cells that have one.</summary>
+        public IEnumerable<double> AllValues => Cells.Where(c => c.HasValue).Select(c => c.Value);
 
         public SpatialField Clone()
         {
             var clone = new SpatialField(XLength, YLength, ZLength);
-            Array.Copy(values, clone.values, values.Length);
+            Array.Copy(GetValues(), clone.GetValues(), Count);
             return clone;
         }
 
@@ -108,19 +124,12 @@ namespace FendaVia.Em2s.TimeSeries
                 writer.Write(XLength);
                 writer.Write(YLength);
                 writer.Write(ZLength);
-                for (int x = 0; x < XLength; x++)
+                foreach (double? value in Cells)
                 {
-                    for (int y = 0; y < YLength; y++)
+                    writer.Write(value.HasValue);
+                    if (value.HasValue)
                     {
-                        for (int z = 0; z < ZLength; z++)
-                        {
-                            double? value = values[x, y, z];
-                            writer.Write(value.HasValue);
-                            if (value.HasValue)
-                            {
-                                writer.Write(value.Value);
-                            }
-                        }
+                        writer.Write(value.Value);
                     }
                 }
             }
@@ -143,7 +152,7 @@ namespace FendaVia.Em2s.TimeSeries
                     {
                         if (reader.ReadBoolean())
                         {
-                            field.values[x, y, z] = reader.ReadDouble();
+                            field[x, y, z] = reader.ReadDouble();
                         }
                     }
                 }

@@ -338,8 +338,17 @@ namespace FendaVia.Em2s.TimeSeries
         private TimeSeriesBase<T> RequireTimeSeries()
             => TimeSeries ?? throw new InvalidOperationException($"The source {GetType().Name} is not attached to a time series.");
 
-        public virtual Task<IReadOnlyList<SavedDataSample<T>>> SaveDataSamplesAsync(IReadOnlyList<DataSample<T>> dataSamples, CancellationToken cancellationToken = default)
-            => RequireTimeSeries().SaveDataSamplesAsync(dataSamples, cancellationToken);
+        /// <summary>The value given to the series when the source has none (null: none).</summary>
+        [DataMember(EmitDefaultValue = false)]
+        public object SourceDefaultValue { get; set; }
+
+        /// <summary>Saves acquired samples into the series, after its validators and user rules judged them.</summary>
+        public virtual async Task<IReadOnlyList<SavedDataSample<T>>> SaveDataSamplesAsync(IReadOnlyList<DataSample<T>> dataSamples, CancellationToken cancellationToken = default)
+        {
+            TimeSeriesBase<T> timeSeries = RequireTimeSeries();
+            IReadOnlyList<DataSample<T>> validated = await timeSeries.ValidateDataSamplesAsync(dataSamples, cancellationToken).ConfigureAwait(false);
+            return await timeSeries.SaveDataSamplesAsync(validated, cancellationToken).ConfigureAwait(false);
+        }
 
         public virtual Task<IReadOnlyList<SavedDataSample<T>>> SaveForecastDataSamplesAsync(ForecastDataSamples<T> forecastDataSamples, CancellationToken cancellationToken = default)
             => RequireTimeSeries().SaveForecastDataSamplesAsync(forecastDataSamples, cancellationToken);

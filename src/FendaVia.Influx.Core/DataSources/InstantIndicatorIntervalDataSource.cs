@@ -5,6 +5,7 @@ using FendaVia.Influx.Client;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Indicators;
 using Lordetro.Em2s.Application.TimeSeries;
+using ScalarDataSource = Lordetro.Em2s.Application.TimeSeries.ScalarDataSource;
 
 namespace FendaVia.Influx.Em2sExtensions.DataSources
 {

@@ -20,6 +20,13 @@ namespace FendaVia.Influx.Execution
         IComputeDispatcher Create(ILogger logger, string computationName, TimeSeriesDataContainer timeSeriesDataContainer = null);
 
         /// <summary>
+        /// Creates a compute dispatcher with default behaviors and no logger.
+        /// </summary>
+        /// <param name="computationName">Name of the computation.</param>
+        /// <returns>New compute dispatcher instance.</returns>
+        IComputeDispatcher Create(string computationName);
+
+        /// <summary>
         /// Creates a compute dispatcher with data samples deletion configuration.
         /// </summary>
         /// <param name="logger">Logger</param>

@@ -74,6 +74,28 @@ public static class QuantityExtensions
         return new FormattedDataSample<double>(value.Time, t.Value.Value, t.FormattedValue);
     }
 
+    public static FormattedDataSample<double> ConvertAndFormatToAnotherUnit(this Quantity quantity, DataSample<double> dataSample, Unit targetUnit)
+    {
+        if (dataSample == null)
+        {
+            return null;
+        }
+
+        if (dataSample.IsMissing)
+        {
+            return FormattedDataSample<double>.CreateFormattedMissing(dataSample.Time);
+        }
+
+        // Conversion from the storage unit to the target unit
+        var value = quantity?.Unit == null ? dataSample.Value : quantity.Unit.ConvertTo(targetUnit, dataSample.Value);
+
+        // Formatage et ajout du symbole
+        var formattedValue = quantity == null ? value.ToString($"N{DefaultDecimalPlaces}", Thread.CurrentThread.CurrentUICulture) : GetFormattedValue(quantity, value);
+        var displayValue = GetDisplayValue(formattedValue, targetUnit?.Symbol);
+
+        return new FormattedDataSample<double>(new DataSampleBuilder<double>(dataSample).WithValue(value).Build(), formattedValue, displayValue);
+    }
+
     public static double ConvertCustomOffsetToStorageUnit(this Quantity quantity, double displayUnitDataOffset, double displayUnitDataScale)
     {
         if (quantity?.DisplayConfiguration?.DisplayUnit == null || quantity.Unit == null)

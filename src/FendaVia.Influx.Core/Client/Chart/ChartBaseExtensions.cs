@@ -78,7 +78,7 @@ namespace FendaVia.Influx.Client
         public static Chart AddTimeSeries(this Chart chart, ScalarTimeSeries timeSeries, ChartDataStyleType? chartDataTypeStyle = null, ChartSerieType? chartSerieType = null)
         {
             if (timeSeries != null)
-                chart.GetOrCreateGroup(timeSeries.Quantity).AddTimeSeries(timeSeries, chartDataTypeStyle: chartDataTypeStyle, chartSerieType: chartSerieType);
+                chart.GetOrCreateGroup(timeSeries.Quantity).AddTimeSeries(timeSeries, dataStyle: chartDataTypeStyle, chartSerieType: chartSerieType);
 
             return chart;
         }

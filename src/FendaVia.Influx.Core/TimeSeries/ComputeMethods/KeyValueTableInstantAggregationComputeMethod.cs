@@ -83,6 +83,28 @@ namespace FendaVia.Influx.TimeSeries
 
         #endregion
 
+        /// <inheritdoc/>
+        public override DataSample<double> Compute(TimeSeriesInputsDataSamples dataSamples, DateTime time, IInstantComputeContext context)
+        {
+            if (dataSamples.HasMissingValues(time, InputTimeSeries))
+            {
+                return InfluxDataSampleHelper.CreateMissing<double>(time);
+            }
+
+            DataSample<TableField> inputDataSample = dataSamples.Get(InputTimeSeries, time);
+            List<double> values = KeysToAggregate
+                .Select(key => inputDataSample.Value.GetRowFromKey(key)?.GetDouble(1))
+                .Where(value => value.HasValue)
+                .Select(value => value.Value)
+                .ToList();
+            if (values.Count == 0)
+            {
+                return InfluxDataSampleHelper.CreateMissing<double>(time);
+            }
+
+            return InfluxDataSampleHelper.CreateRaw(time, Aggregate(values), inputDataSample.IsValid);
+        }
+
         private double Aggregate(IEnumerable<Double> values)
         {
             switch (AggregateType)

@@ -134,7 +134,7 @@ public class ForecastScalarTimeSeriesDynamicReportDataSource
         };
 
         dataSource.AggregationPeriod = AggregationPeriod;
-        dataSource.Aggregation = AggregationFunction;
+        dataSource.Aggregation = AggregationFunction switch { AggregationFunction.Avg => DataSamplesAggregation.Average, AggregationFunction.Sum => DataSamplesAggregation.Sum, AggregationFunction.Min => DataSamplesAggregation.Minimum, AggregationFunction.Max => DataSamplesAggregation.Maximum, AggregationFunction.LastValue => DataSamplesAggregation.Last, _ => DataSamplesAggregation.None };
 
         return dataSource.GetDataAsync(context, dataSourceQuery);
     }

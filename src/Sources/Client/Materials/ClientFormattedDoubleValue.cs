@@ -28,6 +28,15 @@ namespace FendaVia.Influx.Client
     }
 
     /// <summary>
+    /// Initializes a new instance of the <see cref="ClientFormattedDoubleValue"/> class from a formatted sample.
+    /// </summary>
+    /// <param name="sample">The formatted sample; a missing sample gives no value.</param>
+    public ClientFormattedDoubleValue(FendaVia.Em2s.TimeSeries.FormattedDataSample<double> sample)
+      : this(sample.IsMissing ? null : sample.Value, sample.FormattedValue, sample.DisplayValue)
+    {
+    }
+
+    /// <summary>
     /// Get the optional double value.
     /// </summary>
     public double? Value { get; set; }

@@ -58,7 +58,7 @@ public static class EventConfigurationExtensions
 
         dependencies.RegisterEventDetailsContent(eventDefinition, parent.GetType(), (e, @event, entityDetails) =>
         {
-            entityDetails.MainChart.CreateGroup().AddAnnotations(eventConfiguration.Name, ThresholdLevel.Warning);
+            entityDetails.MainChart.CreateGroup().AddAnnotations(eventConfiguration.Name, ThresholdLevel.Warning, Array.Empty<ConfigurationCondition>());
         });
     }
 

@@ -28,7 +28,7 @@ namespace FendaVia.Influx.Client
         public static ChartGroup AddTimeSeries(
             this ChartGroup chartGroup,
             ScalarTimeSeries timeSeries,
-            ChartDataStyleType? chartDataTypeStyle = null,
+            ChartDataStyleType? dataStyle = null,
             ChartSerieType? chartSerieType = null,
             string color = "",
             double? opacity = null,
@@ -39,7 +39,7 @@ namespace FendaVia.Influx.Client
             ValidationHelper.IsNotNull(chartGroup);
             if (timeSeries != null)
             {
-                chartGroup.CreateScalarTimeSeries(timeSeries, chartDataTypeStyle, chartSerieType, color, opacity,
+                chartGroup.CreateScalarTimeSeries(timeSeries, dataStyle, chartSerieType, color, opacity,
                     seriesName, isAutoScale, dashStyle);
             }
 
@@ -59,7 +59,7 @@ namespace FendaVia.Influx.Client
         public static ChartSerie CreateScalarTimeSeries(
             this ChartGroup chartGroup,
             ScalarTimeSeries timeSeries,
-            ChartDataStyleType? chartDataTypeStyle = null,
+            ChartDataStyleType? dataStyle = null,
             ChartSerieType? chartSerieType = null,
             string color = "",
             double? opacity = null,
@@ -90,9 +90,9 @@ namespace FendaVia.Influx.Client
                 }
             }
 
-            if (chartDataTypeStyle.HasValue)
+            if (dataStyle.HasValue)
             {
-                switch (chartDataTypeStyle)
+                switch (dataStyle)
                 {
                     case ChartDataStyleType.Threshold:
                         dataSource.DataSamplesType = DataSamplesTypes.Observed;
@@ -167,14 +167,14 @@ namespace FendaVia.Influx.Client
             this ChartGroup chartGroup,
             IInfluxEntity entity,
             string attachedTimeSeriestagName,
-            ChartDataStyleType? chartDataTypeStyle = null,
+            ChartDataStyleType? dataStyle = null,
             ChartSerieType? chartSerieType = null,
             string color = "",
             double? opacity = null)
         {
             ValidationHelper.IsNotNull(chartGroup);
             var scalarTimeseries = entity.GetAttachedScalarTimeSeries(attachedTimeSeriestagName);
-            return chartGroup.AddTimeSeries(scalarTimeseries, chartDataTypeStyle, chartSerieType, color, opacity);
+            return chartGroup.AddTimeSeries(scalarTimeseries, dataStyle, chartSerieType, color, opacity);
         }
 
         public static ChartGroup AddIndicator<TEntity>(

@@ -36,6 +36,12 @@ namespace FendaVia.Influx.Execution
         }
 
         /// <inheritdoc />
+        public IComputeDispatcher Create(string computationName)
+        {
+            return this.Create(null, computationName);
+        }
+
+        /// <inheritdoc />
         public IComputeDispatcher Create(ILogger logger, bool deleteExistingDataSamples, TimeSeriesDataContainer timeSeriesDataContainer = null)
         {
             return this.Create(logger, String.Empty, deleteExistingDataSamples,timeSeriesDataContainer);

@@ -236,11 +236,11 @@ public partial class StorageTank : Station, IThresholdColorScalable
                 var serviceChartGroup = chart.CreateGroup(EntitiesResources.DefaultAndAvailabilityChartGroupName);
                 if (levelMeter.FaultTimeSeries != null)
                 {
-                    serviceChartGroup.AddTimeSeries(levelMeter.FaultTimeSeries, chartDataStyleType: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
+                    serviceChartGroup.AddTimeSeries(levelMeter.FaultTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
                 }
                 if (levelMeter.CommunicationFailureTimeSeries != null)
                 {
-                    serviceChartGroup.AddTimeSeries(levelMeter.CommunicationFailureTimeSeries, chartDataStyleType: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
+                    serviceChartGroup.AddTimeSeries(levelMeter.CommunicationFailureTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
                 }
             }
         }
@@ -275,19 +275,19 @@ public partial class StorageTank : Station, IThresholdColorScalable
                 var serviceChartGroup = chart.CreateGroup(EntitiesResources.ConsignmentAndDefault);
                 if (gate.FaultTimeSeries != null)
                 {
-                    serviceChartGroup.AddTimeSeries(gate.FaultTimeSeries, chartDataStyleType: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
+                    serviceChartGroup.AddTimeSeries(gate.FaultTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
                 }
                 if (gate.OutOfOrderTimeSeries != null)
                 {
-                    serviceChartGroup.AddTimeSeries(gate.OutOfOrderTimeSeries, chartDataStyleType: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
+                    serviceChartGroup.AddTimeSeries(gate.OutOfOrderTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
                 }
                 if (gate.CommunicationFailureTimeSeries != null)
                 {
-                    serviceChartGroup.AddTimeSeries(gate.CommunicationFailureTimeSeries, chartDataStyleType: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
+                    serviceChartGroup.AddTimeSeries(gate.CommunicationFailureTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
                 }
                 if (gate.AvailabilityTimeSeries != null)
                 {
-                    serviceChartGroup.AddTimeSeries(gate.AvailabilityTimeSeries, chartDataStyleType: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
+                    serviceChartGroup.AddTimeSeries(gate.AvailabilityTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
                 }
             }
         }
@@ -337,15 +337,15 @@ public partial class StorageTank : Station, IThresholdColorScalable
             chart.CreateGroup(EntitiesResources.Volumes)
                 .AddTimeSeries(pumpingStation.ReferenceFlow?.DailyVolumeTimeSeries);
 
-            var numberStartsGroup = chart.CreateGroup(EntitiesResources.NumberStarts).AddIndicator("PumpingNumberStarts", pumpingStation);
+            var numberStartsGroup = chart.CreateGroup(EntitiesResources.NumberStarts).AddIndicator<IPumpingStation>("PumpingNumberStarts", pumpingStation);
             chart.AddRainInSecondaryAxis(rainArea, RainIndicatorPeriod.Day, chartGroup: numberStartsGroup);
 
-            var functioningTimeGroup = chart.CreateGroup(EntitiesResources.FunctioningTime24h).SetVerticalAxisUnit(StandardQuantities.Duration).AddIndicator("PumpingFunctioningTime", pumpingStation);
+            var functioningTimeGroup = chart.CreateGroup(EntitiesResources.FunctioningTime24h).SetVerticalAxisUnit(StandardQuantities.Duration).AddIndicator<IPumpingStation>("PumpingFunctioningTime", pumpingStation);
             chart.AddRainInSecondaryAxis(rainArea, RainIndicatorPeriod.Day, chartGroup: functioningTimeGroup);
 
             if (pumpingStation.CommunicationFailureTimeSeries != null)
             {
-                chart.CreateGroup().AddTimeSeries(pumpingStation.CommunicationFailureTimeSeries, chartDataStyleType: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
+                chart.CreateGroup().AddTimeSeries(pumpingStation.CommunicationFailureTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
             }
         }
     }

@@ -244,8 +244,8 @@ namespace FendaVia.Influx.Entities
 
             chart
                 .CreateGroup(EntitiesResources.DefaultAndAvailabilityChartGroupName)
-                .AddTimeSeries(this.FaultTimeSeries, dataStyle: ChartDataStyleType.Measure, representationType: ChartSerieType.StepArea)
-                    .AddTimeSeries(this.CommunicationFailureTimeSeries, dataStyle: ChartDataStyleType.Measure, representationType: ChartSerieType.StepArea);
+                .AddTimeSeries(this.FaultTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea)
+                    .AddTimeSeries(this.CommunicationFailureTimeSeries, dataStyle: ChartDataStyleType.Measure, chartSerieType: ChartSerieType.StepArea);
         }
     }
 }

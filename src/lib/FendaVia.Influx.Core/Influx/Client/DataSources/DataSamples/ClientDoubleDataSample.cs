@@ -19,6 +19,12 @@ namespace FendaVia.Influx.Client
 			this.Value = new ClientFormattedDoubleValue(dataSample);
 		}
 
+		public ClientDoubleDataSample(DataSample<double> dataSample, FendaVia.Em2s.Quantity quantity)
+			: base(dataSample)
+		{
+			this.Value = dataSample.IsMissing ? ClientFormattedDoubleValue.CreateEmpty() : ClientFormattedDoubleValue.Create(dataSample.Value, quantity);
+		}
+
 		public ClientDoubleDataSample(DateTime time, TimeSpan offset, ClientFormattedDoubleValue value, ClientDataSampleValidity validity, DateTime arrivalTime)
 			: base(time, offset, validity, arrivalTime)
 		{
