@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Runtime.Abstractions;
 
 namespace FendaVia.Influx.Execution
 {

@@ -7,7 +7,6 @@ using Microsoft.Data.SqlClient;
 using Renci.SshNet;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Data.Linq;
 using FendaVia.Em2s.Data.Sql;
 using FendaVia.Em2s.Diagnostics;
 using FendaVia.Em2s.Hierarchies;

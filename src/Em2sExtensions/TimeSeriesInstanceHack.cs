@@ -6,7 +6,6 @@ using Microsoft.Data.SqlClient;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Client;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Data.Linq;
 using FendaVia.Em2s.Data.Sql;
 using FendaVia.Em2s.Server;
 using FendaVia.Em2s.TimeSeries;

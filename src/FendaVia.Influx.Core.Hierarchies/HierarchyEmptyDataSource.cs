@@ -1,6 +1,7 @@
 using FendaVia.Em2s;
 using FendaVia.Influx.Client;
 using Lordetro.Em2s.Application.TimeSeries;
+using DataSource = Lordetro.Em2s.Application.TimeSeries.DataSource;
 
 using System.Diagnostics.CodeAnalysis;
 

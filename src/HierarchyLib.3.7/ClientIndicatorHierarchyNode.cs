@@ -2,6 +2,7 @@ using FendaVia.Em2s;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Indicators;
 using Lordetro.Em2s.Application.TimeSeries;
+using DataSource = Lordetro.Em2s.Application.TimeSeries.DataSource;
 using System;
 using System.Runtime.Serialization;
 

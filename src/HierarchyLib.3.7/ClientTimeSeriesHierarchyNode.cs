@@ -4,6 +4,7 @@ using FendaVia.Influx.Client;
 using FendaVia.Influx.Spatial;
 using FendaVia.Influx.TimeSeries;
 using Lordetro.Em2s.Application.TimeSeries;
+using DataSource = Lordetro.Em2s.Application.TimeSeries.DataSource;
 using System;
 using System.Runtime.Serialization;
 

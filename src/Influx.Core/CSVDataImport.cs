@@ -8,7 +8,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.TimeSeries.Core;
 
 namespace FendaVia.Influx
 {

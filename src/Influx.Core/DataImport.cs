@@ -8,7 +8,6 @@ using FendaVia.Em2s.Configuration;
 using FendaVia.Influx.TimeSeries;
 using FendaVia.Em2s.TimeSeries;
 using System.Collections.ObjectModel;
-using FendaVia.Em2s.TimeSeries.Core;
 
 namespace FendaVia.Influx
 {

@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 using System;
 using System.Collections.Generic;
 using System.Linq;

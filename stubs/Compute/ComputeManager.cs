@@ -228,7 +228,7 @@ namespace FendaVia.Em2s.Execution
                 var inputSamples = new TimeSeriesInputsDataSamples();
                 foreach (TimeSeriesBase input in inputs)
                 {
-                    inputSamples.Set(input, await ReadAsync(input, request.StartTime, request.EndTime, true, false, options, cancellationToken).ConfigureAwait(false));
+                    inputSamples.Set(input, await ReadAsync(input, request.StartTime - method.InputLookBack, request.EndTime, true, false, options, cancellationToken).ConfigureAwait(false));
                 }
                 IEnumerable<DateTime> times = inputSamples.GetTimes().Where(t => t >= request.StartTime && t <= request.EndTime);
                 if (inputs.Count == 0)

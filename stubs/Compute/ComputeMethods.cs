@@ -13,6 +13,8 @@ namespace FendaVia.Em2s.TimeSeries
 
         bool IsPeriodic { get; }
 
+        TimeSpan InputLookBack { get; }
+
         void InitializeDependencies(IReadOnlyCollection<EntityBase> entities, ITimeSeriesObjectDependencies dependencies);
     }
 
@@ -85,11 +87,36 @@ namespace FendaVia.Em2s.TimeSeries
 
         internal void Attach(TimeSeriesBase<TValue> timeSeries) => TimeSeries = timeSeries;
 
+        /// <summary>How far before the computed interval the inputs are read (for methods looking back in time).</summary>
+        public virtual TimeSpan InputLookBack => TimeSpan.Zero;
+
+        /// <summary>Validates the method on its own (the errors of <see cref="OnValidate(ICollection{ObjectValidationError})"/> go to the context).</summary>
         public virtual void Validate(IObjectValidationContext context)
+        {
+            var errors = new List<ObjectValidationError>();
+            OnValidate(errors);
+            foreach (ObjectValidationError error in errors)
+            {
+                context.AddError(error);
+            }
+        }
+
+        /// <summary>Validates the method within the configuration version.</summary>
+        public virtual void Validate(IConfigurationVersionObjectValidationContext context)
+        {
+            var errors = new List<ObjectValidationError>();
+            OnValidateVersionContext(new System.Collections.ObjectModel.ReadOnlyCollection<IEntityBase>(context.EntityStore.Cast<IEntityBase>().ToList()), errors);
+            foreach (ObjectValidationError error in errors)
+            {
+                context.AddError(error);
+            }
+        }
+
+        protected virtual void OnValidate(ICollection<ObjectValidationError> errors)
         {
         }
 
-        public virtual void Validate(IConfigurationVersionObjectValidationContext context)
+        protected virtual void OnValidateVersionContext(System.Collections.ObjectModel.ReadOnlyCollection<IEntityBase> entities, ICollection<ObjectValidationError> errors)
         {
         }
 

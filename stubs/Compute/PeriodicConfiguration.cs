@@ -12,9 +12,6 @@ namespace FendaVia.Em2s.TimeSeries
         IPeriodicComputeMethodConfigurationInputWindow SetupInputWindow(TimeSeriesBase input);
 
         IPeriodicComputeMethodConfigurationInputWindow SetupInputWindow(IEnumerable<TimeSeriesBase> inputs);
-
-        /// <summary>Sets up the window of an input that may be null (nothing is set up then).</summary>
-        IPeriodicComputeMethodConfigurationInputWindow SetupNonNullInputWindow(TimeSeriesBase input);
     }
 
     public partial interface IPeriodicComputeMethodConfigurationPeriod
@@ -85,9 +82,6 @@ namespace FendaVia.Em2s.TimeSeries
             windows.Add(window);
             return window;
         }
-
-        public IPeriodicComputeMethodConfigurationInputWindow SetupNonNullInputWindow(TimeSeriesBase input)
-            => SetupInputWindow(input == null ? Array.Empty<TimeSeriesBase>() : new[] { input });
 
         /// <summary>The starts of the periods that meet [startTime, endTime], in UTC.</summary>
         public IReadOnlyList<DateTime> GetPeriodStarts(DateTime startTime, DateTime endTime)

@@ -85,7 +85,7 @@ namespace FendaVia.Em2s.Configuration.Options
         public string FilePath { get; set; }
 
         /// <summary>The entity and object types of the file (the registered types of the model).</summary>
-        public IList<Type> KnownTypes { get; } = new List<Type>();
+        public List<Type> KnownTypes { get; set; } = new List<Type>();
     }
 
     /// <summary>Reads and writes a configuration file: the list of entities, serialised with DataContractSerializer.</summary>

@@ -52,6 +52,9 @@ namespace FendaVia.Em2s.TimeSeries
     {
         DataConnector DataConnector { get; }
 
+        /// <summary>The time of the last sample the source received (null when none).</summary>
+        DateTime? TimeOfLastReceivedValue { get; }
+
         /// <summary>The series the source feeds.</summary>
         TimeSeriesBase TimeSeries => OwnerTimeSeries;
     }

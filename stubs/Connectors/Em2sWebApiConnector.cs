@@ -147,5 +147,7 @@ namespace FendaVia.Em2s.Connectors.Em2sWebApi
         public string RemoteTimeSeriesId { get; set; }
 
         DataConnector IDataConnectorTimeSeriesSource.DataConnector => Connector;
+
+        public DateTime? TimeOfLastReceivedValue => TimeSeries?.LastDataSampleTime;
     }
 }

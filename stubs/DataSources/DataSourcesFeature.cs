@@ -125,6 +125,8 @@ namespace Lordetro.Em2s.Application.DataSources
                 options = new Em2sDataSourcesFeatureOptions(features.Services);
                 features.Services.AddSingleton(options);
                 features.Services.AddSingleton<IDataSourceRegistry>(options);
+                // The web API's workspace keeps the analytic views the data sources are shown in.
+                features.Services.TryAddSingleton<Lordetro.Em2s.Application.Web.API.Workspace.IAnalyticViewService, Lordetro.Em2s.Application.Web.API.Workspace.InMemoryAnalyticViewService>();
             }
             configure?.Invoke(options);
             return features;

@@ -14,6 +14,8 @@ namespace FendaVia.Em2s
 
         string Name { get; }
 
+        string Mnemonic { get; }
+
         string Description { get; }
 
         Guid? ParentId { get; }

@@ -41,6 +41,9 @@ namespace FendaVia.Em2s.Execution
 
         IReadOnlyList<TEntity> GetEntities<TEntity>();
 
+        /// <summary>The entities of a type (a class or an interface).</summary>
+        IReadOnlyList<EntityBase> GetEntities(Type type);
+
         IReadOnlyList<TEntity> GetAll<TEntity>();
 
         IReadOnlyList<EntityBase> GetAll(Type type);
@@ -163,6 +166,8 @@ namespace FendaVia.Em2s.Execution
         public IReadOnlyList<TEntity> GetEntities<TEntity>() => Entities.OfType<TEntity>().ToList();
 
         public IReadOnlyList<TEntity> GetAll<TEntity>() => GetEntities<TEntity>();
+
+        public IReadOnlyList<EntityBase> GetEntities(Type type) => GetAll(type);
 
         public IReadOnlyList<EntityBase> GetAll(Type type) => Entities.Where(type.IsInstanceOfType).ToList();
 

@@ -69,6 +69,18 @@ namespace FendaVia.Em2s
         [DataMember]
         public double Z { get; set; }
 
+        /// <summary>The coordinate of a geographic position (X: longitude, Y: latitude).</summary>
+        public static Coordinate FromLocation(Location location)
+        {
+            ValidationHelper.IsNotNull(location);
+            return location is Location3D location3D
+                ? new Coordinate(location.Longitude, location.Latitude, location3D.Altitude)
+                : new Coordinate(location.Longitude, location.Latitude);
+        }
+
+        /// <summary>The geographic position of the coordinate (X: longitude, Y: latitude).</summary>
+        public Location ToLocation() => new Location(Y, X);
+
         public override string ToString() => FormattableString.Invariant($"{X}, {Y}, {Z}");
     }
 }

@@ -69,3 +69,25 @@ namespace FendaVia.Em2s
         public string Namespace { get; set; }
     }
 }
+
+namespace FendaVia.Em2s
+{
+    /// <summary>A value (e.g. of an enumeration-like type) with the text shown for it.</summary>
+    [DataContract(Namespace = Em2sDataContract.Namespace)]
+    public partial class ObjectValueDescription
+    {
+        public ObjectValueDescription(int value, string description)
+        {
+            Value = value;
+            Description = description;
+        }
+
+        [DataMember]
+        public int Value { get; set; }
+
+        [DataMember]
+        public string Description { get; set; }
+
+        public override string ToString() => $"{Value}: {Description}";
+    }
+}

@@ -84,8 +84,14 @@ namespace FendaVia.Em2s
     [DataContract(Namespace = Em2sDataContract.Namespace)]
     public partial class ValueName
     {
+        public ValueName(byte value, string name)
+        {
+            Value = value;
+            Name = name;
+        }
+
         [DataMember]
-        public double Value { get; set; }
+        public byte Value { get; set; }
 
         [DataMember]
         public string Name { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for the Em2s platform's time-series reports (FendaVia.Em2s.Reporting and
 // FendaVia.Em2s.Reporting.TimeSeries): a report made of groups of series, how each series is shown
-// (original samples, or aggregated by period), and the data provider a module gives to read them.
+// (original samples, or aggregated by recurring period), and the data provider a module gives to read them.
 using FendaVia.Em2s.Reporting.TimeSeries;
 using FendaVia.Em2s.TimeSeries;
 
@@ -108,7 +108,8 @@ namespace FendaVia.Em2s.Reporting.TimeSeries
     /// <summary>One sample per period, aggregated by a method.</summary>
     public partial class AggregatedTimeSeriesReportDisplayMode : TimeSeriesReportDisplayMode
     {
-        public ReportPeriod Period { get; set; }
+        /// <summary>The periods the samples are aggregated over.</summary>
+        public RecurringPeriod Period { get; set; }
 
         public AggregationMethod Method { get; set; }
     }
@@ -142,52 +143,6 @@ namespace FendaVia.Em2s.Reporting.TimeSeries
 
     public partial class SumAggregationMethod : AggregationMethod
     {
-    }
-
-    /// <summary>A period of fixed length, aligned on local time (e.g. days start at local midnight).</summary>
-    public partial class ReportPeriod
-    {
-        public ReportPeriod()
-        {
-        }
-
-        public ReportPeriod(TimeSpan length)
-        {
-            Length = length;
-        }
-
-        public TimeSpan Length { get; set; } = TimeSpan.FromDays(1);
-
-        /// <summary>
-        /// The periods covering [start, end) (UTC), aligned on the local time of <paramref name="timeService"/>;
-        /// none starts after <paramref name="now"/>, and the current one ends at <paramref name="now"/>.
-        /// </summary>
-        public IEnumerable<IntervalTime> ComputePeriods(ITimeService timeService, DateTime start, DateTime end, DateTime now)
-        {
-            if (Length <= TimeSpan.Zero)
-            {
-                throw new InvalidOperationException("A report period must have a positive length.");
-            }
-            ArgumentNullException.ThrowIfNull(timeService);
-
-            DateTime localStart = timeService.ConvertTimeToLocal(start);
-            DateTime periodLocalStart = TimeSpan.FromDays(1).Ticks % Length.Ticks == 0
-                ? localStart.Date.AddTicks((localStart - localStart.Date).Ticks / Length.Ticks * Length.Ticks)
-                : localStart;
-            DateTime limit = end < now ? end : now;
-            while (true)
-            {
-                DateTime periodStart = timeService.ConvertTimeToUtc(periodLocalStart);
-                if (periodStart >= limit)
-                {
-                    yield break;
-                }
-                DateTime periodLocalEnd = periodLocalStart + Length;
-                DateTime periodEnd = timeService.ConvertTimeToUtc(periodLocalEnd);
-                yield return new IntervalTime(periodStart, periodEnd > now ? now : periodEnd);
-                periodLocalStart = periodLocalEnd;
-            }
-        }
     }
 
     /// <summary>The value of a report sample, or missing.</summary>

@@ -100,12 +100,53 @@ namespace Lordetro.Em2s.Application.ServiceModel.Dtos.Forecast
     public static class ForecastDtosNamespace { public const string Name = "Lordetro.Em2s.Application.ServiceModel.Dtos.Forecast"; }
 }
 
-namespace Lordetro.Em2s.Application.Web.API.Configuration
-{
-    public static class WebApiConfigurationNamespace { public const string Name = "Lordetro.Em2s.Application.Web.API.Configuration"; }
-}
 
 namespace Lordetro.Em2s.Application.Web.API.Abstractions.Unit.Extensions
 {
     public static class UnitExtensionsNamespace { public const string Name = "Lordetro.Em2s.Application.Web.API.Abstractions.Unit.Extensions"; }
+}
+
+namespace FendaVia.Em2s.Application.BuildingBlocks.Entities
+{
+    public static class BuildingBlocksEntitiesNamespace { public const string Name = "FendaVia.Em2s.Application.BuildingBlocks.Entities"; }
+}
+
+namespace FendaVia.Em2s.CommonInterfaces.Entities.Hydraulic
+{
+    public static class HydraulicEntitiesNamespace { public const string Name = "FendaVia.Em2s.CommonInterfaces.Entities.Hydraulic"; }
+}
+
+namespace FendaVia.Em2s.IO
+{
+    public static class IONamespace { public const string Name = "FendaVia.Em2s.IO"; }
+}
+
+namespace FendaVia.Em2s.Infrastructure
+{
+    public static class InfrastructureNamespace { public const string Name = "FendaVia.Em2s.Infrastructure"; }
+}
+
+namespace FendaVia.Em2s.Management
+{
+    public static class ManagementNamespace { public const string Name = "FendaVia.Em2s.Management"; }
+}
+
+namespace FendaVia.Em2s.Management.Services.Dto
+{
+    public static class ManagementDtoNamespace { public const string Name = "FendaVia.Em2s.Management.Services.Dto"; }
+}
+
+namespace FendaVia.Em2s.Performance
+{
+    public static class PerformanceNamespace { public const string Name = "FendaVia.Em2s.Performance"; }
+}
+
+namespace FendaVia.Em2s.ComponentModel
+{
+    public static class ComponentModelNamespace { public const string Name = "FendaVia.Em2s.ComponentModel"; }
+}
+
+namespace FendaVia.Em2s.Serialization
+{
+    public static class SerializationNamespace { public const string Name = "FendaVia.Em2s.Serialization"; }
 }

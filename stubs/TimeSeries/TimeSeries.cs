@@ -211,7 +211,7 @@ namespace FendaVia.Em2s.TimeSeries
             {
                 samples = await CompleteAsync(dataSourceQuery, samples, cancellationToken).ConfigureAwait(false);
             }
-            return samples;
+            return GapFiller == null ? samples : GapFiller.Fill(samples);
         }
 
         /// <summary>Adds the forecast, previous and next samples a data-source query asks for, and filters by status.</summary>

@@ -23,7 +23,16 @@ namespace FendaVia.Em2s.TimeSeries
             DataSample = dataSample ?? throw new ArgumentNullException(nameof(dataSample));
         }
 
+        public DataSampleValidation(DataSample<T> dataSample, DataSample<T> previousDataSample)
+            : this(dataSample)
+        {
+            PreviousDataSample = previousDataSample;
+        }
+
         public DataSample<T> DataSample { get; }
+
+        /// <summary>The last valid sample of the series before this one (null when unknown).</summary>
+        public DataSample<T> PreviousDataSample { get; }
     }
 
     /// <summary>A validator of the samples of a series; false from <see cref="Validate(TimeSeriesInputsDataSamples, DataSampleValidation{T}, IValidationContext)"/> invalidates the sample.</summary>
@@ -106,15 +115,15 @@ namespace FendaVia.Em2s.TimeSeries
         }
     }
 
-    /// <summary>Invalidates the values outside [Minimum, Maximum].</summary>
+    /// <summary>Invalidates the values outside [MinValue, MaxValue].</summary>
     [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
-    public partial class ScalarRangeValidator : ValidatorBase<double>
+    public partial class ScalarMinMaxValidator : ValidatorBase<double>
     {
         [DataMember]
-        public double? Minimum { get; set; }
+        public double? MinValue { get; set; }
 
         [DataMember]
-        public double? Maximum { get; set; }
+        public double? MaxValue { get; set; }
 
         public override bool Validate(TimeSeriesInputsDataSamples inputs, DataSampleValidation<double> dataSampleValidation, IValidationContext context)
         {
@@ -123,7 +132,56 @@ namespace FendaVia.Em2s.TimeSeries
             {
                 return true;
             }
-            return (!Minimum.HasValue || sample.Value >= Minimum.Value) && (!Maximum.HasValue || sample.Value <= Maximum.Value);
+            return (!MinValue.HasValue || sample.Value >= MinValue.Value) && (!MaxValue.HasValue || sample.Value <= MaxValue.Value);
+        }
+
+        public override void Validate(IObjectValidationContext context)
+        {
+            base.Validate(context);
+            if (MinValue.HasValue && MaxValue.HasValue && MinValue.Value > MaxValue.Value)
+            {
+                context.AddError(new ObjectValidationError(ObjectValidationErrorType.Error, "The minimum value of the validator is greater than its maximum value."));
+            }
+        }
+    }
+
+    /// <summary>Invalidates a value that changed faster than <see cref="MaximumSlope"/> (per hour) since the previous valid value.</summary>
+    [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
+    public partial class ScalarSlopeValidator : ValidatorBase<double>
+    {
+        /// <summary>The largest change allowed per hour (absolute value).</summary>
+        [DataMember]
+        public double MaximumSlope { get; set; }
+
+        public override bool Validate(TimeSeriesInputsDataSamples inputs, DataSampleValidation<double> dataSampleValidation, IValidationContext context)
+        {
+            DataSample<double> sample = dataSampleValidation.DataSample;
+            DataSample<double> previous = dataSampleValidation.PreviousDataSample;
+            if (sample.IsMissing || previous == null || previous.IsMissing || previous.Time >= sample.Time)
+            {
+                return true;
+            }
+            double hours = (sample.Time - previous.Time).TotalHours;
+            return Math.Abs(sample.Value - previous.Value) / hours <= Math.Abs(MaximumSlope);
+        }
+    }
+
+    /// <summary>Rejects a value whose change from the previous valid value is within the dead band (no real change).</summary>
+    [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
+    public partial class ScalarDeadbandValidator : ValidatorBase<double>
+    {
+        [DataMember]
+        public double Deadband { get; set; }
+
+        public override bool Validate(TimeSeriesInputsDataSamples inputs, DataSampleValidation<double> dataSampleValidation, IValidationContext context)
+        {
+            DataSample<double> sample = dataSampleValidation.DataSample;
+            DataSample<double> previous = dataSampleValidation.PreviousDataSample;
+            if (sample.IsMissing || previous == null || previous.IsMissing)
+            {
+                return true;
+            }
+            return Math.Abs(sample.Value - previous.Value) > Math.Abs(Deadband);
         }
     }
 
@@ -264,18 +322,23 @@ namespace FendaVia.Em2s.TimeSeries
             }
             var context = new ValidationContext();
             var result = new List<DataSample<TValue>>(dataSamples.Count);
-            foreach (DataSample<TValue> sample in dataSamples)
+            DataSample<TValue> previous = Validators.Count == 0 ? null : await GetDataSampleAsync(new InstantTimeSeriesQuery(start.AddTicks(-1)) { IsValid = true }, cancellationToken).ConfigureAwait(false);
+            foreach (DataSample<TValue> sample in dataSamples.Where(s => s != null).OrderBy(s => s.Time))
             {
                 DataSample<TValue> validated = sample;
-                if (sample != null && !sample.IsMissing && sample.IsValid)
+                if (!sample.IsMissing && sample.IsValid)
                 {
-                    var validation = new DataSampleValidation<TValue>(sample);
+                    var validation = new DataSampleValidation<TValue>(sample, previous);
                     if (Validators.Any(v => !v.ValidateInternal(inputs, validation, context)))
                     {
                         validated = new DataSampleBuilder<TValue>(sample).WithValidity(false).Build();
                     }
+                    else
+                    {
+                        previous = sample;
+                    }
                 }
-                result.Add(validated == null ? null : UserValidatorManager.Apply(validated));
+                result.Add(UserValidatorManager.Apply(validated));
             }
             return result;
         }

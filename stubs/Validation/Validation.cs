@@ -40,10 +40,22 @@ namespace FendaVia.Em2s
     /// <summary>An error (or warning) that validation found on an object.</summary>
     public partial class ObjectValidationError
     {
+        public ObjectValidationError()
+            : this(ObjectValidationErrorType.Error, null)
+        {
+        }
+
         public ObjectValidationError(ObjectValidationErrorType type, string message)
         {
             Type = type;
             Message = message;
+        }
+
+        /// <param name="entity">The object the error is about.</param>
+        public ObjectValidationError(ObjectValidationErrorType type, string message, object entity)
+            : this(type, message)
+        {
+            Entity = entity;
         }
 
         public ObjectValidationError(ObjectValidationErrorType type, ObjectValidationErrorCode code, string message)
@@ -52,11 +64,11 @@ namespace FendaVia.Em2s
             Code = code;
         }
 
-        public ObjectValidationErrorType Type { get; }
+        public ObjectValidationErrorType Type { get; set; }
 
-        public ObjectValidationErrorCode Code { get; }
+        public ObjectValidationErrorCode Code { get; set; }
 
-        public string Message { get; }
+        public string Message { get; set; }
 
         /// <summary>The object the error is about (set by the context that collected it).</summary>
         public object Entity { get; set; }
@@ -118,6 +130,10 @@ namespace FendaVia.Em2s
         void AddError(string message);
 
         void AddWarning(string message);
+
+        void AddPropertyError(PropertyInfo property, string message);
+
+        void AddPropertyError<T>(Expression<Func<T>> property, string message);
     }
 
     /// <summary>An object that validates itself.</summary>

@@ -1,14 +1,6 @@
 // Stand-in for the Em2s platform's whole-version validation (validators run on a configuration version)
-// and the context given to data sample validators.
-using FendaVia.Em2s.Execution;
 
-namespace FendaVia.Em2s
-{
-    /// <summary>The context a data sample validator runs in.</summary>
-    public partial interface IValidationContext
-    {
-    }
-}
+using FendaVia.Em2s.Execution;
 
 namespace FendaVia.Em2s.Configuration
 {
@@ -81,7 +73,7 @@ namespace FendaVia.Em2s.Configuration
         public IReadOnlyList<ValueName> GetValueNames()
         {
             return Enum.GetValues(EnumType).Cast<object>()
-                .Select(v => new ValueName { Value = Convert.ToDouble(v, System.Globalization.CultureInfo.InvariantCulture), Name = v.ToString() })
+                .Select(v => new ValueName(Convert.ToByte(v, System.Globalization.CultureInfo.InvariantCulture), v.ToString()))
                 .ToList();
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Execution.TasksManagement;

@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 using System.Linq;
 using System.Xml.Linq;
 using FendaVia.Em2s.Metadata;

@@ -5,7 +5,6 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration.Design;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Connectors;
-using FendaVia.Em2s.Data.Linq;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client.Residents;

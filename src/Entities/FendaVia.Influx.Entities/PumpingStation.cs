@@ -19,7 +19,6 @@ using Lordetro.Em2s.Application.ServiceModel.Dtos.Forecast;
 using Lordetro.Em2s.Application.TimeSeries;
 using FendaVia.Influx.Client.Widgets;
 using FendaVia.Influx.Client;
-using FendaVia.Em2s.TimeSeries.Trends;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Influx.Internal.Configuration;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Service.Dto;

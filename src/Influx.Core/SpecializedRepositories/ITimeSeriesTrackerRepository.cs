@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.Sql;
-using FendaVia.Em2s.TimeSeries.Sql.TimeSeriesTracker;
 
 namespace FendaVia.Influx.SpecializedRepositories
 {

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Em2s.TimeSeries.EfCore;
 using FendaVia.Em2s.TimeSeries.ForecastData;
 
 namespace FendaVia.Influx.TimeSeries

@@ -3,7 +3,6 @@ using FendaVia.Em2s.Common;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Em2s.TimeSeries.Compute;
 using FendaVia.Influx.TimeSeries;
 using System;
 using System.Linq;

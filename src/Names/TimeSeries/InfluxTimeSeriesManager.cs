@@ -1,3 +1,4 @@
+using Force.DeepCloner;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Em2sExtensions.Simulation;

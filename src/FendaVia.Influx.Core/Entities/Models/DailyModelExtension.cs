@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 using System;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.TimeSeries;

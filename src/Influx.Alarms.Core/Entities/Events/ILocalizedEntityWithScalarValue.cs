@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 namespace FendaVia.Influx
 {
     public interface ILocalizedEntityWithScalarValue : ILocalizableEntity

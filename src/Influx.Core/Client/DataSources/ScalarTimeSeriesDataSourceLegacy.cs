@@ -1,3 +1,8 @@
+using FendaVia.Em2s;
+using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Execution;
+using Lordetro.Em2s.Application.TimeSeries;
+
 namespace FendaVia.Influx.Client;
 
 /// <summary>

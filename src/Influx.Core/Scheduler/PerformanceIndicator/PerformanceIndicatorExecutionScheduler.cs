@@ -1,5 +1,6 @@
 namespace FendaVia.Influx.Entities.PerformanceIndicator
 {
+	using FendaVia.Em2s;
 	using System.Globalization;
 	using System.IO;
 	using FendaVia.Influx.Execution;

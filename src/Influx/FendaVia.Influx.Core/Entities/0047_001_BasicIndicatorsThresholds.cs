@@ -1,6 +1,5 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.PhysicalQuantities;
 using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
 

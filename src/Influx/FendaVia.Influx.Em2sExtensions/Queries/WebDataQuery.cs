@@ -1,5 +1,7 @@
+using FendaVia.Em2s;
 using FendaVia.Influx.Client;
 using Lordetro.Em2s.Application.TimeSeries;
+using DataSource = Lordetro.Em2s.Application.TimeSeries.DataSource;
 using System.Runtime.Serialization;
 
 namespace FendaVia.Influx.Em2sExtensions.Queries

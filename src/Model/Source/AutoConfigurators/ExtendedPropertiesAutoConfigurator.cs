@@ -1,3 +1,4 @@
+using System.IO;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Influx.ApplicationConfiguration;

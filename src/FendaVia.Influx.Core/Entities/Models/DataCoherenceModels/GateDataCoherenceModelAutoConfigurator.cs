@@ -1,7 +1,6 @@
 using System.Linq;
 
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.TimeSeries.Units;
 using FendaVia.Em2s;
 using FendaVia.Influx.Formulas.UserType;
 

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Em2s.TimeSeries.Units;
 
 namespace FendaVia.Influx.Entities.Models
 {

@@ -6,7 +6,6 @@ using FendaVia.Influx.Execution.ModelsExecution;
 using FendaVia.Influx.SpecializedRepositories;
 using FendaVia.Influx.SpecializedRepositories.Sql;
 using FendaVia.Em2s.TimeSeries.Sql;
-using FendaVia.Em2s.TimeSeries.Sql.TimeSeriesTracker;
 
 namespace FendaVia.Influx.SpecializedRepositories
 {

@@ -42,8 +42,8 @@ namespace FendaVia.Influx.TimeSeries
 
       private CellDependency[] ComputeCellDepencies(SpatialGridInflux inputGrid, SpatialGridInflux outputGrid)
       {
-         ValidationHelper.IsNotNull(inputGrid);
-         ValidationHelper.IsNotNull(outputGrid);
+         FendaVia.Em2s.ValidationHelper.IsNotNull(inputGrid);
+         FendaVia.Em2s.ValidationHelper.IsNotNull(outputGrid);
 
          var allInputCellsFromInputGrid = inputGrid.Cells;
          var allInputCellsFromInputGridInventory = inputGrid.Cells.Where(c => c.Vertices.Max(v => v.Latitude) >= outputGrid.Bounds.South && c.Vertices.Min(v => v.Latitude) <= outputGrid.Bounds.North &&

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
 using System.IO;
@@ -18,9 +17,9 @@ namespace FendaVia.Influx
 {
     /// <summary>
     /// A scheduled publication: at each run it writes its files (see <see cref="Publish"/>) and a manifest
-    /// ("Publication" XML element naming them) in a fresh directory, then hands the directory to each of its
-    /// repositories (local directory, FTP, SFTP, mail...). Its execution time and faults are recorded in its
-    /// performance and execution fault time series.
+    /// ("Publication" XML element naming them) in a fresh directory, then hands the directory to its repository
+    /// (local directory, FTP, SFTP, mail...). Its execution time and faults are recorded in its performance and
+    /// execution fault time series.
     /// </summary>
     [DataContract(Name = "PublicationBase", Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
     [LocalizableDisplayName(typeof(SystemResourcesUI), nameof(SystemResourcesUI.Publication))]
@@ -31,7 +30,6 @@ namespace FendaVia.Influx
         protected PublicationBase()
         {
             InfluxScheduler = new InfluxSchedulerConfiguration();
-            Repositories = new Collection<PublicationRepository>();
         }
 
         /// <summary>
@@ -49,7 +47,8 @@ namespace FendaVia.Influx
         [DataMember]
         [ConfigurationPersistable]
         [LocalizableDisplayName(typeof(SystemResourcesUI), nameof(SystemResourcesUI.PublicationRepository))]
-        public Collection<PublicationRepository> Repositories { get; set; }
+        [Required]
+        public PublicationRepository Repository { get; set; }
 
         /// <summary>
         /// Gets or sets the name of the published files and directory; <c>{0}</c> stands for the run time
@@ -58,7 +57,7 @@ namespace FendaVia.Influx
         [DataMember]
         [ConfigurationPersistable]
         [LocalizableDisplayName(typeof(SystemResourcesUI), nameof(SystemResourcesUI.PublicationNameTemplate))]
-        public string NameTemplate { get; set; }
+        public string PublicationNameTemplate { get; set; }
 
         public void Execute(IInfluxTaskExecutionContext context)
         {
@@ -71,9 +70,9 @@ namespace FendaVia.Influx
         public string GetPublicationName(DateTime time)
         {
             string stamp = time.ToString(TimeStampFormat, CultureInfo.InvariantCulture);
-            string name = string.IsNullOrWhiteSpace(NameTemplate)
+            string name = string.IsNullOrWhiteSpace(PublicationNameTemplate)
                 ? (Name ?? GetType().Name) + "_" + stamp
-                : string.Format(CultureInfo.InvariantCulture, NameTemplate, stamp);
+                : string.Format(CultureInfo.InvariantCulture, PublicationNameTemplate, stamp);
             return string.Concat(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c));
         }
 
@@ -103,15 +102,13 @@ namespace FendaVia.Influx
                 Publish(publicationContext, element);
                 element.Save(publicationContext.GetFileName());
 
-                int index = 0;
-                foreach (var repository in (Repositories ?? new Collection<PublicationRepository>()).Where(r => r != null))
+                if (Repository == null)
                 {
-                    context.CancellationToken.ThrowIfCancellationRequested();
-
-                    // each repository gets its own copy: a repository may move or add files
-                    string repositoryDirectory = Path.Combine(runDirectory, "repository" + index++.ToString(CultureInfo.InvariantCulture), publicationName);
-                    CopyDirectory(publicationDirectory, repositoryDirectory);
-                    repository.SavePublication(this, repositoryDirectory, publicationName, logger);
+                    logger.LogWarning("Publication {name} has no repository: nothing is sent.", Name);
+                }
+                else
+                {
+                    Repository.SavePublication(this, publicationDirectory, publicationName, logger);
                 }
             }
             finally
@@ -120,20 +117,6 @@ namespace FendaVia.Influx
                 {
                     Directory.Delete(runDirectory, true);
                 }
-            }
-        }
-
-        private static void CopyDirectory(string source, string destination)
-        {
-            Directory.CreateDirectory(destination);
-            foreach (string directory in Directory.GetDirectories(source, "*", SearchOption.AllDirectories))
-            {
-                Directory.CreateDirectory(Path.Combine(destination, Path.GetRelativePath(source, directory)));
-            }
-
-            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                File.Copy(file, Path.Combine(destination, Path.GetRelativePath(source, file)), true);
             }
         }
 

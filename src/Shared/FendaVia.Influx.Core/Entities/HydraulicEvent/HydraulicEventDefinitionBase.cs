@@ -1,6 +1,5 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Runtime.Abstractions;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.OfflineSimulation;

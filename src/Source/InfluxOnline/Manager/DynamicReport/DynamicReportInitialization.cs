@@ -132,7 +132,7 @@ public static class DynamicReportInitialization
                 builder.WithProperty("NetworkLength", entity => entity.NetworkLength);
                 builder.WithProperty("TheoreticalRejectionPerCapita", entity => entity.TheoreticalRejectionPerCapita);
                 builder.WithProperty("ImperviousSurface", entity =>
-                    entity.GetAttachedProperty<CollectionSystemProperties>()?.ImperviousSurface.ToString() ??
+                    entity.GetAttachedProperty<SteadyFlowAreaProperties>()?.ImperviousSurface.ToString() ??
                     string.Empty);
             });
         });

@@ -1,7 +1,5 @@
 using FendaVia.Em2s;
-using FendaVia.Em2s.Abstractions.Configuration;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Entities.Serialization;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;
@@ -17,8 +15,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Microsoft.Extensions.DependencyInjection;
 using Lordetro.Em2s.Application.Web.API.Configuration;
-using Lordetro.Em2s.Entities.Serialization;
-using Lordetro.Em2s.Quantity;
 
 namespace FendaVia.Influx.Entities
 {

@@ -11,7 +11,7 @@ namespace FendaVia.Influx.Entities.ReceivingWater
 
         public Shape[] Read(string shapeFilePath)
         {
-            using (var shapefile = new Shapefile(shapeFilePath, "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties=dBase IV"))
+            using (var shapefile = new FendaVia.Shapefile.Shapefile(shapeFilePath, "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties=dBase IV"))
             {
                 return shapefile.ToArray();
             }

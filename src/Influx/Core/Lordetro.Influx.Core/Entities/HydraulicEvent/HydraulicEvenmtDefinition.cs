@@ -8,7 +8,6 @@ using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Em2s.TimeSeries.Serializers;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Hierarchies;
 using FendaVia.Influx.SpecializedRepositories;

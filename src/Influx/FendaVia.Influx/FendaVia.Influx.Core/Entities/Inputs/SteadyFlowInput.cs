@@ -11,7 +11,6 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.TimeSeries;
 using Lordetro.Em2s.Application.TimeSeries;
-using Lordetro.Em2s.Application.TimeSeries.Configuration;
 
 namespace FendaVia.Influx.Entities
 {
@@ -178,7 +177,7 @@ namespace FendaVia.Influx.Entities
 
         public void Validate(IObjectValidationContext context)
         {
-            context.CheckCollectionIsNotEmpty(this, (e) => e.InputTimeSeriesReference);
+            context.CheckCollectionIsNotEmpty(this, InputTimeSeriesReference);
             if (Parameters.Count == 0)
             {
                 context.AddError(new ObjectValidationError() { Message = EntitiesResources.MissingParameters });

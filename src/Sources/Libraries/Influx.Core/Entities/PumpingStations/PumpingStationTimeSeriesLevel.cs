@@ -1,3 +1,4 @@
+using System.Diagnostics.CodeAnalysis;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 
