@@ -82,7 +82,7 @@ namespace FendaVia.Influx.Entities
 				.WithHorizontalDirection()
 				.WithScroll(false);
 
-			StackPanel gatesPanel = sectionPanel.AddPanel(WidgetDisplayConfigurationSize.Small);
+			StackPanelWidget gatesPanel = sectionPanel.AddPanel(WidgetDisplayConfigurationSize.Small);
 			gatesPanel.CreateEntitiesWidget(gateGroup, gateGroup.Gates);
 
 			Chart measurePanel = sectionPanel.AddPanel(WidgetDisplayConfigurationSize.Medium)

@@ -63,7 +63,7 @@ public class ClientService : IClientService
             return tooltips.ToArray();
         }
 
-        tooltips.AddRange(context.Entity.GetClientTooltip(context));
+        tooltips.AddRange(((IClientEntityTooltip)context.Entity).GetClientTooltip(context));
         var composers = this.GetComposers(context).OfType<IClientEntityTooltip>();
         foreach (var composer in composers)
         {
@@ -106,7 +106,7 @@ public class ClientService : IClientService
     {
         var details = new EntityDetails(context);
         var content = context.Entity;
-        content?.PopulateClientEntityDetails(context, details);
+        ((IClientEntityDetailsContent)content)?.PopulateClientEntityDetails(context, details);
         var composers = this.GetComposers(context);
         foreach (var composer in composers)
         {

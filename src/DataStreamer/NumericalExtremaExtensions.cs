@@ -19,6 +19,9 @@ public static class NumericalExtremaExtensions
 	}
 
 
+	public static NumericalExtrema FromValues(this NumericalExtrema extrema, IEnumerable<double> values)
+		=> extrema.FromValues(values.Select(v => (double?)v));
+
 	public static NumericalExtrema FromValues(this NumericalExtrema extrema, IEnumerable<double?> values)
 	{
 		if (!values.Any(v => v.HasValue))

@@ -60,7 +60,7 @@ public static class TimeSeriesExtension
     }
 
     public static DataSample<T>[] GetBestDataSamples<T>(this TimeSeriesBase<T> timeSeries,
-        DateTime startTime, DateTime endTime, bool includePrevious, TimeSeriesExtensionQueryFlags options = TimeSeriesExtensionQueryFlags.Empty)
+        DateTime startTime, DateTime endTime, bool includePrevious = false, TimeSeriesExtensionQueryFlags options = TimeSeriesExtensionQueryFlags.Empty)
     {
         return AsyncHelper.RunSynchronously(() => TimeSeriesExtensionAsync.GetBestDataSamplesAsync(timeSeries, startTime, endTime, includePrevious, options));
     }

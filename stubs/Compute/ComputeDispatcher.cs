@@ -38,6 +38,9 @@ namespace FendaVia.Em2s.TimeSeries
         public static void AppendObservedCompute(this IComputeDispatcher dispatcher, DateTime startTime, DateTime endTime, params ITimeSeriesBase[] timeSeries)
             => dispatcher.AppendObservedCompute(startTime, endTime, (IEnumerable<ITimeSeriesBase>)timeSeries.Where(t => t != null).ToList());
 
+        public static void AppendForecastCompute(this IComputeDispatcher dispatcher, DateTime startTime, DateTime endTime, DateTime outputForecastTime, params ITimeSeriesBase[] timeSeries)
+            => dispatcher.AppendForecastCompute(startTime, endTime, outputForecastTime, (IEnumerable<ITimeSeriesBase>)timeSeries.Where(t => t != null).ToList());
+
         /// <summary>Asks for the computation of the series over the span of the given (saved) samples.</summary>
         public static void AppendObservedCompute<T>(this IComputeDispatcher dispatcher, IEnumerable<DataSample<T>> dataSamples, ITimeSeriesBase timeSeries)
         {

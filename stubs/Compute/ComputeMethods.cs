@@ -316,6 +316,17 @@ namespace FendaVia.Em2s.TimeSeries
             return sample ?? DataSample<TValue>.CreateMissing(time);
         }
 
+        /// <summary>The sample of an input at a time (or the last before it); null when the input is null or the sample is missing.</summary>
+        public DataSample<TValue> GetNonMissingOrNull<TValue>(TimeSeriesBase<TValue> timeSeries, DateTime time)
+        {
+            if (timeSeries == null)
+            {
+                return null;
+            }
+            DataSample<TValue> sample = Get(timeSeries, time);
+            return sample.IsMissing ? null : sample;
+        }
+
         /// <summary>The samples of an input at and before a time, in time order.</summary>
         public IEnumerable<DataSample<TValue>> GetBefore<TValue>(TimeSeriesBase<TValue> timeSeries, DateTime time)
             => Get(timeSeries).Where(d => d.Time <= time);

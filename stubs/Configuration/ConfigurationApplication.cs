@@ -168,12 +168,15 @@ namespace Lordetro.Em2s.Application.Configuration
         private readonly ConfigurationRepository repository;
         private readonly ConfigurationVersionManager versionManager;
         private readonly EntityStore entityStore;
+        private readonly Lordetro.Em2s.Application.Configurator.Em2sConfiguratorFeatureOptions options;
 
-        public ConfigurationStartup(ConfigurationRepository repository, ConfigurationVersionManager versionManager, EntityStore entityStore)
+        public ConfigurationStartup(ConfigurationRepository repository, ConfigurationVersionManager versionManager, EntityStore entityStore,
+            Lordetro.Em2s.Application.Configurator.Em2sConfiguratorFeatureOptions options = null)
         {
             this.repository = repository;
             this.versionManager = versionManager;
             this.entityStore = entityStore;
+            this.options = options;
         }
 
         /// <summary>The auto-configurators that failed during the last start, with their exception.</summary>
@@ -182,13 +185,37 @@ namespace Lordetro.Em2s.Application.Configuration
         public IReadOnlyList<ObjectValidationError> Start(IEnumerable<EntityBase> configuration)
         {
             ValidationHelper.IsNotNull(configuration);
-            repository.Load(configuration);
+            List<EntityBase> entities = configuration.ToList();
+            AttachRegisteredProperties(entities);
+            repository.Load(entities);
             ConfigurationVersion version = versionManager.GetCurrent() ?? versionManager.CreateVersion("Initial");
             AutoConfiguratorFailures = versionManager.RunAutoConfigurators();
+            AttachRegisteredProperties(repository.GetAll());
             IReadOnlyList<ObjectValidationError> errors = repository.SaveChanges();
             entityStore.Simulation.VersionId = version.Id;
             entityStore.Load(repository.GetAll());
             return errors;
+        }
+
+        /// <summary>Gives each entity an instance of every attached property type registered for its type that it lacks.</summary>
+        public void AttachRegisteredProperties(IEnumerable<EntityBase> entities)
+        {
+            if (options == null)
+            {
+                return;
+            }
+            foreach (EntityBase entity in entities.Where(e => e != null))
+            {
+                foreach (Type propertyType in options.GetAttachedPropertyTypes(entity.GetType()).Where(t => !t.IsAbstract))
+                {
+                    if (!entity.AttachedProperties.Any(p => p != null && p.GetType() == propertyType))
+                    {
+                        var property = (AttachedProperty)Activator.CreateInstance(propertyType, nonPublic: true);
+                        property.Attach(entity);
+                        entity.AttachedProperties.Add(property);
+                    }
+                }
+            }
         }
     }
 }

@@ -309,11 +309,11 @@ namespace FendaVia.Em2s.Configuration
             return Validate();
         }
 
-        /// <summary>Validates every entity, on its own and within the version.</summary>
+        /// <summary>Validates every entity, on its own and within the version, then runs the version validators registered
+        /// as <see cref="IConfigurationVersionValidator"/> services.</summary>
         public IReadOnlyList<ObjectValidationError> Validate()
         {
-            var versionStore = new EntityStore(ServiceProvider as System.IServiceProvider, false);
-            versionStore.Load(GetAll());
+            var versionStore = new VersionEntityStore(GetAll());
             var errors = new List<ObjectValidationError>();
             foreach (EntityBase entity in GetAll())
             {
@@ -321,6 +321,15 @@ namespace FendaVia.Em2s.Configuration
                 entity.Validate((IObjectValidationContext)context);
                 entity.Validate((IConfigurationVersionObjectValidationContext)context);
                 errors.AddRange(context.Errors);
+            }
+            if (ServiceProvider?.TryGetService(typeof(IEnumerable<IConfigurationVersionValidator>)) is IEnumerable<IConfigurationVersionValidator> validators)
+            {
+                var versionContext = new ConfigurationVersionValidationContext(versionStore, ServiceProvider);
+                foreach (IConfigurationVersionValidator validator in validators)
+                {
+                    validator.Validate(versionContext);
+                }
+                errors.AddRange(versionContext.Errors);
             }
             return errors;
         }

@@ -17,7 +17,7 @@ namespace FendaVia.Em2s.Configuration
         IReadOnlyCollection<EntityBase> Entities { get; }
 
         /// <summary>The entities of the version, as a store.</summary>
-        IEntityStore EntityStore { get; }
+        VersionEntityStore EntityStore { get; }
 
         IConfigurationRepository Repository { get; }
 
@@ -145,15 +145,7 @@ namespace FendaVia.Em2s.Configuration
 
         public IReadOnlyCollection<EntityBase> Entities => Repository.GetAll();
 
-        public IEntityStore EntityStore
-        {
-            get
-            {
-                var store = new EntityStore(serviceProvider as System.IServiceProvider, false);
-                store.Load(Repository.GetAll());
-                return store;
-            }
-        }
+        public VersionEntityStore EntityStore => new VersionEntityStore(Repository.GetAll());
 
         public void AddEntity(EntityBase entity) => Repository.Add(entity);
 

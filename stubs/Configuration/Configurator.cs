@@ -153,7 +153,7 @@ namespace Lordetro.Em2s.Application.Configurator
             services.TryAddSingleton<IEntityRepository>(sp => sp.GetRequiredService<ConfigurationRepository>());
             services.TryAddSingleton<ExecutionApplication>(sp => new ExecutionApplication(sp.GetRequiredService<IEntityStore>(), sp.GetRequiredService<IModelMetadata>()));
             services.TryAddSingleton<IExecutionApplication>(sp => sp.GetRequiredService<ExecutionApplication>());
-            services.TryAddSingleton<IExecutionRepository>(sp => sp.GetRequiredService<ExecutionApplication>());
+            services.TryAddSingleton<IExecutionRepository>(sp => sp.GetRequiredService<IEntityStore>().ExecutionRepository);
             services.TryAddSingleton<ISimulationManager>(sp => new SimulationManager(sp.GetRequiredService<IEntityStore>()));
             services.TryAddSingleton<IConfigurationRepositoriesFactory>(sp => sp.GetRequiredService<ConfigurationRepository>());
             services.TryAddSingleton<ConfigurationVersionManager>(sp => new ConfigurationVersionManager(
@@ -162,7 +162,7 @@ namespace Lordetro.Em2s.Application.Configurator
             services.TryAddSingleton<FendaVia.Em2s.Configuration.App.ConfigurationApplication>(sp => new FendaVia.Em2s.Configuration.App.ConfigurationApplication(sp));
             services.TryAddSingleton<IConfigurationApplication>(sp => sp.GetRequiredService<FendaVia.Em2s.Configuration.App.ConfigurationApplication>());
             services.TryAddSingleton<Lordetro.Em2s.Application.Configuration.ConfigurationStartup>(sp => new Lordetro.Em2s.Application.Configuration.ConfigurationStartup(
-                sp.GetRequiredService<ConfigurationRepository>(), sp.GetRequiredService<ConfigurationVersionManager>(), sp.GetRequiredService<EntityStore>()));
+                sp.GetRequiredService<ConfigurationRepository>(), sp.GetRequiredService<ConfigurationVersionManager>(), sp.GetRequiredService<EntityStore>(), options));
             services.TryAddSingleton<Lordetro.Em2s.Application.Configuration.Abstractions.IConfigurationStartup>(sp => sp.GetRequiredService<Lordetro.Em2s.Application.Configuration.ConfigurationStartup>());
             services.TryAddSingleton<IFormMetadataService>(sp => FormMetadataService.Build(options.FormMetadataBuilders.Select(t => (IFormMetadataBuilder)ActivatorUtilities.CreateInstance(sp, t))));
             services.TryAddSingleton<IConfigurationTreeService>(sp => ConfigurationTreeService.Build(options.TreeBuilders.Select(t => (IConfigurationTreeServiceBuilder)ActivatorUtilities.CreateInstance(sp, t))));

@@ -289,6 +289,32 @@ namespace FendaVia.Em2s.Data.Sql
         }
     }
 
+    /// <summary>Builds a DELETE of the rows matching the <see cref="Where"/> columns (all rows when there are none).</summary>
+    public partial class SqlDeleteCommandBuilder
+    {
+        public SqlDeleteCommandBuilder(string tableName)
+        {
+            TableName = tableName ?? throw new ArgumentNullException(nameof(tableName));
+        }
+
+        public string TableName { get; }
+
+        public IList<SqlColumnValue> Where { get; } = new List<SqlColumnValue>();
+
+        public DbCommand Build(DbProviderFactory provider)
+        {
+            using var builder = new SqlCommandBuilder(provider);
+            builder.WriteKeyword("DELETE FROM");
+            builder.WriteTable(TableName);
+            if (Where.Count > 0)
+            {
+                builder.WriteKeyword("WHERE");
+                builder.Write(string.Join(" AND ", Where.Select(v => SqlCommandBuilder.QuoteIdentifier(v.ColumnName) + " = " + builder.AddParameter(v.ColumnName, v.Type, v.Value))));
+            }
+            return builder.Build();
+        }
+    }
+
     /// <summary>The database version check: components record their schema version in the DatabaseVersion table.</summary>
     public static partial class SqlDatabase
     {

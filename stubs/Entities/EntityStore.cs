@@ -31,6 +31,9 @@ namespace FendaVia.Em2s.Execution
 
         Simulation Simulation { get; }
 
+        /// <summary>Keeps the execution state of the store's entities.</summary>
+        IExecutionRepository ExecutionRepository { get; }
+
         ReadOnlyCollection<EntityBase> Entities { get; }
 
         EntityBase GetEntity(Guid id);
@@ -81,6 +84,8 @@ namespace FendaVia.Em2s.Execution
         public bool IsLoaded { get; private set; }
 
         public Simulation Simulation { get; set; }
+
+        public IExecutionRepository ExecutionRepository { get; } = new ExecutionRepository();
 
         public ReadOnlyCollection<EntityBase> Entities
         {

@@ -1,5 +1,5 @@
 // Stand-in for the Em2s platform's small general helpers: running asynchronous code synchronously, contract
-// checks, number checks, data-contract serialisation to text, and colour parsing.
+// checks, number checks, data-contract serialisation to text, colour parsing and UTC reads on data readers.
 using System.Drawing;
 using System.Globalization;
 using System.Runtime.Serialization;

@@ -129,6 +129,9 @@ namespace FendaVia.Em2s.TimeSeries
 
         public static TimeValue<T> Create(DateTime time, T value) => new TimeValue<T>(time, value);
 
+        /// <summary>True when there is no value (null, or NaN for a double).</summary>
+        public bool IsEmpty => Value == null || (Value is double d && double.IsNaN(d));
+
         public override string ToString() => $"{Time:o} {Value}";
     }
 

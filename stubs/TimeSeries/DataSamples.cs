@@ -143,6 +143,33 @@ namespace FendaVia.Em2s.TimeSeries
         public override string ToString() => Value == null ? Name : Name + "=" + Value;
     }
 
+    /// <summary>The tags of a sample.</summary>
+    public sealed partial class DataSampleTagCollection : IReadOnlyList<DataSampleTag>
+    {
+        private readonly IReadOnlyList<DataSampleTag> tags;
+
+        public DataSampleTagCollection(IReadOnlyList<DataSampleTag> tags)
+        {
+            this.tags = tags ?? Array.Empty<DataSampleTag>();
+        }
+
+        public int Count => tags.Count;
+
+        public DataSampleTag this[int index] => tags[index];
+
+        /// <summary>True when a tag of that name is present.</summary>
+        public bool Contains(string name) => tags.Any(t => t.Name == name);
+
+        public bool Contains(DataSampleTag tag) => tags.Contains(tag);
+
+        /// <summary>The value of the tag of that name (null when absent or without value).</summary>
+        public string GetValue(string name) => tags.FirstOrDefault(t => t.Name == name)?.Value;
+
+        public IEnumerator<DataSampleTag> GetEnumerator() => tags.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
     /// <summary>Non generic base of the data samples.</summary>
     [DataContract(Namespace = TimeSeriesXmlNamespaces.Em2s)]
     public abstract partial class DataSample : IDataSample
@@ -183,7 +210,7 @@ namespace FendaVia.Em2s.TimeSeries
         [DataMember]
         public DateTime UpdatedTime { get; private set; }
 
-        public IReadOnlyList<DataSampleTag> Tags => tagList ??= new List<DataSampleTag>();
+        public DataSampleTagCollection Tags => new DataSampleTagCollection(tagList ??= new List<DataSampleTag>());
 
         /// <summary>True for a sample kept in the history but not used (ignored) by computations.</summary>
         [DataMember(EmitDefaultValue = false)]
@@ -244,6 +271,16 @@ namespace FendaVia.Em2s.TimeSeries
 
         public static DataSample<T> CreateMissing(DateTime time)
             => new DataSample<T>(time, default, true, true, DataSampleStatus.Raw, DataSampleQuality.Missing, DateTime.UtcNow, null);
+
+        /// <summary>The last version of this sample saved with each status (filled when the query asks for it).</summary>
+        public DataSampleRecordsByStatus<T> RecordByStatus
+        {
+            get => recordByStatus ??= new DataSampleRecordsByStatus<T>(new Dictionary<DataSampleStatus, DataSample<T>>());
+            internal set => recordByStatus = value;
+        }
+
+        [IgnoreDataMember]
+        private DataSampleRecordsByStatus<T> recordByStatus;
 
         public static DataSample<T> CreateMissing(DateTime time, DataSampleStatus status)
             => new DataSample<T>(time, default, true, true, status, DataSampleQuality.Missing, DateTime.UtcNow, null);
@@ -374,6 +411,37 @@ namespace FendaVia.Em2s.TimeSeries
         public static implicit operator DataSample<T>(DataSampleBuilder<T> builder) => builder?.Build();
     }
 
+    /// <summary>A version of a sample kept in its history.</summary>
+    public partial class DataSampleRecord<T>
+    {
+        public DataSampleRecord(DataSample<T> dataSample)
+        {
+            DataSample = dataSample;
+        }
+
+        public DataSample<T> DataSample { get; }
+
+        /// <summary>A builder initialised with this version.</summary>
+        public DataSampleBuilder<T> Create() => new DataSampleBuilder<T>(DataSample);
+    }
+
+    /// <summary>The versions of a sample by status.</summary>
+    public partial class DataSampleRecordsByStatus<T>
+    {
+        private readonly IReadOnlyDictionary<DataSampleStatus, DataSample<T>> records;
+
+        public DataSampleRecordsByStatus(IReadOnlyDictionary<DataSampleStatus, DataSample<T>> records)
+        {
+            this.records = records ?? new Dictionary<DataSampleStatus, DataSample<T>>();
+        }
+
+        public bool Contains(DataSampleStatus status) => status != null && records.ContainsKey(status);
+
+        public DataSampleRecord<T> this[DataSampleStatus status] => new DataSampleRecord<T>(records[status]);
+
+        public IEnumerable<DataSampleStatus> Statuses => records.Keys;
+    }
+
     /// <summary>Helpers on data samples.</summary>
     public static partial class DataSampleHelper
     {
@@ -390,6 +458,44 @@ namespace FendaVia.Em2s.TimeSeries
         public static bool IsValidAndNotMissing(this IDataSample sample) => sample != null && !sample.IsMissing && sample.IsValid;
 
         public static bool IsInvalidOrMissing(this IDataSample sample) => sample == null || sample.IsMissing || !sample.IsValid;
+
+        /// <summary>True for a present sample that is invalid.</summary>
+        public static bool IsInvalid(this IDataSample sample) => sample != null && !sample.IsMissing && !sample.IsValid;
+
+        /// <summary>
+        /// Thins a long signal to about <paramref name="maximumCount"/> samples keeping its shape: the interval is cut in
+        /// buckets and each keeps its first, minimum and maximum samples (one when they differ by no more than
+        /// <paramref name="tolerance"/> times the value range); missing and invalid samples are kept.
+        /// </summary>
+        public static DataSample<double>[] SimplifyDataSample(DateTime startTime, DateTime endTime, DataSample<double>[] dataSamples, int maximumCount, double tolerance)
+        {
+            if (dataSamples == null || dataSamples.Length <= maximumCount || maximumCount < 3 || endTime <= startTime)
+            {
+                return dataSamples;
+            }
+            List<DataSample<double>> present = dataSamples.Where(d => d != null && !d.IsMissing && d.IsValid).ToList();
+            double range = present.Count == 0 ? 0 : present.Max(d => d.Value) - present.Min(d => d.Value);
+            int buckets = Math.Max(1, maximumCount / 3);
+            long bucketTicks = Math.Max(1, (endTime - startTime).Ticks / buckets);
+            var kept = new HashSet<DataSample<double>>(dataSamples.Where(d => d != null && (d.IsMissing || !d.IsValid)));
+            foreach (var bucket in present.GroupBy(d => Math.Max(0, (d.Time - startTime).Ticks) / bucketTicks))
+            {
+                List<DataSample<double>> items = bucket.OrderBy(d => d.Time).ToList();
+                DataSample<double> min = items.OrderBy(d => d.Value).First();
+                DataSample<double> max = items.OrderBy(d => d.Value).Last();
+                kept.Add(items[0]);
+                kept.Add(min);
+                if (max.Value - min.Value > tolerance * range)
+                {
+                    kept.Add(max);
+                }
+            }
+            if (present.Count > 0)
+            {
+                kept.Add(present[present.Count - 1]);
+            }
+            return kept.OrderBy(d => d.Time).ToArray();
+        }
     }
 }
 

@@ -39,12 +39,14 @@ namespace Lordetro.Em2s.Application.TimeSeries
 
         /// <summary>True when the data must be read as it was known at <see cref="Time"/>.</summary>
         bool IsSnapshotTime { get; }
+
+        /// <summary>The hierarchy node the request is made from (null when none).</summary>
+        Guid? CurrentHierarchyNodeId { get; }
     }
 
     /// <summary>A request made from a node of a hierarchy.</summary>
     public partial interface IDataSourceInHierarchyContext : IDataSourceContext
     {
-        Guid? CurrentHierarchyNodeId { get; }
     }
 
     public partial class DataSourceContext : IDataSourceInHierarchyContext
@@ -238,8 +240,48 @@ namespace Lordetro.Em2s.Application.TimeSeries
         [DataMember(EmitDefaultValue = false)]
         public TimeSpan AggregationPeriod { get; set; }
 
+        /// <summary>
+        /// The aggregation over <see cref="AggregationPeriod"/>, given by an enum value whose name says the function
+        /// (None, Sum, Min / Minimum, Max / Maximum, Avg / Average, First, Last / LastValue, Integral); null for none.
+        /// </summary>
+        public Enum Aggregation
+        {
+            get => aggregation;
+            set
+            {
+                aggregation = value;
+                AggregationName = value?.ToString();
+            }
+        }
+
+        private Enum aggregation;
+
+        /// <summary>The name of <see cref="Aggregation"/> (what is persisted).</summary>
         [DataMember(EmitDefaultValue = false)]
-        public DataSamplesAggregation Aggregation { get; set; }
+        public string AggregationName { get; set; }
+
+        private DataSamplesAggregation AggregationFunction => (AggregationName ?? string.Empty).ToUpperInvariant() switch
+        {
+            "SUM" or "INCREMENTALSUM" => DataSamplesAggregation.Sum,
+            "INTEGRAL" => DataSamplesAggregation.Integral,
+            "MIN" or "MINIMUM" => DataSamplesAggregation.Minimum,
+            "MAX" or "MAXIMUM" => DataSamplesAggregation.Maximum,
+            "AVG" or "AVERAGE" or "MEAN" or "WEIGHTEDMEAN" => DataSamplesAggregation.Average,
+            "FIRST" => DataSamplesAggregation.First,
+            "LAST" or "LASTVALUE" => DataSamplesAggregation.Last,
+            _ => DataSamplesAggregation.None,
+        };
+
+        /// <summary>The values are multiplied by this scale then shifted by <see cref="DataOffset"/>.</summary>
+        [DataMember]
+        public double DataScale { get; set; } = 1d;
+
+        [DataMember]
+        public double DataOffset { get; set; }
+
+        /// <summary>Repeats the last value up to the context's time.</summary>
+        [DataMember(EmitDefaultValue = false)]
+        public bool ExtendLastValue { get; set; }
 
         protected ScalarTimeSeries GetTimeSeries(IDataSourceContext context)
         {
@@ -257,9 +299,18 @@ namespace Lordetro.Em2s.Application.TimeSeries
                 IsSnapshotTime = context.IsSnapshotTime,
             };
             IReadOnlyList<DataSample<double>> samples = await timeSeries.GetDataSamplesAsync(seriesQuery, cancellationToken).ConfigureAwait(false);
-            if (Aggregation != DataSamplesAggregation.None && AggregationPeriod > TimeSpan.Zero)
+            if (AggregationFunction != DataSamplesAggregation.None && AggregationPeriod > TimeSpan.Zero)
             {
-                samples = DataSamplesAggregator.Aggregate(samples, query.StartTime.ToUniversalTime(), query.EndTime.ToUniversalTime(), AggregationPeriod, Aggregation);
+                samples = DataSamplesAggregator.Aggregate(samples, query.StartTime.ToUniversalTime(), query.EndTime.ToUniversalTime(), AggregationPeriod, AggregationFunction);
+            }
+            if (DataScale != 1d || DataOffset != 0d)
+            {
+                samples = samples.Select(s => s.IsMissing ? s : new DataSampleBuilder<double>(s).WithValue(s.Value * DataScale + DataOffset).Build()).ToList();
+            }
+            DataSample<double> last = samples.LastOrDefault(s => !s.IsMissing);
+            if (ExtendLastValue && last != null && context.Time > last.Time)
+            {
+                samples = samples.Append(new DataSampleBuilder<double>(last).WithTime(context.Time).Build()).ToList();
             }
             var converter = context.GetService<IFormattedDataSampleConverter>() ?? new FormattedDataSampleConverter();
             return new DoubleDataSamplesRange(new TimeSeriesInformation(timeSeries), samples.Select(s => converter.GetFormattedDataSample(timeSeries, s)));
@@ -276,6 +327,8 @@ namespace Lordetro.Em2s.Application.TimeSeries
         Maximum = 4,
         First = 5,
         Last = 6,
+        /// <summary>Time integral over the period (value x seconds, each value held until the next sample).</summary>
+        Integral = 7,
     }
 
     public static partial class DataSamplesAggregator
@@ -297,6 +350,7 @@ namespace Lordetro.Em2s.Application.TimeSeries
                 List<double> values = inPeriod.Select(s => s.Value).ToList();
                 double value = aggregation switch
                 {
+                    DataSamplesAggregation.Integral => inPeriod.Select((s, i) => s.Value * ((i + 1 < inPeriod.Count ? inPeriod[i + 1].Time : end) - s.Time).TotalSeconds).Sum(),
                     DataSamplesAggregation.Sum => values.Sum(),
                     DataSamplesAggregation.Minimum => values.Min(),
                     DataSamplesAggregation.Maximum => values.Max(),

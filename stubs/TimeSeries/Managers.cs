@@ -178,6 +178,9 @@ namespace FendaVia.Em2s.TimeSeries
             public readonly List<DataSample> History = new List<DataSample>();
 
             public readonly Dictionary<string, string> Properties = new Dictionary<string, string>();
+
+            /// <summary>Samples at or before this time are locked (saves there are ignored).</summary>
+            public DateTime? LockTime;
         }
 
         /// <summary>The store of the process.</summary>
@@ -286,6 +289,10 @@ namespace FendaVia.Em2s.TimeSeries
                     foreach (DataSample<TValue> sample in item.DataSamples.Where(s => s != null))
                     {
                         DataSample<TValue> final = Normalize(sample);
+                        if (data.LockTime.HasValue && final.Time <= data.LockTime.Value)
+                        {
+                            continue;
+                        }
                         data.Samples.TryGetValue(final.Time, out DataSample previous);
                         if (previous != null)
                         {
@@ -374,7 +381,7 @@ namespace FendaVia.Em2s.TimeSeries
                         DataSample<TValue> found = candidates.Select(s => Snapshot(data, s, query.SnapshotTime)).OfType<DataSample<TValue>>().FirstOrDefault(query.Accepts);
                         if (found != null)
                         {
-                            samples.Add(found);
+                            samples.Add(query.IncludeRecordByStatus ? WithRecords(data, found) : found);
                         }
                     }
                 }
@@ -398,12 +405,26 @@ namespace FendaVia.Em2s.TimeSeries
                             .Where(p => query.Contains(p.Key))
                             .Select(p => Snapshot(data, p.Value, query.SnapshotTime))
                             .OfType<DataSample<TValue>>()
-                            .Where(query.Accepts));
+                            .Where(query.Accepts)
+                            .Select(d => query.IncludeRecordByStatus ? WithRecords(data, d) : d));
                     }
                 }
                 result.Add(new TimeSeriesDataSamples<TValue>(series, samples));
             }
             return Task.FromResult<IReadOnlyList<TimeSeriesDataSamples<TValue>>>(result);
+        }
+
+        /// <summary>A copy of the sample carrying, per status, the last version of it saved with that status.</summary>
+        private static DataSample<TValue> WithRecords<TValue>(InMemoryTimeSeriesStore.SeriesData data, DataSample<TValue> sample)
+        {
+            var records = data.History.Append(sample)
+                .OfType<DataSample<TValue>>()
+                .Where(h => h.Time == sample.Time)
+                .GroupBy(h => h.Status)
+                .ToDictionary(g => g.Key, g => g.OrderBy(h => h.UpdatedTime).Last());
+            var copy = new DataSampleBuilder<TValue>(sample).Build();
+            copy.RecordByStatus = new DataSampleRecordsByStatus<TValue>(records);
+            return copy;
         }
 
         /// <summary>The version of the sample known at the snapshot time (the current one without snapshot).</summary>

@@ -10,6 +10,9 @@ namespace FendaVia.Em2s.TimeSeries
     public partial interface ITimeSeriesBase : IEntityBase
     {
         Type ValueType { get; }
+
+        /// <summary>Where the samples come from (null for a computed or unfed series).</summary>
+        ITimeSeriesSource Source { get; }
     }
 
     public partial interface ITimeSeries : ITimeSeriesBase
@@ -66,6 +69,53 @@ namespace FendaVia.Em2s.TimeSeries
 
         /// <summary>The source as an untyped object.</summary>
         public abstract ITimeSeriesSource UntypedSource { get; }
+
+        /// <summary>Where the samples come from (null for a computed or unfed series).</summary>
+        public ITimeSeriesSource Source => UntypedSource;
+
+        /// <summary>What feeds the series, for users: the display name of the source's type, "Computed", or empty.</summary>
+        public LocalizableString SourceDisplayName
+        {
+            get
+            {
+                if (UntypedSource != null)
+                {
+                    Type type = UntypedSource.GetType();
+                    var attribute = (System.ComponentModel.DisplayNameAttribute)Attribute.GetCustomAttribute(type, typeof(System.ComponentModel.DisplayNameAttribute));
+                    return LocalizableString.FromString(attribute?.DisplayName ?? type.Name);
+                }
+                return IsComputed ? LocalizableString.FromString("Computed") : LocalizableString.Empty;
+            }
+        }
+
+        /// <summary>The alarms raised on the values of the series.</summary>
+        public System.Collections.ObjectModel.Collection<ScalarTimeSeriesAlarm> Alarms => alarms ??= new System.Collections.ObjectModel.Collection<ScalarTimeSeriesAlarm>();
+
+        [DataMember(Name = "Alarms", EmitDefaultValue = false)]
+        private System.Collections.ObjectModel.Collection<ScalarTimeSeriesAlarm> alarms;
+
+        /// <summary>The lock time of the series in the default data container (samples at or before it cannot change).</summary>
+        public DateTime? LockTime => GetLockTimeAsync(DataContainer).GetAwaiter().GetResult();
+
+        public Task<DateTime?> GetLockTimeAsync(TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            var data = InMemoryTimeSeriesStore.Shared.Get(InMemoryTimeSeriesStore.ContainerId(dataContainer ?? DataContainer), Id);
+            lock (data)
+            {
+                return Task.FromResult(data.LockTime);
+            }
+        }
+
+        /// <summary>Locks the samples at or before <paramref name="lockTime"/>: later saves at those times are ignored.</summary>
+        public Task LockDataSamplesAsync(DateTime lockTime, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        {
+            var data = InMemoryTimeSeriesStore.Shared.Get(InMemoryTimeSeriesStore.ContainerId(dataContainer ?? DataContainer), Id);
+            lock (data)
+            {
+                data.LockTime = lockTime;
+            }
+            return Task.CompletedTask;
+        }
 
         internal ITimeSeriesManager ResolveTimeSeriesManager()
             => (ServiceProvider?.TryGetService(typeof(ITimeSeriesManager)) as ITimeSeriesManager) ?? TimeSeriesManager.Default;
@@ -133,7 +183,7 @@ namespace FendaVia.Em2s.TimeSeries
 
         /// <summary>Where the samples come from when they are acquired (connector, user, model...).</summary>
         [ConfigurationPersistable]
-        public TimeSeriesSource<TValue> Source
+        public new TimeSeriesSource<TValue> Source
         {
             get => source;
             set
@@ -273,6 +323,10 @@ namespace FendaVia.Em2s.TimeSeries
             return result.TimeSeries.SelectMany(t => t.DataSamples).ToList();
         }
 
+        /// <summary>Saves samples as given (no validation), a sample replacing the one at the same time.</summary>
+        public IReadOnlyList<SavedDataSample<TValue>> SaveDataSamples(IEnumerable<DataSample<TValue>> dataSamples)
+            => SaveDataSamplesAsync((dataSamples ?? Enumerable.Empty<DataSample<TValue>>()).ToList()).GetAwaiter().GetResult();
+
         /// <summary>Saves the samples of a forecast.</summary>
         public async Task<IReadOnlyList<SavedDataSample<TValue>>> SaveForecastDataSamplesAsync(ForecastDataSamples<TValue> forecastDataSamples, CancellationToken cancellationToken = default)
         {
@@ -296,6 +350,23 @@ namespace FendaVia.Em2s.TimeSeries
         public ScalarTimeSeries()
         {
         }
+
+        /// <summary>The series giving the critical upper threshold of this one (shown with it).</summary>
+        [DataMember(EmitDefaultValue = false)]
+        public EntityReference<ScalarTimeSeries> CriticalUpperThresholdReference { get; set; } = new EntityReference<ScalarTimeSeries>();
+
+        [DataMember(EmitDefaultValue = false)]
+        public EntityReference<ScalarTimeSeries> WarningUpperThresholdReference { get; set; } = new EntityReference<ScalarTimeSeries>();
+
+        [DataMember(EmitDefaultValue = false)]
+        public EntityReference<ScalarTimeSeries> CriticalLowerThresholdReference { get; set; } = new EntityReference<ScalarTimeSeries>();
+
+        [DataMember(EmitDefaultValue = false)]
+        public EntityReference<ScalarTimeSeries> WarningLowerThresholdReference { get; set; } = new EntityReference<ScalarTimeSeries>();
+
+        /// <summary>The series giving the target value of this one.</summary>
+        [DataMember(EmitDefaultValue = false)]
+        public EntityReference<ScalarTimeSeries> TargetReference { get; set; } = new EntityReference<ScalarTimeSeries>();
 
         public ScalarTimeSeries(InstantComputeMethod<double> instantCodedComputeMethod)
             : base(instantCodedComputeMethod)
@@ -358,6 +429,29 @@ namespace FendaVia.Em2s.TimeSeries
 
         public SavedDataSample<T> SaveDataSample(DataSample<T> dataSample)
             => SaveDataSamplesAsync(new[] { dataSample }).GetAwaiter().GetResult().FirstOrDefault();
+
+        /// <summary>Saves a sample whose value is of another numeric type, converted to the series' value type.</summary>
+        public SavedDataSample<T> SaveDataSample<TOther>(DataSample<TOther> dataSample)
+            where TOther : struct, IConvertible
+        {
+            if (dataSample == null)
+            {
+                throw new ArgumentNullException(nameof(dataSample));
+            }
+            var builder = new DataSampleBuilder<T>(dataSample.Time, dataSample.IsMissing ? default : (T)Convert.ChangeType(dataSample.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture))
+            {
+                IsMissing = dataSample.IsMissing,
+                IsValid = dataSample.IsValid,
+                Status = dataSample.Status,
+                Quality = dataSample.Quality,
+                UpdatedTime = dataSample.UpdatedTime,
+            };
+            foreach (DataSampleTag tag in dataSample.Tags)
+            {
+                builder.WithTag(tag);
+            }
+            return SaveDataSample(builder.Build());
+        }
 
         public virtual void Validate(IObjectValidationContext context)
         {

@@ -119,7 +119,7 @@ namespace FendaVia.Em2s
     public partial interface IConfigurationVersionObjectValidationContext
     {
         /// <summary>The entities of the configuration version.</summary>
-        IEntityStore EntityStore { get; }
+        FendaVia.Em2s.Configuration.VersionEntityStore EntityStore { get; }
 
         IServiceProvider ServiceProvider { get; }
 
@@ -161,16 +161,16 @@ namespace FendaVia.Em2s.Validation
     {
         private readonly List<ObjectValidationError> errors = new List<ObjectValidationError>();
 
-        public ObjectValidationContext(object entity, IEntityStore entityStore = null, IServiceProvider serviceProvider = null)
+        public ObjectValidationContext(object entity, FendaVia.Em2s.Configuration.VersionEntityStore entityStore = null, IServiceProvider serviceProvider = null)
         {
             Entity = entity;
-            EntityStore = entityStore;
-            ServiceProvider = serviceProvider ?? entityStore;
+            EntityStore = entityStore ?? new FendaVia.Em2s.Configuration.VersionEntityStore(null);
+            ServiceProvider = serviceProvider;
         }
 
         public object Entity { get; }
 
-        public IEntityStore EntityStore { get; }
+        public FendaVia.Em2s.Configuration.VersionEntityStore EntityStore { get; }
 
         public IServiceProvider ServiceProvider { get; }
 

@@ -7,7 +7,7 @@ namespace FendaVia.Em2s.Configuration
     /// <summary>The context a configuration version validator runs in.</summary>
     public partial interface IConfigurationVersionValidationContext
     {
-        IEntityStore EntityStore { get; }
+        VersionEntityStore EntityStore { get; }
 
         IServiceProvider ServiceProvider { get; }
 
@@ -30,13 +30,13 @@ namespace FendaVia.Em2s.Configuration
     {
         private readonly List<ObjectValidationError> errors = new List<ObjectValidationError>();
 
-        public ConfigurationVersionValidationContext(IEntityStore entityStore, IServiceProvider serviceProvider)
+        public ConfigurationVersionValidationContext(VersionEntityStore entityStore, IServiceProvider serviceProvider)
         {
             EntityStore = entityStore;
             ServiceProvider = serviceProvider;
         }
 
-        public IEntityStore EntityStore { get; }
+        public VersionEntityStore EntityStore { get; }
 
         public IServiceProvider ServiceProvider { get; }
 

@@ -120,7 +120,7 @@ namespace FendaVia.Influx.Entities
                 else
                 {
                     // bad format... ignore line.
-                    TraceSource.TraceWarning(Resources.FormatCurrentCulture(EntitiesResources.InvalidLineAtPosition, currentLinePos));
+                    TraceSource.TraceWarning(StringHelper.FormatCurrentCulture(EntitiesResources.InvalidLineAtPosition, currentLinePos));
                 }
             }
 

@@ -42,7 +42,7 @@ namespace FendaVia.Influx.Entities
                 if (changes.Changes.Count > 0)
                 {
                     List<ModelsToRun> modelsToRun = GetModelsToRun(changes);
-                    modelsToRun.ForEach(m => context.Progress.CreateSubTask(m.Model.Name));
+                    modelsToRun.ForEach(m => context.Progress.CreateSubTask(m.Model.Name, 1.0));
                     foreach (var modelToRun in modelsToRun)
                     {
                         context.CancellationToken.ThrowIfCancellationRequested();

@@ -1,3 +1,4 @@
+using FendaVia.Influx.Client;
 using System;
 using System.Collections.Generic;
 using System.Linq;

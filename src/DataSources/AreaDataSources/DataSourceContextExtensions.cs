@@ -17,7 +17,7 @@ namespace FendaVia.Influx.DataSources.AreaDataSources
 			return simulationManager.ChangeAsyncQueryOptionsScopeUsingSimulationOrScenario(simulationId, scenarioId);
 		}
 
-		public static InfluxAsyncQueryOptionsScope ChangeAsyncQueryOptionsScopeUsingSimulationOrScenario(this IInfluxDataSourceContext context, int? simulationId, Guid? scenarioId = null)
+		public static InfluxAsyncQueryOptionsScope ChangeAsyncQueryOptionsScopeUsingSimulationOrScenario(this FendaVia.Influx.Client.IInfluxDataSourceContext context, int? simulationId, Guid? scenarioId = null)
 		{
 			var simulationManager = context.GetService<IInfluxSimulationManager>();
 			return simulationManager.ChangeAsyncQueryOptionsScopeUsingSimulationOrScenario(simulationId, scenarioId);

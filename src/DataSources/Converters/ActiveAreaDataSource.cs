@@ -11,6 +11,7 @@ namespace FendaVia.Influx.DataSources.Converters
 	using FendaVia.Em2s.ServiceModel.Publication;
 	using FendaVia.Em2s.TimeSeries;
 	using FendaVia.Influx.TimeSeries;
+	using FendaVia.Influx.Client;
 	using FendaVia.Influx.Users;
 
 	public class ActiveAreaDataSource : IDataSource
@@ -38,7 +39,7 @@ namespace FendaVia.Influx.DataSources.Converters
 			return Task.FromResult((IEnumerable)data);
 		}
 
-		private static List<DataSample<double>> ComputeActiveArea(IInfluxDataSourceContext context, Guid entityId, DateTime start, DateTime end)
+		private static List<DataSample<double>> ComputeActiveArea(FendaVia.Influx.Client.IInfluxDataSourceContext context, Guid entityId, DateTime start, DateTime end)
 		{
 			if (start > end)
 			{

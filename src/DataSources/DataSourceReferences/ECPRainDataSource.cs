@@ -32,7 +32,7 @@ namespace FendaVia.Influx.DataSources.DataSourceReferences
 			set;
 		}
 
-		public ClientVector2DDataSampleResult GetData(IInfluxDataSourceContext context, Guid? entityId, DateTime start, DateTime end)
+		public ClientVector2DDataSampleResult GetData(FendaVia.Influx.Client.IInfluxDataSourceContext context, Guid? entityId, DateTime start, DateTime end)
 		{
 			if (EntityId != Guid.Empty)
 				entityId = EntityId;
@@ -71,7 +71,7 @@ namespace FendaVia.Influx.DataSources.DataSourceReferences
 			return new ClientVector2DDataSampleResult(info, samples);
 		}
 
-		public override ClientVector2DDataSampleResult GetData(IInfluxDataSourceContext context, WebDataSamplesQuery query)
+		public override ClientVector2DDataSampleResult GetData(FendaVia.Influx.Client.IInfluxDataSourceContext context, WebDataSamplesQuery query)
 		{
 			return GetData(context, query.EntityId, query.StartTime, query.EndTime);
 		}

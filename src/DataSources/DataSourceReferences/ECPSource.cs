@@ -31,7 +31,7 @@ namespace FendaVia.Influx.Client
 		public static ECPSource GetInstantSource<TEntity>(IIndicatorManager manager, string indicatorIdentitifier, TEntity entity) where TEntity : IEntityBase
 		{
 			var indicator = manager.GetInstantIndicator<TEntity>(indicatorIdentitifier);
-			return new ECPSource(indicatorIdentitifier, new InstantIndicatorIntervalDataSource(indicator, entity.Id));
+			return new ECPSource(indicatorIdentitifier, new FendaVia.Influx.Em2sExtensions.DataSources.InstantIndicatorIntervalDataSource { IndicatorIdentifier = indicator.Name, IndicatorEntityId = entity.Id });
 		}
 
 		#endregion

@@ -785,7 +785,7 @@ namespace FendaVia.Influx.Entities
             var flowGroup = details.MainChart.GetOrCreateGroup(context.QuantityService.GetQuantity(StandardQuantities.Flow));
 
             flowGroup.CreateScalarTimeSeries(FlowTimeSeries)
-                .SetAggregationFunction(AggregationFunction.Average)
+                .SetAggregationFunction(AggregationFunction.Avg)
                 .SetAggregationPeriod(TimeSpan.FromHours(1));
 
             flowGroup

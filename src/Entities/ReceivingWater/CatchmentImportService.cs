@@ -17,7 +17,7 @@ namespace FendaVia.Influx.Entities
     /// <summary>
     /// Provides means to import catchment from a shapefile.
     /// </summary>
-    internal class CatchmentImportService : ICatchmentImportService
+    internal class CatchmentImportService : ICatchmentImportService, IConfigurationImport
     {
         private static readonly TraceSource TraceSource = Consts.CreateTraceSource();
         private readonly IShapeFileReader shapeFileReader;

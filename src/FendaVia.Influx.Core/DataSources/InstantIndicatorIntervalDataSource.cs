@@ -1,3 +1,4 @@
+using FendaVia.Influx.DataSources.AreaDataSources;
 using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;

@@ -246,9 +246,9 @@ namespace FendaVia.Influx.Entities
 			if ((this.FlowTimeSeries ?? ModelFlowTimeSeries) is null) return;
 
 			chart.CreateGroup()
-				.AddTimeSeries(FlowTimeSeries, style: ChartDataStyleType.Measure)
-				.AddTimeSeries(ModelFlowTimeSeries, style: ChartDataStyleType.Model)
-				.AddTimeSeries(ModelFlowTimeSeries, style: ChartDataStyleType.Forecast);
+				.AddTimeSeries(FlowTimeSeries, dataStyle: ChartDataStyleType.Measure)
+				.AddTimeSeries(ModelFlowTimeSeries, dataStyle: ChartDataStyleType.Model)
+				.AddTimeSeries(ModelFlowTimeSeries, dataStyle: ChartDataStyleType.Forecast);
 		}
 		private void BuildLevelChart(Chart chart)
 		{

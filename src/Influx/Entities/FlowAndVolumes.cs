@@ -129,8 +129,7 @@ namespace FendaVia.Influx.Entities
                 var endTime = time.AddHours(1);
                 var integral = ScalarMathMethods.Integral(
                     time, endTime, nonMissingValues,
-                    TimeSpan.Zero, IntegralOrder.Rectangle,
-                    includeDataSourceQuality: true);
+                    TimeSpan.Zero, IntegralOrder.Rectangle);
                 if (integral is not null)
                 {
                     var quality = nonMissingValues.ComputeDefaultDataSampleQualityMethod()

@@ -1,3 +1,4 @@
+using FendaVia.Em2s;
 using FendaVia.Influx.Entities;
 
 // ReSharper disable once CheckNamespace
@@ -6,7 +7,7 @@ namespace FendaVia.Influx.Execution
     /// <summary>
     ///     Task that allow triggering when timeseries value change for a period.
     /// </summary>
-    public interface ITriggeredTask : ITask
+    public interface ITriggeredTask : ITask, IEntityBase
     {
         /// <summary>
         ///     If set to true, the system will running task immediatly even if conditions are not reached. This is valid only for

@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Entities
     /// An infrastructure entity which performs an action (such a pumping, aeration, etc.)
     /// </summary>
     [DataContract(Name = "Equipment", Namespace = Namespaces.Influx)]
-    public abstract class Equipment : PlantEntity, IInstantDisplayValidity, Lordetro.Em2s.Application.Entities.IEquipment
+    public abstract class Equipment : PlantEntity, IInstantDisplayValidity, Lordetro.Em2s.Application.Entities.IEquipment, ILocalizableEntity
     {
         /// <summary>
         /// Constructor

@@ -82,7 +82,7 @@ namespace FendaVia.Influx.TimeSeries
          return inputValues.Count(e => e == 0) / (double)inputValues.Count();
       }
 
-      public static double? Integral(DateTime startTime, DateTime endTime, IEnumerable<DataSample<double>> dataSamples, TimeSpan continuityThreshold = default(TimeSpan), IntegralOrder order = IntegralOrder.Rectangle, bool forceCompute = true)
+      public static double? Integral(this DateTime startTime, DateTime endTime, IEnumerable<DataSample<double>> dataSamples, TimeSpan continuityThreshold = default(TimeSpan), IntegralOrder order = IntegralOrder.Rectangle, bool forceCompute = true)
       {
          ValidationHelper.IsGreaterThan(endTime, startTime);
 

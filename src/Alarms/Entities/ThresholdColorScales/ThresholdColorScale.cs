@@ -33,7 +33,7 @@ namespace FendaVia.Influx
 	        {
 		        if (!colorIds.Contains(colorScaleId))
 		        {
-			        context.AddError(SystemResourcesUI.ThresholdColorScaleNotReferenced, colorScaleId);
+			        context.AddError(StringHelper.FormatCurrentCulture(SystemResourcesUI.ThresholdColorScaleNotReferenced, colorScaleId));
 		        }
 	        }
         }

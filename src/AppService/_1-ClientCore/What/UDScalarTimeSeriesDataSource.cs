@@ -1,3 +1,4 @@
+using FendaVia.Influx.DataSources.AreaDataSources;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;

@@ -1,3 +1,4 @@
+using FendaVia.Influx.DataSources;
 using FendaVia.Em2s.TimeSeries;
 using System;
 using System.Linq;

@@ -7,7 +7,7 @@ namespace FendaVia.Influx.Entities.Models
 {
     public static class DailyModelExtension
     {
-        public static InfluxPeriodInterval GetComputationPeriod(DateTime startDate, DateTime endDate)
+        public static InfluxPeriodInterval GetComputationPeriod(this DateTime startDate, DateTime endDate)
         {
             // Parameter consistency verification
             endDate.IsValidInterval(startDate);

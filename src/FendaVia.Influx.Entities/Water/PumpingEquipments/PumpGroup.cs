@@ -36,9 +36,9 @@ namespace FendaVia.Influx.Entities
         {
             PumpGroupPumpsCollection = new EntityCollection<Pump>();
             LevelMetersCollection = new EntityCollection<LevelMeter>();
-            FlowTimeSeriesReference = new ScalarTimeSeriesReference(readOnly: true);
-            UsedCapacityTimeSeriesReference = new ScalarTimeSeriesReference(readOnly: true);
-            UnavailableCapacityTimeSeriesReference = new ScalarTimeSeriesReference(readOnly: true);
+            FlowTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            UsedCapacityTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            UnavailableCapacityTimeSeriesReference = new ScalarTimeSeriesReference(true);
             ModelFlowTimeSeriesReference = new ScalarTimeSeriesReference();
             UsedCapacityTimeSeries = new ScalarTimeSeries(new CodedInstantComputeMethod<double>(CalculateUsedCapacity));
             UnavailableCapacityTimeSeries = new ScalarTimeSeries(new CodedInstantComputeMethod<double>(CalculateUnavailablePumpingCapacity));
@@ -176,12 +176,12 @@ namespace FendaVia.Influx.Entities
             // Pump flows
             foreach (Pump pump in PumpGroupPumps.Where(p => p.FlowTimeSeries is not null))
             {
-                flowGroup.AddTimeSeries(pump.FlowTimeSeries, ChartDataStyleType.Measure, ChartSerieType.Line, displayName: pump.FlowTimeSeries.Name + " " + pump.Name);
+                flowGroup.AddTimeSeries(pump.FlowTimeSeries, ChartDataStyleType.Measure, ChartSerieType.Line, seriesName: pump.FlowTimeSeries.Name + " " + pump.Name);
             }
 
             // Group flow
             ChartGroup flowChartGroup = details.MainChart.CreateGroup(EntitiesResources.Flow);
-            var timeSeriesPumpGroup = flowChartGroup.AddTimeSeries(FlowTimeSeries, ChartDataStyleType.Measure, ChartSerieType.Line, displayName: FlowTimeSeries?.Name + " total");
+            var timeSeriesPumpGroup = flowChartGroup.AddTimeSeries(FlowTimeSeries, ChartDataStyleType.Measure, ChartSerieType.Line, seriesName: FlowTimeSeries?.Name + " total");
             if (ModelFlowTimeSeries is not null)
             {
                 timeSeriesPumpGroup.AddTimeSeries(ModelFlowTimeSeries, ChartDataStyleType.Model).AddTimeSeries(ModelFlowTimeSeries, ChartDataStyleType.Forecast);

@@ -4,7 +4,7 @@ using FendaVia.Influx.Entities.APIModel;
 
 namespace FendaVia.Influx.Entities
 {
-    public abstract class RainArea : InfluxEntity, IRainArea
+    public abstract class RainArea : FendaVia.Influx.RainArea, IRainArea
     {
     }
 }

@@ -1,3 +1,8 @@
+using FendaVia.Influx.Indicators;
+using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Em2sExtensions;
+using FendaVia.Influx.Em2sExtensions.DataSources;
+using FendaVia.Influx.DataSources.AreaDataSources;
 namespace FendaVia.Influx.Client;
 
 public class ScalarIndicatorDataSource : Lordetro.Em2s.Application.TimeSeries.ScalarDataSource, IMultiScenarioDisplayDataSource

@@ -1,3 +1,4 @@
+using FendaVia.Influx.DataSources.AreaDataSources;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
@@ -116,7 +117,7 @@ public class ScalarTimeSeriesDataSourceLegacy : ScalarDataSource, IScalarTimeSer
 			};
 
 			var influxDataConverter = (IFormattedDataSampleConverter)context.GetService<IFormattedDataSampleConverter>();
-			List<ClientDoubleDataSample> samples = await ClientDataLoader.GetDataSamplesAsync(clientQuery, timeSeries!, influxDataConverter).ConfigureAwait(false);
+			List<ClientDoubleDataSample> samples = await FendaVia.Influx.DataServices.ClientDataLoader.GetDataSamplesAsync(clientQuery, timeSeries!, influxDataConverter).ConfigureAwait(false);
 			return GetClientResultFromSamples(samples, query.TimeContext, timeSeries!);
 		}
 	}
@@ -170,7 +171,7 @@ public class ScalarTimeSeriesDataSourceLegacy : ScalarDataSource, IScalarTimeSer
 			ClientDoubleDataSample? lastSample = clientSamples.LastOrDefault();
 			if (lastSample != null && timeContext.QueryTime > lastSample.Time)
 			{
-				var extendedDoubleDataSample = InfluxDataSampleHelper.CreateRaw(timeContext.QueryTime, lastSample.Value!.Value.Value, valid: true, default);
+				var extendedDoubleDataSample = FendaVia.Influx.TimeSeries.InfluxDataSampleHelper.CreateRaw(timeContext.QueryTime, lastSample.Value!.Value.Value, isValid: true, default);
 				clientSamples.Add(new ClientDoubleDataSample(extendedDoubleDataSample, timeSeries.Quantity));
 			}
 		}

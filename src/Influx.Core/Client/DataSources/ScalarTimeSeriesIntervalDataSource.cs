@@ -1,3 +1,7 @@
+using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.DataServices;
+using FendaVia.Influx.Users;
+using FendaVia.Influx.DataSources.AreaDataSources;
 using FendaVia.Em2s;
 namespace FendaVia.Influx.Client;
 

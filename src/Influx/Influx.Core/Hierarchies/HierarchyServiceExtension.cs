@@ -46,7 +46,7 @@ namespace FendaVia.Influx.Hierarchies
             return GetDescendants<TEntity>(service, StandardHierarchies.Default, entity.Id);
         }
 
-        public static IReadOnlyList<TEntity> GetDescendantsUsingDefaultHierarchy<TEntity>(this IHierarchyService service, Guid? parentId)
+        public static IReadOnlyList<TEntity> GetDescendantsUsingDefaultHierarchy<TEntity>(this IHierarchyService service, Guid? parentId = null)
             where TEntity : IEntityBase
         {
             return GetDescendants<TEntity>(service, StandardHierarchies.Default, parentId);

@@ -89,6 +89,7 @@ using TimeSeriesDataSource = FendaVia.Influx.Client.TimeSeriesDataSource;
 using UDScalarTimeSeriesDataSource = FendaVia.Influx.Client.UDScalarTimeSeriesDataSource;
 using InstantIndicatorIntervalDataSource = FendaVia.Influx.Em2sExtensions.DataSources.InstantIndicatorIntervalDataSource;
 using ScalarTimeSeriesIntervalDataSource = FendaVia.Influx.Em2sExtensions.DataSources.ScalarTimeSeriesIntervalDataSource;
+using ReturnPeriod = FendaVia.Influx.Entities.ReturnPeriod;
 
 namespace FendaVia.Influx
 {
@@ -185,6 +186,7 @@ namespace FendaVia.Influx
             setup.RegisterEntityStoreService<ITimeSeriesOperationsService, TimeSeriesOperationsService>();
             setup.RegisterEntityStoreService<ICustomServicesManager, CustomServicesManager>();
             setup.RegisterEntityStoreService<IDataAdminService, DataAdminService>();
+            setup.RegisterEntityStoreService<FendaVia.Influx.DataScience.INetCDFService, FendaVia.Influx.DataScience.NetCDFService>();
             setup.RegisterEntityStoreService<ICustomEntityHierarchyNameResolver, CustomEntityHierarchyNameResolver>();
             setup.RegisterEntityStoreService<IFormatterRegistrationService, FormatterRegistrationService>();
             setup.RegisterEntityStoreService<IHydraulicEventRepository, HydraulicEventRepository>();
@@ -276,7 +278,7 @@ namespace FendaVia.Influx
             udValidationManager.Initialize();
 
             // Register composer for waste water treatment plant entity
-            context.GetService<IClientService>().RegisterComposer(new WasteWaterTreatmentPlantEntityExtensions());
+            context.GetService<IClientService>().RegisterComposer<WasteWaterTreatmentPlant>(new WasteWaterTreatmentPlantEntityExtensions());
 
             // Clear alarms
             INotificationManager notificationManager = context.GetService<INotificationManager>();            
@@ -376,8 +378,8 @@ namespace FendaVia.Influx
                 context.RegisterPermission(profilePermission);
             }
 
-            context.AddProfile(InfluxProfiles.EventsManager, LocalizableString.FromResource(typeof(SecurityUIResources), nameof(SecurityUIResources.EventsManager)), new []{ InfluxHierarchicalPermissions.EventsManagerPermission });
-            context.AddProfile(InfluxProfiles.StrategyManager, LocalizableString.FromResource(typeof(SecurityUIResources), nameof(SecurityUIResources.StrategyManager)), new []{ InfluxHierarchicalPermissions.GlobalControlManager, InfluxHierarchicalPermissions.PredefinedScenarioManager, InfluxHierarchicalPermissions.OperatorScenarioManager, InfluxHierarchicalPermissions.PredefinedScenarioApply, InfluxHierarchicalPermissions.OperatorScenarioApply });
+            context.AddProfile(InfluxProfiles.EventsManager.ToString(), LocalizableString.FromResource(typeof(SecurityUIResources), nameof(SecurityUIResources.EventsManager)), new []{ InfluxHierarchicalPermissions.EventsManagerPermission });
+            context.AddProfile(InfluxProfiles.StrategyManager.ToString(), LocalizableString.FromResource(typeof(SecurityUIResources), nameof(SecurityUIResources.StrategyManager)), new []{ InfluxHierarchicalPermissions.GlobalControlManager, InfluxHierarchicalPermissions.PredefinedScenarioManager, InfluxHierarchicalPermissions.OperatorScenarioManager, InfluxHierarchicalPermissions.PredefinedScenarioApply, InfluxHierarchicalPermissions.OperatorScenarioApply });
 
             context.GrantPermissionsForProfile(PlatformProfiles.DefaultProfile,
                 // Permission common for all projects            

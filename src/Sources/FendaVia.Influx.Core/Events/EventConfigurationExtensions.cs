@@ -1,4 +1,5 @@
 using FendaVia.Em2s;
+using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Events;

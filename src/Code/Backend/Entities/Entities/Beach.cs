@@ -18,11 +18,11 @@ namespace FendaVia.Influx.Entities
         /// </summary>
         public Beach()
         {
-            IndicatorTimeSeriesReference = new ScalarTimeSeriesReference(isComputed: true);
-            MeasuredEcoliTimeSeriesReference = new ScalarTimeSeriesReference(isComputed: true);
-            ModeledEcoliTimeSeriesReference = new ScalarTimeSeriesReference(isComputed: true);
-            MeasuredFecalColiformTimeSeriesReference = new ScalarTimeSeriesReference(isComputed: true);
-            ModeledFecalColiformTimeSeriesReference = new ScalarTimeSeriesReference(isComputed: true);
+            IndicatorTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            MeasuredEcoliTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            ModeledEcoliTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            MeasuredFecalColiformTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            ModeledFecalColiformTimeSeriesReference = new ScalarTimeSeriesReference(true);
         }
 
         /// <summary>

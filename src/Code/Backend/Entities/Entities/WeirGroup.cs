@@ -23,7 +23,7 @@ namespace FendaVia.Influx.Entities
         public WeirGroup()
         {
             WeirsCollection = new EntityCollection<Weir>();
-            OverflowTimeSeriesReference = new ScalarTimeSeriesReference(isComputed: true);
+            OverflowTimeSeriesReference = new ScalarTimeSeriesReference(true);
             OverflowTimeSeries = new ScalarTimeSeries(new CodedInstantComputeMethod<double>(CalculateOverflowFlag));
         }
 

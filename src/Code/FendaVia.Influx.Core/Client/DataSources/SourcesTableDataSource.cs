@@ -1,3 +1,4 @@
+using FendaVia.Influx.DataSources.AreaDataSources;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client.DataSources;
@@ -59,7 +60,7 @@ namespace FendaVia.Influx.Client
             var hierarchyService = context.GetService<IHierarchyService>();
 
             var computeContext = context.CreateDataSourceComputeContext();
-            var metadata = context.GetService(typeof(Em2s.Metadata.ModelMetadata)) as Em2s.Metadata.ModelMetadata;
+            var metadata = context.TryGetService(typeof(Em2s.Metadata.ModelMetadata)) as Em2s.Metadata.ModelMetadata;
 
             var filter = new List<string>();
 
@@ -190,8 +191,8 @@ namespace FendaVia.Influx.Client
                 var instantValues = await computeContext.IndicatorManager.GetInstantIndicatorDataAsync(
                     column.PropertyName,
                     entity.Id,
-                    fromStartDate: GetStartDate(column),
-                    toEndDate: GetEndDate(column),
+                    startTime: GetStartDate(column),
+                    endTime: GetEndDate(column),
                     snapshotTime: TimeContext.SnapshotTime);
 
                 var instantIndicator = computeContext.IndicatorManager.GetInstantIndicator(entity.GetType(), column.PropertyName);

@@ -28,7 +28,7 @@ namespace FendaVia.Influx.Client
             this.IncludeAllDescendants = false;
             this.Aggregation = AggregationFunction.None;
             this.DataSamplesType = DataSamplesTypes.Observed;
-            this.AggregationPeriod = InfluxPeriodSpan.FromHours(1.0);
+            this.AggregationPeriod = InfluxPeriodSpan.FromHours(1);
             this.TimeShift = TimeSpan.Zero;
             this.DataOffset = 0.0;
             this.DataScale = 1.0;
@@ -99,7 +99,7 @@ namespace FendaVia.Influx.Client
 
             this.DataSamplesType    = configuration.GetEnumValue<DataSamplesTypes>("DataSamplesType");
             this.Aggregation        = configuration.GetEnumValue<AggregationFunction>("Aggregation");
-            this.AggregationPeriod  = configuration.GetPeriodSpanAttribute("AggregationPeriod", InfluxPeriodSpan.FromDays(1.0));
+            this.AggregationPeriod  = configuration.GetPeriodSpanAttribute("AggregationPeriod", InfluxPeriodSpan.FromDays(1));
             this.TimeShift          = TimeSpan.FromSeconds(
                     configuration.GetDoubleAttribute("TimeShift").Value);
             this.DataScale          = configuration.GetDoubleAttribute("DataScale", 1.0);

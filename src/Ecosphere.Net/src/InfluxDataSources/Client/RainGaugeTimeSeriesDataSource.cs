@@ -15,7 +15,7 @@ namespace FendaVia.Influx.Client
     {
         public RainGaugeTimeSeriesDataSource()
         {
-            this.AggregationPeriod = InfluxPeriodSpan.FromHours(1.0);
+            this.AggregationPeriod = InfluxPeriodSpan.FromHours(1);
         }
 
 
@@ -36,7 +36,7 @@ namespace FendaVia.Influx.Client
             var items = new List<TimeSeriesCollectionResultItem>();
 
             var rawRainGauges = context.HierarchyService
-                .GetDescendantsUsingDefaultHierarchy<RainGauge>(null)
+                .GetDescendantsUsingDefaultHierarchy<RainGauge>((Guid?)null)
                 .Where(p => p.Location != null)
                 .ToList();
 

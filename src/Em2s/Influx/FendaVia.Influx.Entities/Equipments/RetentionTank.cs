@@ -20,11 +20,11 @@ namespace FendaVia.Influx.Entities
         {
             VolumeThresholds = new Collection<SensorThreshold>();
 
-            FlowTimeSeriesReference = new ScalarTimeSeriesReference(isDisabled: true);
-            PumpedFlowTimeSeriesReference = new ScalarTimeSeriesReference(isDisabled: true);
-            IncommingFlowTimeSeriesReference = new ScalarTimeSeriesReference(isDisabled: true);
-            VolumeTimeSeriesReference = new ScalarTimeSeriesReference(isDisabled: true);
-            StoragePercentageTimeSeriesReference = new ScalarTimeSeriesReference(isDisabled: true);
+            FlowTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            PumpedFlowTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            IncommingFlowTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            VolumeTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            StoragePercentageTimeSeriesReference = new ScalarTimeSeriesReference(true);
 
             PumpedFlowTimeSeries = new ScalarTimeSeries(
                 CalculatePumpedFlow);

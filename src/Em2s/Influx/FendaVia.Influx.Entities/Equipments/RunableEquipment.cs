@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Entities
 
 		protected RunableEquipment()
         {
-            RunTimeSeriesReference = new ScalarTimeSeriesReference(isDisabled: true);
+            RunTimeSeriesReference = new ScalarTimeSeriesReference(true);
 
             AvailabilityTimeSeries = new ScalarTimeSeries(
                 CalculateAvailability);

@@ -20,7 +20,7 @@ namespace FendaVia.Influx.Entities
 
         public RunableEquipmentGroup()
         {
-            RunTimeSeriesReference = new ScalarTimeSeriesReference(isDisabled: true);
+            RunTimeSeriesReference = new ScalarTimeSeriesReference(true);
 
             RunTimeSeries = new ScalarTimeSeries(CalculateRun);
         }

@@ -22,14 +22,14 @@ namespace FendaVia.Influx.Client
             {
                 if (knownTypes == null)
                 {
-                    knownTypes = TypeLoaderHelper.GetKnownTypes(typeof(DataSource), typeof(UIElement));
+                    knownTypes = TypeLoaderHelper.GetKnownTypes(typeof(Lordetro.Em2s.Application.TimeSeries.DataSource), typeof(UIElement));
                 }
 
                 return knownTypes;
             }
         }
 
-        public DataSource DataSource { get; set; }
+        public Lordetro.Em2s.Application.TimeSeries.DataSource DataSource { get; set; }
 
         private string name;
         public string Name

@@ -50,14 +50,14 @@ public class RasterImageResult
         var Data = root.Element("Data");
         var Scale = root.Element("Scale");
 
-        result.Bounds = new GeoBound(Bounds.GetDoubleAttribute("North"), Bounds.GetDoubleAttribute("South"), Bounds.GetDoubleAttribute("East"), Bounds.GetDoubleAttribute("West"));
+        result.Bounds = new GeoBound(Bounds.GetDoubleAttribute("North").Value, Bounds.GetDoubleAttribute("South").Value, Bounds.GetDoubleAttribute("East").Value, Bounds.GetDoubleAttribute("West").Value);
 
         var data = new List<RasterImageSample>();
         foreach (var sample in Data.Elements("DataSample"))
         {
             data.Add(new RasterImageSample(
                          (DateTime)sample.Attribute("ForecastTime"),
-                         TimeSpan.FromSeconds(sample.GetDoubleAttribute("Offset")),
+                         TimeSpan.FromSeconds(sample.GetDoubleAttribute("Offset").Value),
                          sample.GetEnumValue<FendaVia.Influx.Client.ClientDataSampleValidity>("Validity", Client.ClientDataSampleValidity.Valid),
                          (DateTime)sample.Attribute("ArrivalTime"),
                          sample.GetStringAttribute("ImageName")));
@@ -65,10 +65,10 @@ public class RasterImageResult
 
         result.Data = data.ToArray();
         result.Scale = new RasterImageScale();
-        result.Scale.IsLogarithmic = Scale.GetBooleanAttribute("IsLogarithmic");
+        result.Scale.IsLogarithmic = Scale.GetBooleanAttribute("IsLogarithmic").Value;
         foreach (var v in Scale.Elements("Value"))
         {
-            result.Scale.Values.Add(new RasterImageScaleValue(v.GetDoubleAttribute("Minimum"), v.GetDoubleAttribute("Maximum"), v.GetStringAttribute("Color")));
+            result.Scale.Values.Add(new RasterImageScaleValue(v.GetDoubleAttribute("Minimum").Value, v.GetDoubleAttribute("Maximum"), v.GetStringAttribute("Color")));
         }
         return result;
     }

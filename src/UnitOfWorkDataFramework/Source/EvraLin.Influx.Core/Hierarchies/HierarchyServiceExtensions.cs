@@ -45,7 +45,7 @@ namespace FendaVia.Influx.Em2sExtensions.Hierarchies
         }
 
         [ExcludeFromCodeCoverage(Justification = "Not required")]
-        internal static DataSource CreateDataSource(TimeSeriesBase series)
+        internal static DataSource CreateDataSource(this TimeSeriesBase series)
         {
             if (series is ScalarTimeSeries ts) return new ScalarTimeSeriesDataSource(ts);
             if (series is SpatialTimeSeries sdts) return new Client.SpatialDoubleTimeSeriesDataSource(sdts);

@@ -358,7 +358,7 @@ public class WasteWaterTreatmentPlant : Station, IInstantDisplayValidity
         RainArea baseRainArea = context.HierarchyService.GetFirstAncestorUsingDefaultHierarchy<RainArea>(this);
 
         Chart chart = details
-            .CreateNewSection(sectionOrderInPage: 3, EntitiesResources.Detailedflow)
+            .CreateNewSection(order: 3, EntitiesResources.Detailedflow)
             .CreateChart()
             .SetObservedHorizon(
                 TimeSpan.FromDays(7)) // Show intensity time serie for the last seven days so that user can view the rainfall history
@@ -372,18 +372,18 @@ public class WasteWaterTreatmentPlant : Station, IInstantDisplayValidity
                 .AddTimeSeries(
                     ModeledUpStreamOverflowsTimeSeries,
                     ChartDataStyleType.Model,
-                    name: $"{UpStreamOverflowsTimeSeries} ({EntitiesResources.Model})")
+                    seriesName: $"{UpStreamOverflowsTimeSeries} ({EntitiesResources.Model})")
                 .AddTimeSeries(
                     ModeledUpStreamOverflowsTimeSeries,
                     ChartDataStyleType.Forecast,
-                    name: $"{UpStreamOverflowsTimeSeries} ({EntitiesResources.Forecast})");
+                    seriesName: $"{UpStreamOverflowsTimeSeries} ({EntitiesResources.Forecast})");
 
             foreach (SewerOverflowBase sewerOverflow in UpStreamOverflows.Where(overflow =>
                          overflow.FlowTimeSeries is not null))
             {
                 upStreamOverflowsGroup.AddTimeSeries(
                     sewerOverflow.FlowTimeSeries,
-                    name: $"{sewerOverflow.FlowTimeSeries.Name} {sewerOverflow.Name}");
+                    seriesName: $"{sewerOverflow.FlowTimeSeries.Name} {sewerOverflow.Name}");
             }
         }
 
@@ -395,18 +395,18 @@ public class WasteWaterTreatmentPlant : Station, IInstantDisplayValidity
                 .AddTimeSeries(
                     ModeledIncomingFlowsTimeSeries,
                     ChartDataStyleType.Model,
-                    name: $"{IncommingFlowTimeSeries} ({EntitiesResources.Model})")
+                    seriesName: $"{IncommingFlowTimeSeries} ({EntitiesResources.Model})")
                 .AddTimeSeries(
                     ModeledIncomingFlowsTimeSeries,
                     ChartDataStyleType.Forecast,
-                    name: $"{IncommingFlowTimeSeries} ({EntitiesResources.Forecast})");
+                    seriesName: $"{IncommingFlowTimeSeries} ({EntitiesResources.Forecast})");
 
             foreach (FlowMeter inflow in Inflows.Where(inflow => inflow.FlowTimeSeries is not null))
             {
                 inflowFlowMeterSerieGorup
                     .AddTimeSeries(
                         inflow.FlowTimeSeries,
-                        name: $"{inflow.FlowTimeSeries.Name} {inflow.Name}");
+                        seriesName: $"{inflow.FlowTimeSeries.Name} {inflow.Name}");
             }
         }
 
@@ -421,7 +421,7 @@ public class WasteWaterTreatmentPlant : Station, IInstantDisplayValidity
                 byPassFlowMeterSerieGorup
                     .AddTimeSeries(
                         byPass.FlowTimeSeries,
-                        name: $"{byPass.FlowTimeSeries.Name} {byPass.Name}");
+                        seriesName: $"{byPass.FlowTimeSeries.Name} {byPass.Name}");
             }
         }
 
@@ -436,7 +436,7 @@ public class WasteWaterTreatmentPlant : Station, IInstantDisplayValidity
                 outflowFlowMeterSerieGorup
                     .AddTimeSeries(
                         outflow.FlowTimeSeries,
-                        name: $"{outflow.FlowTimeSeries.Name} {outflow.Name}");
+                        seriesName: $"{outflow.FlowTimeSeries.Name} {outflow.Name}");
             }
         }
 
@@ -452,7 +452,7 @@ public class WasteWaterTreatmentPlant : Station, IInstantDisplayValidity
                 outflowFlowMeterSerieGorup
                     .AddTimeSeries(
                         externalInflow.FlowTimeSeries,
-                        name: $"{externalInflow.FlowTimeSeries.Name} {externalInflow.Name}");
+                        seriesName: $"{externalInflow.FlowTimeSeries.Name} {externalInflow.Name}");
             }
         }
     }
@@ -467,11 +467,11 @@ public class WasteWaterTreatmentPlant : Station, IInstantDisplayValidity
                 .AddTimeSeries(
                     ModeledIncomingFlowsTimeSeries,
                     ChartDataStyleType.Model,
-                    name: $"{IncommingFlowTimeSeries} ({EntitiesResources.Model})")
+                    seriesName: $"{IncommingFlowTimeSeries} ({EntitiesResources.Model})")
                 .AddTimeSeries(
                     ModeledIncomingFlowsTimeSeries,
                     ChartDataStyleType.Forecast,
-                    name: $"{IncommingFlowTimeSeries} ({EntitiesResources.Forecast})");
+                    seriesName: $"{IncommingFlowTimeSeries} ({EntitiesResources.Forecast})");
         }
 
         if (ExternalInflows.Any())
@@ -485,11 +485,11 @@ public class WasteWaterTreatmentPlant : Station, IInstantDisplayValidity
                 .AddTimeSeries(
                     ModeledUpStreamOverflowsTimeSeries,
                     ChartDataStyleType.Model,
-                    name: $"{UpStreamOverflowsTimeSeries} ({EntitiesResources.Model})")
+                    seriesName: $"{UpStreamOverflowsTimeSeries} ({EntitiesResources.Model})")
                 .AddTimeSeries(
                     ModeledUpStreamOverflowsTimeSeries,
                     ChartDataStyleType.Forecast,
-                    name: $"{UpStreamOverflowsTimeSeries} ({EntitiesResources.Forecast})");
+                    seriesName: $"{UpStreamOverflowsTimeSeries} ({EntitiesResources.Forecast})");
         }
 
         if (ByPasses.Any())

@@ -383,7 +383,7 @@ namespace FendaVia.Influx.Entities
             if (controllerSection == null)
             {
                 // Section generale
-                controllerSection = details.CreateNewSection(ClientResourcesUI.GeneralPropertiesTabName, sectionId: 1);
+                controllerSection = details.CreateNewSection(ClientResourcesUI.GeneralPropertiesTabName, id: 1);
             }
 
             var stackPanel = AddGateWidgetContent(controllerSection);
@@ -484,11 +484,11 @@ namespace FendaVia.Influx.Entities
             }
 
             chart.CreateGroup()
-                .AddTimeSeries(UpstreamHeightTimeSeries, sideLabel: EntitiesResources.UpstreamHeightTimeSeries)
+                .AddTimeSeries(UpstreamHeightTimeSeries, seriesName: EntitiesResources.UpstreamHeightTimeSeries)
                 .AddTimeSeries(ModeledUpstreamHeightTimeSeries, dataStyle: ChartDataStyleType.Model)
                 .AddTimeSeries(ModeledUpstreamHeightTimeSeries, dataStyle: ChartDataStyleType.Forecast)
 
-                .AddTimeSeries(DownstreamHeightTimeSeries, sideLabel: EntitiesResources.DownstreamHeightTimeSeries)
+                .AddTimeSeries(DownstreamHeightTimeSeries, seriesName: EntitiesResources.DownstreamHeightTimeSeries)
                 .AddTimeSeries(ModeledDownstreamHeightTimeSeries, dataStyle: ChartDataStyleType.Model)
                 .AddTimeSeries(ModeledDownstreamHeightTimeSeries, dataStyle: ChartDataStyleType.Forecast)
 

@@ -105,7 +105,7 @@ namespace FendaVia.Influx.Entities.HydraulicEvent
         {
             base.OnValidate(context);
 
-            if (AggregationMethod == AggregationFunction.Undefined)
+            if (AggregationMethod == AggregationFunction.None)
             {
                 context.AddError(EntitiesResources.AggregationMethodMustBeSpecified);
             }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Client;
 
 namespace FendaVia.Influx.Entities
 {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Client;
+using FendaVia.Influx.TimeSeries;
 
 namespace FendaVia.Influx.Entities
 {
@@ -69,7 +71,7 @@ namespace FendaVia.Influx.Entities
 
                     if (!isAdded)
                     {
-                        series = context.GetAttachedSeries(this, attachedEntityTag);
+                        series = context.GetAttachedSeries(this, attachedEntityTag.Name);
                     }
 
                     series.AssignStandardQuantityIfNotConfigured(quantity)
@@ -151,7 +153,7 @@ namespace FendaVia.Influx.Entities
             });
 
             this.AddChartSeries(group, this.PrecipitationTimeSeries, representationType: ChartSerieType.Column);
-            this.BuildSpatialDataChartSeries(spatialDataTimeSeries, group, AggregationFunction.Default, ChartSerieType.Column);
+            this.BuildSpatialDataChartSeries(spatialDataTimeSeries, group, AggregationFunction.None, ChartSerieType.Column);
         }
 
         private IEnumerable<ChartSerie> GetChartSeries(ChartGroup group, ScalarTimeSeries timeSeries)

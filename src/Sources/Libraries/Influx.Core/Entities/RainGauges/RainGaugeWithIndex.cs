@@ -1,5 +1,6 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.TimeSeries;
 
 namespace FendaVia.Influx.Entities
 {

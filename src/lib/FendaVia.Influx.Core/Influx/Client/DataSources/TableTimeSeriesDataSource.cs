@@ -1,3 +1,4 @@
+using FendaVia.Influx.DataSources.AreaDataSources;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -172,7 +172,7 @@ namespace FendaVia.Influx.Client
 	// ReSharper disable once InconsistentNamingMissingAlias
 	public class TimeSeriesDetails
 	{
-		public TimeSeriesDetails(ClientTimeSeriesInformation timeSeriesInformation, ScalarDataSource dataSource)
+		public TimeSeriesDetails(ClientTimeSeriesInformation timeSeriesInformation, Lordetro.Em2s.Application.TimeSeries.ScalarDataSource dataSource)
 		{
 			this.TimeSeriesInformation = timeSeriesInformation;
 			this.DataSource = dataSource;
@@ -182,7 +182,7 @@ namespace FendaVia.Influx.Client
 
 		public ClientTimeSeriesInformation TimeSeriesInformation { get; private set; }
 
-		public ScalarDataSource DataSource { get; private set; }
+		public Lordetro.Em2s.Application.TimeSeries.ScalarDataSource DataSource { get; private set; }
 
 		#endregion
 	}

@@ -205,7 +205,7 @@ namespace FendaVia.Influx.Entities
                 using (IComputeDispatcher dispatcher = context.ComputeDispatcherFactory.Create($"Weather context {Name}"))
                 {
                     //Force weather state
-                    PrecipitationContextTimeSeries.Source.SaveDataSample(DataSampleHelper.CreateRaw(time, weather));
+                    PrecipitationContextTimeSeries.Source.SaveDataSample(DataSampleHelper.CreateRaw<double>(time, weather));
                     dispatcher.AppendObservedCompute(time, time, PrecipitationContextTimeSeries);
                 }
             }

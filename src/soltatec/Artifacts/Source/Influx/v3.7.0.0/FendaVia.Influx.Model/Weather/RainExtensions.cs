@@ -4,12 +4,12 @@ namespace FendaVia.Influx.Entities
 {
     public static class RainExtensions
     {
-        public static ScalarTimeSeries GetRawRainTimeSeries(this RainArea area)
+        public static ScalarTimeSeries GetRawRainTimeSeries(this FendaVia.Influx.RainArea area)
         {
             return area.GetAttachedScalarTimeSeries("Raw Rain");
         }
 
-        public static ScalarTimeSeries GetWeatherTimeSeries(this RainArea area)
+        public static ScalarTimeSeries GetWeatherTimeSeries(this FendaVia.Influx.RainArea area)
         {
             return area.GetAttachedScalarTimeSeries("WetWeather");
         }
