@@ -3,7 +3,7 @@ using FendaVia.Influx.Execution;
 using FendaVia.Influx.Scenario;
 using FendaVia.Influx.Simulation;
 using FendaVia.Influx.SpecializedRepositories;
-using InfluxSimulationType = FendaVia.Influx.Simulation.InfluxSimulationType;
+using InfluxSimulationType = FendaVia.Influx.InfluxSimulationType;
 
 namespace FendaVia.Influx;
 

@@ -1,5 +1,4 @@
 using FendaVia.Influx.Execution;
-using FendaVia.Influx.Tasks.Ranking;
 
 namespace FendaVia.Influx.Entities.Models;
 
@@ -317,7 +316,7 @@ public class PumpingFlowEstimationModel : Model, IPeriodComputeModel
             return;
         
         pumpingStation.SetEstimatedFlow(context);
-        context.Repository.Update(pumpingStation);
+        context.Repository.Update((EntityBase)pumpingStation);
     }    
 
     /// <summary>

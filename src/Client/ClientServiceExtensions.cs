@@ -1,6 +1,5 @@
 using FendaVia.Influx.Users;
 using FendaVia.Http;
-using FendaVia.Influx.Client.Userdata;
 namespace FendaVia.Influx.Client
 {
 	public static class ClientServiceExtensions

@@ -291,7 +291,7 @@ public class RainSetting : InfluxAttachedProperty<RainArea>, IContextualValidata
         InfluxRainfallModel rainfallModel = null;
         if (RainfallModelReference.Id != null)
         {
-            rainfallModel = context.Repository.Get<InfluxRainfallModel>((int) RainfallModelReference.Id);
+            rainfallModel = context.Repository.Get<InfluxRainfallModel>(RainfallModelReference.Id.Value);
         }
         else
         {
@@ -378,7 +378,7 @@ public class RainSetting : InfluxAttachedProperty<RainArea>, IContextualValidata
             // Double check if the rainfall model exists an the model does not support optimized storage
             if (RainfallModelReference.Id != null)
             {
-                var rainfallModel = context.EntityStore.Get<InfluxRainfallModel>((int)RainfallModelReference.Id);
+                var rainfallModel = context.EntityStore.Get<InfluxRainfallModel>(RainfallModelReference.Id.Value);
                 if (rainfallModel?.SupportOptimizedStorage == false)
                 {
                     context.AddError(new ObjectValidationError(ObjectValidationErrorType.Error,
@@ -477,7 +477,7 @@ public class RainSetting : InfluxAttachedProperty<RainArea>, IContextualValidata
             RainSetting setting = area.GetAttachedProperty<RainSetting>();
             if (setting.RainfallModelReference.Id != null)
             {
-                return context.Repository.Get<InfluxRainfallModel>((int) setting.RainfallModelReference.Id);
+                return context.Repository.Get<InfluxRainfallModel>(setting.RainfallModelReference.Id.Value);
             }
         }
 

@@ -37,7 +37,7 @@ namespace FendaVia.Influx.DataScience
 
         public DimensionPattern DimensionPattern { get; }
 
-        public void AddAttributes(SpatialTimeSeries timeSeries, NetCDFWriterAttribute[] attributes)
+        public void AddAttributes(SpatialTimeSeries timeSeries, params NetCDFWriterAttribute[] attributes)
         {
             if (timeSeries == null)
             {

@@ -1,7 +1,6 @@
 namespace FendaVia.Influx.Indicators
 {
     using FendaVia.Em2s;
-    using FendaVia.Influx.Diagnostics;
     using System;
     using System.Diagnostics;
 

@@ -1,7 +1,6 @@
 namespace FendaVia.Influx.Indicators
 {
     using FendaVia.Em2s;
-    using FendaVia.Influx.Diagnostics;
     using FendaVia.Influx.Hierarchies;
     using FendaVia.Influx.TimeSeries;
     using FendaVia.Em2s.TimeSeries;

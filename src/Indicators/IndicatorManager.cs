@@ -2,7 +2,6 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Execution;
-using FendaVia.Influx.Indicators.Models;
 using System.Collections.ObjectModel;
 
 namespace FendaVia.Influx.Indicators;
@@ -75,7 +74,7 @@ public sealed class IndicatorManager : IIndicatorManager
         return indicator.GetDataAsync(entity, context);
     }
 
-    public Task<IEnumerable<DoubleNamedValue>> GetInstantIndicatorDataAsync(string indicatorName, Guid entityId, DateTime? startTime, DateTime endTime, DateTime? snapshotTime)
+    public Task<IEnumerable<DoubleNamedValue>> GetInstantIndicatorDataAsync(string indicatorName, Guid entityId, DateTime? startTime, DateTime endTime, DateTime? snapshotTime = null)
     {
         this.Build();
         var entity = entityStore.GetEntity(entityId);

@@ -1,7 +1,6 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Indicators;
-using FendaVia.Influx.Indicators.Models;
 
 namespace FendaVia.Influx.Indicators;
 using System;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using FendaVia.Influx.Client;
-using FendaVia.Influx.Helpers;
 
 namespace FendaVia.Influx
 {

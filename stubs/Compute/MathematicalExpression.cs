@@ -381,7 +381,6 @@ namespace Lordetro.Em2s.MathematicalExpression.Interpreter
                 SkipSpaces();
                 if (string.CompareOrdinal(text, position, token, 0, token.Length) == 0)
                 {
-                    // "<" must not eat the start of "<=" / "<>", nor "=" the start of "==".
                     position += token.Length;
                     return true;
                 }

@@ -117,13 +117,20 @@ namespace FendaVia.Em2s.TimeSeries
         First = 4,
         Last = 5,
         Count = 6,
-        /// <summary>Time integral (value x seconds), each value held until the next sample.</summary>
+        /// <summary>Time integral (value x seconds, or hours, see <see cref="ComputationOptions"/>), each value held until the next sample.</summary>
         Integral = 7,
     }
 
     internal static class ScalarAggregationHelper
     {
-        public static DataSample<double> Aggregate(DateTime time, DateTime end, IReadOnlyList<DataSample<double>> samples, ScalarAggregationFunction function, IDataSampleQualityMethod qualityMethod)
+        /// <summary>Seconds per unit of time of the integrals: 1, or 3600 unless the options say seconds.</summary>
+        public static double IntegralUnitSeconds(FendaVia.Em2s.IServiceProvider serviceProvider)
+        {
+            var options = serviceProvider?.TryGetService(typeof(Microsoft.Extensions.Options.IOptions<ComputationOptions>)) as Microsoft.Extensions.Options.IOptions<ComputationOptions>;
+            return options == null || options.Value.IntegralComputationInSeconds ? 1d : 3600d;
+        }
+
+        public static DataSample<double> Aggregate(DateTime time, DateTime end, IReadOnlyList<DataSample<double>> samples, ScalarAggregationFunction function, IDataSampleQualityMethod qualityMethod, double integralUnitSeconds = 1d)
         {
             List<DataSample<double>> present = samples.Where(s => s != null && !s.IsMissing).OrderBy(s => s.Time).ToList();
             if (present.Count == 0)
@@ -147,7 +154,7 @@ namespace FendaVia.Em2s.TimeSeries
                         DateTime to = i + 1 < present.Count ? present[i + 1].Time : end;
                         if (to > from)
                         {
-                            value += present[i].Value * (to - from).TotalSeconds;
+                            value += present[i].Value * (to - from).TotalSeconds / integralUnitSeconds;
                         }
                     }
                     break;
@@ -206,7 +213,7 @@ namespace FendaVia.Em2s.TimeSeries
             {
                 samples = samples.Where(s => s.Time >= time).ToList();
             }
-            return ScalarAggregationHelper.Aggregate(time, end, samples, Function, DataSampleQualityMethod);
+            return ScalarAggregationHelper.Aggregate(time, end, samples, Function, DataSampleQualityMethod, ScalarAggregationHelper.IntegralUnitSeconds(context?.ServiceProvider));
         }
 
         protected override void OnInitializeDependencies(IReadOnlyCollection<EntityBase> entities, ITimeSeriesObjectDependencies dependencies)
@@ -245,7 +252,7 @@ namespace FendaVia.Em2s.TimeSeries
         {
             DateTime start = time - TimeSpan;
             var samples = dataSamples.Get(InputTimeSeries).Where(s => s.Time > start && s.Time <= time).ToList();
-            var result = ScalarAggregationHelper.Aggregate(start, time, samples, Function, DataSampleQualityMethod);
+            var result = ScalarAggregationHelper.Aggregate(start, time, samples, Function, DataSampleQualityMethod, ScalarAggregationHelper.IntegralUnitSeconds(context?.ServiceProvider));
             return result.IsMissing ? DataSample<double>.CreateMissing(time) : new DataSampleBuilder<double>(result).WithTime(time).Build();
         }
 

@@ -186,6 +186,7 @@ namespace Lordetro.Em2s.Application.Configuration
         {
             ValidationHelper.IsNotNull(configuration);
             List<EntityBase> entities = configuration.ToList();
+            AddMissingSingletons(entities);
             AttachRegisteredProperties(entities);
             repository.Load(entities);
             ConfigurationVersion version = versionManager.GetCurrent() ?? versionManager.CreateVersion("Initial");
@@ -195,6 +196,25 @@ namespace Lordetro.Em2s.Application.Configuration
             entityStore.Simulation.VersionId = version.Id;
             entityStore.Load(repository.GetAll());
             return errors;
+        }
+
+        /// <summary>Adds an instance of each registered singleton entity type the configuration lacks (named after its type's display name).</summary>
+        public void AddMissingSingletons(List<EntityBase> entities)
+        {
+            ValidationHelper.IsNotNull(entities);
+            if (options == null)
+            {
+                return;
+            }
+            foreach (Type singletonType in options.SingletonEntityTypes.Where(t => !t.IsAbstract))
+            {
+                if (!entities.Any(singletonType.IsInstanceOfType))
+                {
+                    var singleton = (EntityBase)Activator.CreateInstance(singletonType, nonPublic: true);
+                    singleton.Name ??= FendaVia.Em2s.Configuration.Design.EntityDisplayNames.GetDisplayName(singletonType);
+                    entities.Add(singleton);
+                }
+            }
         }
 
         /// <summary>Gives each entity an instance of every attached property type registered for its type that it lacks.</summary>

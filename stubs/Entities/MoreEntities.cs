@@ -91,3 +91,32 @@ namespace FendaVia.Em2s
         public override string ToString() => $"{Value}: {Description}";
     }
 }
+
+namespace FendaVia.Em2s
+{
+    /// <summary>A media type ("type/subtype", e.g. "text/csv").</summary>
+    public sealed partial class MimeType : IEquatable<MimeType>
+    {
+        public MimeType(string type, string subType)
+        {
+            ValidationHelper.IsNotNullOrWhiteSpace(type);
+            ValidationHelper.IsNotNullOrWhiteSpace(subType);
+            Type = type;
+            SubType = subType;
+        }
+
+        public string Type { get; }
+
+        public string SubType { get; }
+
+        public string FullName => $"{Type}/{SubType}";
+
+        public bool Equals(MimeType other) => other is not null && string.Equals(FullName, other.FullName, StringComparison.OrdinalIgnoreCase);
+
+        public override bool Equals(object obj) => Equals(obj as MimeType);
+
+        public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(FullName);
+
+        public override string ToString() => FullName;
+    }
+}

@@ -138,3 +138,21 @@ namespace FendaVia.Em2s
         public string Type { get; set; }
     }
 }
+
+namespace FendaVia.Em2s
+{
+    public static partial class QuantityUnitExtensions
+    {
+        /// <summary>True when the quantity is stored in metres above the NGF datum (its unit's mnemonic or symbol names NGF).</summary>
+        public static bool IsInMeterNgf(this Quantity quantity)
+        {
+            Unit unit = quantity?.Unit;
+            if (unit == null)
+            {
+                return false;
+            }
+            return new[] { unit.Mnemonic, unit.Symbol, unit.Name }
+                .Any(text => text != null && text.Contains("NGF", StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}

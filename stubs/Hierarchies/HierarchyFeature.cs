@@ -5,6 +5,7 @@ using FendaVia.Em2s.Hierarchies;
 using FendaVia.Em2s.Runtime;
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.Web.API.Hierarchy;
+using Lordetro.Em2s.Configuration.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 
@@ -83,6 +84,7 @@ namespace Lordetro.Em2s.Application.Hierarchy
             services.TryAddSingleton<IHierarchyView, HierarchyView>();
             services.TryAddSingleton<IHierarchyViewFactory, HierarchyViewFactory>();
             services.TryAddSingleton<HierarchyNodeModelFactory>();
+            services.TryAddSingleton<IEntitiesIconCssClassContainer, EntitiesIconCssClassContainer>();
             services.AddEm2sAuthorization();
             return registry;
         }

@@ -121,8 +121,8 @@ namespace FendaVia.Em2s
 
         public bool IsFinite => Start.HasValue && End.HasValue;
 
-        /// <summary>The length of the interval; null when it is open.</summary>
-        public TimeSpan? Duration => IsFinite ? End.Value - Start.Value : null;
+        /// <summary>The length of the interval; <see cref="TimeSpan.MaxValue"/> when it is open.</summary>
+        public TimeSpan Duration => IsFinite ? End.Value - Start.Value : TimeSpan.MaxValue;
 
         public bool Contains(DateTime time) => (!Start.HasValue || time >= Start.Value) && (!End.HasValue || time <= End.Value);
 

@@ -185,7 +185,14 @@ namespace FendaVia.Em2s.TimeSeries
         [ConfigurationPersistable]
         public new TimeSeriesSource<TValue> Source
         {
-            get => source;
+            get
+            {
+                if (source != null && source.TimeSeries != this)
+                {
+                    source.Attach(this);
+                }
+                return source;
+            }
             set
             {
                 source = value;
@@ -197,7 +204,14 @@ namespace FendaVia.Em2s.TimeSeries
         [ConfigurationPersistable]
         public ComputeMethodBase<TValue> ComputeMethod
         {
-            get => computeMethod;
+            get
+            {
+                if (computeMethod != null && computeMethod.TimeSeries != this)
+                {
+                    computeMethod.Attach(this);
+                }
+                return computeMethod;
+            }
             set
             {
                 computeMethod = value;
@@ -212,13 +226,21 @@ namespace FendaVia.Em2s.TimeSeries
         public ComputeMethodBase<TValue> CodedComputeMethod => codedComputeMethod;
 
         /// <summary>The method that computes the series: the configured one, else the coded one.</summary>
-        public ComputeMethodBase<TValue> EffectiveComputeMethod => computeMethod ?? codedComputeMethod;
+        public ComputeMethodBase<TValue> EffectiveComputeMethod => ComputeMethod ?? codedComputeMethod;
 
         public override bool IsComputed => EffectiveComputeMethod != null;
 
         public override IComputeMethod UntypedComputeMethod => EffectiveComputeMethod;
 
-        public override ITimeSeriesSource UntypedSource => source;
+        public override ITimeSeriesSource UntypedSource => Source;
+
+        /// <summary>Attaches the deserialised source and compute method to this series.</summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            source?.Attach(this);
+            computeMethod?.Attach(this);
+        }
 
         /// <summary>The time of the last sample saved (null when there is none).</summary>
         public DateTime? LastDataSampleTime

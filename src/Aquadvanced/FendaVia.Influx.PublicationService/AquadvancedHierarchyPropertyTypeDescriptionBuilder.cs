@@ -3,7 +3,6 @@ using System.Linq;
 using FendaVia.Em2s;
 using FendaVia.Em2s.ServiceModel.Publication.Fluent;
 using FendaVia.Influx.Hierarchies;
-using FendaVia.Influx.Network;
 
 namespace FendaVia.Influx.PublicationService;
 

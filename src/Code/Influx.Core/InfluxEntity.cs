@@ -15,7 +15,6 @@ namespace FendaVia.Influx
 	using System.Reflection;
 	using System.Runtime.Serialization;
 	using Lordetro.Em2s.Application.Entities;
-	using Lordetro.Em2s.Application.Services;
 
 	[DataContract(Name = "InfluxEntity", Namespace = Consts.NamespaceUri )]
 	public abstract class InfluxEntity : EntityBase, IInfluxEntity, ITimeSeriesDependency, IEntityConfigurationChanges, ISimulationInitialization, IClientEntityDetailsContent, IClientEntityComposer, IClientEntityTooltip

@@ -5,8 +5,6 @@ namespace FendaVia.Influx.Entities
     using FendaVia.Influx.Spatial;
     using FendaVia.Em2s;
 
-    using DataContract = System.Runtime.Serialization.DataContractAttribute;
-    using DataMember = System.Runtime.Serialization.DataMemberAttribute;
 
     /// <summary>
     /// Represents a catchment composed of a group of polygon.

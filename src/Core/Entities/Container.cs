@@ -1,8 +1,6 @@
 using System.Runtime.Serialization;
 
 using FendaVia.Em2s;
-using FendaVia.Influx.Attributes;
-using FendaVia.Influx.Data;
 
 namespace FendaVia.Influx.Entities;
 

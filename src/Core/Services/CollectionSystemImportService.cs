@@ -10,7 +10,6 @@ using FendaVia.Influx.Entities;
 using FendaVia.Influx.Spatial;
 using FendaVia.Influx.Spatial.GeoJson;
 using FendaVia.Influx.Utils;
-using FendaVia.Influx.Utils.FileValidation;
 
 namespace FendaVia.Influx.Services
 {

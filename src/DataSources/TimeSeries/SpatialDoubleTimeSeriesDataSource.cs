@@ -1,4 +1,3 @@
-using FendaVia.Influx.Properties;
 using System.Linq;
 using System.Runtime.Serialization;
 using FendaVia.Influx.TimeSeries;
@@ -7,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Em2s.TimeSeries.ForecastData;
-using FendaVia.Influx.Convention;
 using FendaVia.Influx.DataServices;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Spatial;

@@ -6,7 +6,6 @@ using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Influx.TimeSeries;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.ForecastData;
-using FendaVia.Influx.Convention;
 using FendaVia.Influx.DataServices;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Spatial;

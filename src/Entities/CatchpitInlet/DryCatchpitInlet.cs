@@ -7,12 +7,10 @@ using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Connectors;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Influx.Client.Residents;
 using FendaVia.Influx.Events.CatchpitInlet;
 using System.Runtime.Serialization;
 using FendaVia.Influx.Indicators;
 using FendaVia.Em2s.Client;
-using FendaVia.Influx.Sensor;
 using Lordetro.Em2s.Application;
 
 namespace FendaVia.Influx.Entities.CatchpitInlet
@@ -70,9 +68,9 @@ namespace FendaVia.Influx.Entities.CatchpitInlet
         {
             ChartGroup averagedIndicatorsGroup = chart.CreateGroup(EntitiesResources.CloggingPercentageAveraged);
 
-            averagedIndicatorsGroup.AddIndicator<DryCatchpitInlet>(CatchpitInletIndicators.DryCatchpitInletAverageTotalHeightCloggingIndicator, this, averagingDuration: TimeSpan.FromDays(7), name: EntitiesResources.AverageTotalHeightCloggingSevenDays);
+            averagedIndicatorsGroup.AddIndicator<DryCatchpitInlet>(CatchpitInletIndicators.DryCatchpitInletAverageTotalHeightCloggingIndicator, this, aggregationPeriod: TimeSpan.FromDays(7), displayedName: EntitiesResources.AverageTotalHeightCloggingSevenDays);
 
-            averagedIndicatorsGroup.AddIndicator<DryCatchpitInlet>(CatchpitInletIndicators.DryCatchpitInletAverageTotalHeightCloggingIndicator, this, averagingDuration: TimeSpan.FromDays(30), name: EntitiesResources.AverageTotalHeightCloggingThirtyDays);
+            averagedIndicatorsGroup.AddIndicator<DryCatchpitInlet>(CatchpitInletIndicators.DryCatchpitInletAverageTotalHeightCloggingIndicator, this, aggregationPeriod: TimeSpan.FromDays(30), displayedName: EntitiesResources.AverageTotalHeightCloggingThirtyDays);
 
             var eventSettings = context.SettingsService.GetSettingUsingDefaultHierarchy<CatchpitInletEventGlobalSettings>(this);
 

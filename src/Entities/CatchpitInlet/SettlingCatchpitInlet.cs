@@ -8,12 +8,9 @@ using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Connectors;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Influx.Client.Residents;
-using FendaVia.Influx.Entities.WaterFlow;
 using FendaVia.Influx.Events.CatchpitInlet;
 using FendaVia.Influx.Indicators;
 using FendaVia.Em2s.Client;
-using FendaVia.Influx.Sensor;
 using Lordetro.Em2s.Application;
 
 namespace FendaVia.Influx.Entities.CatchpitInlet
@@ -71,9 +68,9 @@ namespace FendaVia.Influx.Entities.CatchpitInlet
         {
             ChartGroup averagedIndicatorsGroup = chart.CreateGroup(EntitiesResources.CloggingPercentageAveraged);
 
-            averagedIndicatorsGroup.AddIndicator<SettlingCatchpitInlet>(CatchpitInletIndicators.SettlingCatchpitInletAverageHighSensorCloggingIndicator, this, averagingDuration: TimeSpan.FromDays(7), name: EntitiesResources.AverageHighSensorCloggingSevenDays);
+            averagedIndicatorsGroup.AddIndicator<SettlingCatchpitInlet>(CatchpitInletIndicators.SettlingCatchpitInletAverageHighSensorCloggingIndicator, this, aggregationPeriod: TimeSpan.FromDays(7), displayedName: EntitiesResources.AverageHighSensorCloggingSevenDays);
 
-            averagedIndicatorsGroup.AddIndicator<SettlingCatchpitInlet>(CatchpitInletIndicators.SettlingCatchpitInletAverageHighSensorCloggingIndicator, this, averagingDuration: TimeSpan.FromDays(30), name: EntitiesResources.AverageHighSensorCloggingThirtyDays);
+            averagedIndicatorsGroup.AddIndicator<SettlingCatchpitInlet>(CatchpitInletIndicators.SettlingCatchpitInletAverageHighSensorCloggingIndicator, this, aggregationPeriod: TimeSpan.FromDays(30), displayedName: EntitiesResources.AverageHighSensorCloggingThirtyDays);
 
             var eventSettings = context.SettingsService.GetSettingUsingDefaultHierarchy<CatchpitInletEventGlobalSettings>(this);
 

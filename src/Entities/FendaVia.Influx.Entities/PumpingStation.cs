@@ -8,25 +8,17 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Data;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Influx.Connectors;
-using FendaVia.Influx.DataSources.Em2s;
-using FendaVia.Influx.Internal;
-using FendaVia.Influx.Runtime.Diagnostics;
 using FendaVia.Influx.TimeSeries;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;
 using Lordetro.Em2s.Application.Configuration;
 using Lordetro.Em2s.Application.ServiceModel.Dtos.Forecast;
 using Lordetro.Em2s.Application.TimeSeries;
-using FendaVia.Influx.Client.Widgets;
 using FendaVia.Influx.Client;
 using FendaVia.Em2s.Hierarchies;
-using FendaVia.Influx.Internal.Configuration;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Service.Dto;
-using FendaVia.Influx.UI.Services;
 using FendaVia.Influx.Entities.Models;
 using FendaVia.Influx.Em2sExtensions.Hierarchies;
 using FendaVia.Influx.Em2sExtensions.DataSources;
-using FendaVia.Influx.Connectors.Em2sWebApi;
 namespace FendaVia.Influx.Entities
 {
     /// <summary>

@@ -3,7 +3,6 @@ using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;
-using FendaVia.Influx.Connectors.InfluxConnector.Client;
 using FendaVia.Influx.DataServices;
 using FendaVia.Influx.Execution;
 using Lordetro.Em2s.Application.TimeSeries;

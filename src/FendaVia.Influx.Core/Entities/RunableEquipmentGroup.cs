@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Influx.Entities.Hierarchy;
 namespace FendaVia.Influx.Entities {
   [DataContract(Name = "RunableEquipmentGroupOf{0}", Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
   [LocalizableDisplayName(typeof(EntitiesResources), "RunableEquipmentGroup")]

@@ -287,7 +287,7 @@ namespace FendaVia.Influx.TimeSeries
             {
                 SpatialGridInflux grid = (SpatialGridInflux)timeSeries.SpatialGrid;
                 filter = grid.Cells
-                    .Select(c=> new {Cell=c, Distance=c.Center.Distance(CircleCenter) })
+                    .Select(c=> new {Cell=c, Distance=DistanceHelper.ComputeDistance(c.Center, CircleCenter) })
                     .Where(c=>c.Distance <= CircleRayLength)
                     .Select(c=>new CellIndex {X = c.Cell.Column, Y=c.Cell.Row})
                     .ToList();

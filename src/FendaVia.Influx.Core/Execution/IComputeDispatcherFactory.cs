@@ -27,6 +27,11 @@ namespace FendaVia.Influx.Execution
         IComputeDispatcher Create(string computationName);
 
         /// <summary>
+        /// Creates a compute dispatcher with data samples deletion configuration and no logger.
+        /// </summary>
+        IComputeDispatcher Create(string computationName, bool deleteExistingDataSamples);
+
+        /// <summary>
         /// Creates a compute dispatcher with data samples deletion configuration.
         /// </summary>
         /// <param name="logger">Logger</param>

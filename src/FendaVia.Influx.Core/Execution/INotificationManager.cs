@@ -1,5 +1,4 @@
 using System;
-using FendaVia.Influx.Net;
 
 namespace FendaVia.Influx.Execution
 {

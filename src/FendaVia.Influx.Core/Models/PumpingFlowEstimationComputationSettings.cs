@@ -78,7 +78,7 @@ namespace FendaVia.Influx.Entities.Models
             {
                 using (var dispatcher = computeDispatcherFactory.Create(Name))
                 {
-                    var newSample = InfluxDataSampleHelper.CreateRaw(time, fault ? 1.0 : 0.0, isValidated: true);
+                    var newSample = InfluxDataSampleHelper.CreateRaw(time, fault ? 1.0 : 0.0, isValid: true);
                     ExecutionFaultTimeSeries.Source.SaveDataSample(newSample);
                     dispatcher.AppendObservedCompute(time, time, ExecutionFaultTimeSeries);
                 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Services;
-using FendaVia.Influx.Tasks;
 using FendaVia.Em2s.TimeSeries;
 
 namespace FendaVia.Influx.Indicators
@@ -55,7 +54,7 @@ namespace FendaVia.Influx.Indicators
             Guid entityId,
             DateTime? startTime,
             DateTime endTime, 
-            DateTime? snapshotTime);
+            DateTime? snapshotTime = null);
 
         /// <summary>
         ///     Extract numerical values from a source of tabular data (concatenate some columns of a tabular time series values).

@@ -4,7 +4,6 @@ using FendaVia.Influx.Client;
 using FendaVia.Influx.Indicators;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Services;
-using FendaVia.Influx.Tasks;
 
 namespace FendaVia.Influx.Indicators
 {

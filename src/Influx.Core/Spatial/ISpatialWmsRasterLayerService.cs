@@ -1,6 +1,5 @@
 using System;
 using FendaVia.Influx.Execution;
-using FendaVia.Influx.SpecializedRepositories.WmsStyling;
 
 namespace FendaVia.Influx.Spatial
 {

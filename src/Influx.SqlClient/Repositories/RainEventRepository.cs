@@ -5,7 +5,6 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Connectors;
 using FendaVia.Em2s.Execution;
 using FendaVia.Influx.Execution;
-using FendaVia.SqlClient.Influx.Extensions;
 using System.Data;
 using System.Data.Common;
 

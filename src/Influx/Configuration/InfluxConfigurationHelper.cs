@@ -1,6 +1,5 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Data;
-using FendaVia.Influx.Configuration.Entities;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

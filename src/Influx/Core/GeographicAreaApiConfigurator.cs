@@ -4,7 +4,6 @@ using FendaVia.Influx.Entities;
 using FendaVia.Influx.Services;
 using FendaVia.Influx.Spatial;
 using FendaVia.Influx.Spatial.GeoJson;
-using FendaVia.Influx.Spatial.Serialization;
 using System.Diagnostics.CodeAnalysis;
 
 namespace FendaVia.Influx.PublicationService

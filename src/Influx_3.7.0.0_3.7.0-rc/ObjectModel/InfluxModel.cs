@@ -98,7 +98,7 @@ public abstract class PeriodicAggregationBase : PeriodicComputeMethodBase<double
 
     [System.Runtime.Serialization.DataMemberAttribute]
     [ConfigurationPersistable]
-    [PositiveValue(strict: true)]
+    [PositiveValue(false)]
     [LocalizableDisplayName(typeof(TimeSeriesResourcesUI), "ComputePeriod")]
     public TimeSpan ComputePeriod { get; set; }
 

@@ -1,5 +1,4 @@
 using FendaVia.Em2s;
-using FendaVia.Influx.Diagnostics;
 using FendaVia.Influx.TimeSeries;
 using FendaVia.Em2s.TimeSeries;
 

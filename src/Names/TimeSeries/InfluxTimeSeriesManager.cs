@@ -1,7 +1,6 @@
 using Force.DeepCloner;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Influx.Em2sExtensions.Simulation;
 using FendaVia.Influx.Execution;
 using Lordetro.Em2s.Bus;
 using System.Collections.Generic;

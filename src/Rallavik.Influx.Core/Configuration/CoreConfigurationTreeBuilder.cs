@@ -2,7 +2,6 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Spatial;
 using FendaVia.Influx.Entities.CatchpitInlet;
 using FendaVia.Influx.Hierarchies;
-using Lordetro.Em2s.Common.Extensions;
 using Lordetro.Em2s.Configuration.Services;
 using Lordetro.Em2s.Configuration.Services.ConfigurationTree;
 using System;

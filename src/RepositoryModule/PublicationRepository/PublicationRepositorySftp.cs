@@ -24,7 +24,7 @@ namespace FendaVia.Influx {
 
         private void UploadFileSafely(string zipFileName, ILogger<PublicationBase> logger) {
             var uri = new Uri(new Uri(Address), Path.GetFileName(zipFileName));
-            ICredentials credentials = new NetworkCredential(this.UserName, this.Password);
+            NetworkCredential credentials = new NetworkCredential(this.UserName, this.Password);
             using (var localFile = new FileStream(zipFileName, FileMode.Open)) {
                 var provider = new UdSftpProvider(credentials);
                 try {

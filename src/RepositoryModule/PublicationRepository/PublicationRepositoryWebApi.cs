@@ -15,6 +15,7 @@ namespace FendaVia.Influx {
     using FendaVia.Em2s.Configuration;
     using FendaVia.Em2s.Diagnostics;
     using FendaVia.Em2s.TimeSeries;
+    using FendaVia.Influx.Spatial;
 
     [DataContract(Name="PublicationRepositoryWebApi", Namespace="http://schemas.fendavia.com/influx/1.0.0")]
     public class PublicationRepositoryWebApi {

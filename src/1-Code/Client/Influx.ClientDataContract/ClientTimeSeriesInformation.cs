@@ -2,7 +2,6 @@ namespace FendaVia.Influx.Client
 {
     using FendaVia.Em2s;
     using FendaVia.Em2s.TimeSeries;
-    using FendaVia.Influx.Alarming;
     using FendaVia.Influx.ECP;
     using FendaVia.Influx.Indicators;
     using System;

@@ -1,7 +1,6 @@
 namespace FendaVia.Influx.Client
 {
     using FendaVia.Em2s.TimeSeries;
-    using FendaVia.Influx.Scaling;
 
     public class ColorScaleLabelValue
     {

@@ -2,7 +2,6 @@ namespace FendaVia.Influx.Client
 {
     using System;
     using FendaVia.Influx.Spatial.GeoJson;
-    using FendaVia.Influx.Spatial.GeoJson.Serialization;
     using FendaVia.Em2s;
 
     public abstract class MapLayer : UIElement

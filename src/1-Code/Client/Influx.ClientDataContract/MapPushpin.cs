@@ -1,7 +1,6 @@
 namespace FendaVia.Influx.Client
 {
     using FendaVia.Em2s;
-    using FendaVia.Influx.Web;
     using System;
     using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Influx.EntityFramework;
 using FendaVia.Influx.Execution;
 using Lordetro.Aquadvanced.Em2s.Community.Mediation;
 using System;

@@ -375,7 +375,7 @@ namespace FendaVia.Influx.Entities
                             context.CancellationToken.ThrowIfCancellationRequested();
 
                             var endTime =
-                                input.InputDataType == ScalarModelInputDataType.HistoricalData
+                                input.InputDataType == ModelInputDataSamplesTypes.Observed
                                     ? timeOfForecast
                                     : maximumTime;
                             var datasampleQuery = new ModelInputDataQuery(minimumTime, endTime, this.TimeStep, input.WriteValueAtExactBeginAndEndTime);

@@ -115,7 +115,7 @@ namespace FendaVia.Influx.Entities
                 if (dataSample.IsNotMissing())
                 {
                     valueString = dataSample.Value.ToString(numberFormatInfo);
-                    validity = dataSample.IsValid ? ClientDataSampleValidity.Ok : ClientDataSampleValidity.NotOk;
+                    validity = dataSample.IsValid ? ClientDataSampleValidity.Valid : ClientDataSampleValidity.Invalid;
                 }
 
                 var timeString = dataSample.Time.ToString(dateTimeFormat);

@@ -68,7 +68,7 @@ namespace FendaVia.Influx.TimeSeries
         public override void Validate(IObjectValidationContext context)
         {
             base.Validate(context);
-            context.CheckEntityReferenceIsNotNull(this, new EntityReference[] { InputXTimeSeriesReference, InputYTimeSeriesReference });
+            context.CheckEntityReferenceIsNotNull(this, new IEntityReference[] { InputXTimeSeriesReference, InputYTimeSeriesReference });
         }
         #endregion
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using FendaVia.Influx.Execution;
-using FendaVia.Influx.Helpers;
 using FendaVia.Influx.Entities.Validators;
 using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Application.TimeSeries;

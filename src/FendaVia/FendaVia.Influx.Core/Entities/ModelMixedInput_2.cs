@@ -267,7 +267,7 @@ namespace FendaVia.Influx.Entities
 
             foreach (ModelMixedInputTimeSeries input in this.InputCollection.Where(i => i.TimeSeries != null))
             {
-                ITimeSeriesBase iTimeSeries = input.TimeSeries;
+                ITimeSeriesBase iTimeSeries = (ITimeSeriesBase)input.TimeSeries;
                 if (rangeStart < rangeEnd)
                 {
                     if (iTimeSeries is TimeSeriesBase<TScalar>)

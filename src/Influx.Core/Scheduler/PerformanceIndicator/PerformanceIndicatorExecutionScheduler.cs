@@ -4,7 +4,6 @@ namespace FendaVia.Influx.Entities.PerformanceIndicator
 	using System.Globalization;
 	using System.IO;
 	using FendaVia.Influx.Execution;
-	using FendaVia.Influx.Scheduler;
 
 	public class PerformanceIndicatorExecutionScheduler : ModelExecution<PerformanceIndicatorScheduler>
 	{

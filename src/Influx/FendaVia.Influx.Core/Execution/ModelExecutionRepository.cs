@@ -456,7 +456,7 @@ namespace FendaVia.Influx.Execution
 
             switch (simulation.ModelsExecutionQueryStrategy)
             {
-                case InfluxSimulationModelsStrategy.Default:
+                case InfluxSimulationModelsStrategy.Isolate:
                     return repository.ModelExecution.AsQueryable().Where(c => c.TypeName == typeName)
                                                                   .Where(c => c.SimulationId == querySimulationId)
                                                                   .Where(c => c.TimeOfForecast >= criteria.StartTime && c.TimeOfForecast <= criteria.EndTime);

@@ -1,7 +1,6 @@
 #region Using Directives
 
 using FendaVia.Influx.Execution;
-using FendaVia.Influx.Services.StorageProvider;
 using FendaVia.Influx.Simulation;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;

@@ -1,6 +1,5 @@
 using System;
 using FendaVia.Influx.Entities;
-using FendaVia.Influx.Hydraulics.Timeseries;
 using FendaVia.Influx.Simulation;
 using FendaVia.Em2s.TimeSeries;
 

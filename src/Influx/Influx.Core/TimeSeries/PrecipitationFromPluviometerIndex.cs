@@ -7,7 +7,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using System.Runtime.Serialization;
 
-using Range = System.ComponentModel.DataAnnotations.RangeAttribute;
 
 namespace FendaVia.Influx.TimeSeries
 {

@@ -17,6 +17,6 @@ public static class RainHelper
         var ratio = 3600 / timeStep.TotalSeconds;
 
         return [.. from s in RainAccumulation(startTime, endTime, timeStep, dataSamples)
-           select InfluxDataSampleHelper.CreateRaw<double>(s.Time, s.Value * ratio, isValid: true, dataSampleQuality: DataSampleQuality.NotEvaluated)];
+           select InfluxDataSampleHelper.CreateRaw<double>(s.Time, s.Value * ratio, isValid: true, quality: DataSampleQuality.NotEvaluated)];
     }
 }

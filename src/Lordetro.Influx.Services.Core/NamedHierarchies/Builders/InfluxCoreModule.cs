@@ -85,7 +85,6 @@ using IEntityStore = FendaVia.Em2s.Execution.IEntityStore;
 using IHierarchyService = FendaVia.Influx.Hierarchies.IHierarchyService;
 using HierarchyService = FendaVia.Influx.Hierarchies.HierarchyService;
 using IServiceProvider = FendaVia.Em2s.IServiceProvider;
-using TimeSeriesDataSource = FendaVia.Influx.Client.TimeSeriesDataSource;
 using UDScalarTimeSeriesDataSource = FendaVia.Influx.Client.UDScalarTimeSeriesDataSource;
 using InstantIndicatorIntervalDataSource = FendaVia.Influx.Em2sExtensions.DataSources.InstantIndicatorIntervalDataSource;
 using ScalarTimeSeriesIntervalDataSource = FendaVia.Influx.Em2sExtensions.DataSources.ScalarTimeSeriesIntervalDataSource;

@@ -2,10 +2,8 @@ namespace FendaVia.Influx.Client
 {
   using System.Text.Json.Serialization;
   using FendaVia.Influx.Spatial;
-  using FendaVia.Influx.Hierarchy;
   using FendaVia.Em2s;
   using FendaVia.Influx.Indicators;
-  using FendaVia.Influx.Alarms;
   using FendaVia.Em2s.TimeSeries;
   using Lordetro.Em2s.Application.Web.API.Abstractions.TimeSeries;
 

@@ -2,7 +2,6 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Spatial;
-using FendaVia.Influx.Spatial.InterpolationFunctions;
 using System;
 using System.Runtime.Serialization;
 

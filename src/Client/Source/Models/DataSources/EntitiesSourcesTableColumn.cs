@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Text.Json.Serialization;
 using Force.DeepCloner;
 using FendaVia.Influx.Client;
-using FendaVia.Influx.Client.Data.Measurements;
 using FendaVia.Influx.Client.DataSources;
 
 namespace FendaVia.Influx.Client.DataSources;

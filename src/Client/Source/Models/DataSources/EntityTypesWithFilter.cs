@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Reflection;
 using FendaVia.Em2s;
 using FendaVia.Influx.Entities;
-using Lordetro.Em2s.Globalization;
 
 namespace FendaVia.Influx.Client.DataSources;
 

@@ -6,6 +6,7 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Performance;
 using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Entities.Models;
 using FendaVia.Influx.Entities.Models.HydraulicDiagnostic;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.TimeSeries;

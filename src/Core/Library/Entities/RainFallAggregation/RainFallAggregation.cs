@@ -30,7 +30,7 @@ namespace FendaVia.Influx.Entities
         [DataMember]
         [System.ComponentModel.DataAnnotations.Required]
         [ConfigurationPersistable]
-        [LocalizableDisplayName(typeof(EntitiesResources), nameof(Scheduler))]
+        [LocalizableDisplayName(typeof(EntitiesResources), nameof(EntitiesResources.Scheduler))]
         public InfluxSchedulerConfiguration InfluxScheduler { get; set; }
 
         public CatchmentCollection Catchment

@@ -191,12 +191,28 @@ namespace FendaVia.Em2s.Configuration
 		/// <summary>
 		/// Attach a compute method to a time series if it was not configured yet
 		/// </summary>
-		public static void AssignComputeMethodIfNotConfigured(this ScalarTimeSeries timeSeries, Func<ComputeMethodBase<double>> computeMethod)
+		public static ScalarTimeSeries AssignComputeMethodIfNotConfigured(this ScalarTimeSeries timeSeries, Func<ComputeMethodBase<double>> computeMethod)
 		{
 			if (HasNoSourceAndIsNotComputed(timeSeries))
 			{
 				timeSeries.ComputeMethod = computeMethod();
 			}
+
+			return timeSeries;
+		}
+
+		/// <summary>
+		/// Creates the referenced time series with the given name if it does not exist yet, then attaches the compute method to it if it was not configured yet
+		/// </summary>
+		public static ScalarTimeSeries AssignComputeMethodIfNotConfigured(this FendaVia.Influx.ScalarTimeSeriesReference timeSeriesReference, string name, ComputeMethodBase<double> computeMethod)
+		{
+			ScalarTimeSeries timeSeries = timeSeriesReference.CreateTimeSeriesIfNotExists();
+			if (string.IsNullOrEmpty(timeSeries.Name))
+			{
+				timeSeries.Name = name;
+			}
+
+			return timeSeries.AssignComputeMethodIfNotConfigured(() => computeMethod);
 		}
 
 

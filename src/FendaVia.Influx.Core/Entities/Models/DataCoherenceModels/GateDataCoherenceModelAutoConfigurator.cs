@@ -2,7 +2,6 @@ using System.Linq;
 
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s;
-using FendaVia.Influx.Formulas.UserType;
 
 namespace FendaVia.Influx.Entities.Models.DataCoherenceModels
 {

@@ -4,7 +4,6 @@ using FendaVia.Em2s;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 using FendaVia.Influx.Indicators;
-using FendaVia.Influx.Linq;
 
 using System;
 using System.Collections;

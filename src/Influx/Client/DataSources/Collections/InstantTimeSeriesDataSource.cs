@@ -5,7 +5,6 @@ using FendaVia.Em2s.Metadata;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 using FendaVia.Influx.Indicators;
-using FendaVia.Influx.Linq;
 
 using System;
 using System.Collections;

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
-using FendaVia.Influx.Runtime.UD;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Services;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -42,6 +42,12 @@ namespace FendaVia.Influx.Execution
         }
 
         /// <inheritdoc />
+        public IComputeDispatcher Create(string computationName, bool deleteExistingDataSamples)
+        {
+            return this.Create(null, computationName, deleteExistingDataSamples);
+        }
+
+        /// <inheritdoc />
         public IComputeDispatcher Create(ILogger logger, bool deleteExistingDataSamples, TimeSeriesDataContainer timeSeriesDataContainer = null)
         {
             return this.Create(logger, String.Empty, deleteExistingDataSamples,timeSeriesDataContainer);

@@ -245,7 +245,7 @@ namespace FendaVia.Influx.DataServices
             var start = query.StartTime;
             var end = query.EndTime;
             var statuses = query.Status != ClientDataSampleStatus.Final;
-            var flags = statuses ? TimeSeriesExtensionQueryFlags.IncludeStatusRecords : TimeSeriesExtensionQueryFlags.Empty;
+            var flags = statuses ? TimeSeriesExtensionQueryFlags.Status : TimeSeriesExtensionQueryFlags.Empty;
 
             switch (query.DataSamplesType)
             {

@@ -57,7 +57,7 @@ namespace FendaVia.Influx.TimeSeries
          {
             var allCells = allInputCellsFromInputGrid;
             IEnumerable<CellNeighbor> neighbors = null;
-            var maxVerticesDistance = cell.Vertices.Select(i => i.Distance(cell.Center)).Max();
+            var maxVerticesDistance = cell.Vertices.Select(i => DistanceHelper.ComputeDistance(i, cell.Center)).Max();
             var minVerticesDistance = maxVerticesDistance * 0.05;
             CellNeighbor[] cellNeighbors;
 
@@ -72,12 +72,12 @@ namespace FendaVia.Influx.TimeSeries
 
                neighbors = allInputCellsFromInputGridInventory
                    .Where(inputCell => boundingBox.IsLocationInside(inputCell.Center))
-                   .Select(inputCell => new CellNeighbor(inputCell, inputCell.Center.Distance(cell.Center), 1.0));
+                   .Select(inputCell => new CellNeighbor(inputCell, DistanceHelper.ComputeDistance(inputCell.Center, cell.Center), 1.0));
             }
             else
             {
                neighbors = allInputCellsFromInputGrid
-               .Select(inputCell => new CellNeighbor(inputCell, inputCell.Center.Distance(cell.Center), 1))
+               .Select(inputCell => new CellNeighbor(inputCell, DistanceHelper.ComputeDistance(inputCell.Center, cell.Center), 1))
                .Where(neighbor => neighbor.Distance < maxVerticesDistance);
             }
 

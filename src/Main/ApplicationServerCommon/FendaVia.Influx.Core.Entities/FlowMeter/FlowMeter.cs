@@ -13,7 +13,6 @@ using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Hierarchies;
 using FendaVia.Influx.Indicators.FlowMeter;
-using FendaVia.Influx.Modeling;
 using FendaVia.Influx.TimeSeries;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Client.UIElements.Entities;

@@ -3,7 +3,6 @@ using FendaVia.Em2s.Configuration;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
-using FendaVia.Influx.Hydrology.Entities;
 
 namespace FendaVia.Influx.Entities.Rain
 {

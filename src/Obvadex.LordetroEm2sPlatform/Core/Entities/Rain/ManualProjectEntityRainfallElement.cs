@@ -1,7 +1,6 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using System.Runtime.Serialization;
-using FendaVia.Influx.Hydrology.Entities;
 
 namespace FendaVia.Influx.Entities.Rain
 {

@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Spatial;
 using FendaVia.Influx.TimeSeries;
 
 namespace FendaVia.Influx

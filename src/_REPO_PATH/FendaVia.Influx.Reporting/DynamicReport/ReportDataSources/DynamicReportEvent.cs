@@ -1,7 +1,6 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Connectors;
 using FendaVia.Influx.Events;
-using FendaVia.Influx.Events.Definitions;
 using FendaVia.Influx.Execution;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -22,7 +22,7 @@ public partial class StorageTank : Station, IThresholdColorScalable
     [ConfigurationPersistable]
     [DataMember]
     [LocalizableDisplayName(typeof(EntitiesResources), nameof(EntitiesResources.MaximumVolumeM3))]
-    [PositiveValue(provideZeroCase: false)]
+    [PositiveValue(false)]
     public double MaximumVolume { get; set; }
 
     [ShowTimeSeriesInHierarchy]

@@ -1,5 +1,4 @@
 using System.Linq;
-using FendaVia.Influx.Hydrology.Entities;
 using FendaVia.Shapefile;
 using Shape = FendaVia.Shapefile.Shape;
 

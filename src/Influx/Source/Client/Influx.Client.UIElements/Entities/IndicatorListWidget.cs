@@ -1,6 +1,5 @@
 using FendaVia.Em2s;
 using FendaVia.Influx.Client.UIElements.Entities;
-using Lordetro.Em2s.Application.BuildingBlocks.UIElements;
 
 namespace FendaVia.Influx.Client.UIElements.Entities
 {

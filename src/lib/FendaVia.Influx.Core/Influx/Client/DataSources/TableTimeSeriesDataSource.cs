@@ -10,7 +10,6 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.ForecastData;
 using FendaVia.Influx.DataServices;
 using FendaVia.Influx.Execution;
-using FendaVia.Influx.Metadata;
 using FendaVia.Influx.Spatial;
 using FendaVia.Influx.Users;
 using static System.String;

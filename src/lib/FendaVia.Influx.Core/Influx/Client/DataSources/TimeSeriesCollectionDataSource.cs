@@ -9,7 +9,6 @@ using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.Serialization;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client.DataSources;
-using FendaVia.Influx.Metadata;
 using FendaVia.Em2s;
 using FendaVia.Influx.Hierarchies;
 using ScalarDataSource = Lordetro.Em2s.Application.TimeSeries.ScalarDataSource;

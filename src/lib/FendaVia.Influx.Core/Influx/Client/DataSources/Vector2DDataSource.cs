@@ -1,11 +1,9 @@
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.DataServices;
-using FendaVia.Influx.Metadata;
 using Lordetro.Em2s.MathematicalExpression;
 using Em2sTrajectory = FendaVia.Em2s.TimeSeries.Spatial.Trajectory;
 using DrawingRectangle = System.Drawing.Rectangle;
 using FendaVia.Em2s.TimeSeries.Spatial;
-using FendaVia.Influx.Drawing;
 using FendaVia.Influx.Spatial;
 using FendaVia.Em2s;
 using FendaVia.Influx.Execution;

@@ -5,7 +5,6 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.ForecastData;
 using FendaVia.Influx;
 using FendaVia.Influx.Execution;
-using FendaVia.Influx.Property;
 using FendaVia.Influx.TimeSeries;
 using Lordetro.Em2s.Application.Web.API.Abstractions.TimeSeries;
 using System;

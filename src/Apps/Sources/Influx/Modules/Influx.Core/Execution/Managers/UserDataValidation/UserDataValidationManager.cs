@@ -7,7 +7,6 @@ namespace FendaVia.Influx.Execution
     using Microsoft.Extensions.Logging;
     using FendaVia.Em2s;
     using FendaVia.Em2s.TimeSeries;
-    using FendaVia.Influx.Runtime;
     using FendaVia.Influx.TimeSeries;
     using Lordetro.Em2s.Application.Authorization;
     using Lordetro.Em2s.Application.TimeSeries;
