@@ -1,8 +1,19 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
+using FendaVia.Em2s.Configuration.Options;
 using FendaVia.Em2s.Execution;
+using FendaVia.Em2s.Alarms;
+using FendaVia.Em2s.Metadata;
+using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.Runtime;
+using FendaVia.Influx.ApplicationConfiguration;
+using FendaVia.Influx.Execution;
 using Lordetro.Em2s.Application.Authorization;
+using Lordetro.Em2s.Application.Configuration.Abstractions;
+using Lordetro.Em2s.Application.Configurator;
+using Lordetro.Em2s.Application.Hierarchy;
+using Lordetro.Em2s.Application.MessageBus;
+using Lordetro.Em2s.Application.Shell;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -41,10 +52,28 @@ namespace FendaVia.Influx.Example
         /// <summary>Each step run, with the exception it threw (null when it succeeded).</summary>
         public List<(string Step, Exception Error)> Steps { get; } = new();
 
-        public async Task StartAsync()
+        /// <summary>Starts the modules; <paramref name="configurationFile"/> holds the entities to run (DataContract
+        /// serialisation of the entity list), none when null.</summary>
+        public async Task StartAsync(string configurationFile = null)
         {
+            RunPlatformStep("Environment", () =>
+            {
+                var influxConfiguration = new InfluxApplicationConfiguration();
+                Settings.GetSection("Influx").Bind(influxConfiguration);
+                InfluxEnvironment.InitializeConfiguration(ApplicationInstanceMode.Execution, influxConfiguration, Settings);
+            });
+
             Services.AddSingleton(Settings);
             Services.AddLogging();
+            Services.AddEm2sConfigurator();
+            Services.AddEm2sTimeSeries();
+            Services.AddEm2sAlarms();
+            Services.AddEm2sAuthorization();
+            Services.AddEm2sShell();
+            Services.AddEm2sMessageBus();
+            Services.AddEm2sHierarchies();
+            Services.AddSingleton<IExecutionContext>(sp =>
+                new DefaultExecutionContext(sp, sp.GetRequiredService<IEntityStore>()));
 
             Run("Initialize", m => m.Initialize(new EntityApplicationModuleInitializationContext(Services)));
             Run("OnInitialize", m => m.Initialize(new RuntimeInitializationContext(Services)));
@@ -55,6 +84,21 @@ namespace FendaVia.Influx.Example
             ServiceProvider = Services.BuildServiceProvider();
             var context = new ModuleContext(ServiceProvider);
             var applicationBuilder = new ApplicationBuilder(ServiceProvider);
+
+            if (configurationFile != null)
+            {
+                RunPlatformStep("Load configuration", () =>
+                {
+                    var options = new ConfigurationFileOptions
+                    {
+                        FilePath = configurationFile,
+                        KnownTypes = ConfigurationFile.GetKnownTypes(ServiceProvider.GetRequiredService<IModelMetadata>()).ToList(),
+                    };
+                    IReadOnlyList<EntityBase> entities = ConfigurationFile.Load(options);
+                    IReadOnlyList<ObjectValidationError> errors = ServiceProvider.GetRequiredService<IConfigurationStartup>().Start(entities);
+                    log($"Configuration: {entities.Count} entities loaded, {errors.Count} validation errors");
+                });
+            }
 
             Run("OnConfigureAuthorization", m => m.ConfigureAuthorization(new AuthorizationConfigurationContext()));
             Run("OnPreConfigurePipeline", m => m.PreConfigurePipeline(applicationBuilder));
@@ -77,6 +121,21 @@ namespace FendaVia.Influx.Example
             Run("Closing", m => m.Closing(context));
             Run("OnApplicationShutdown", m => m.ApplicationShutdown(new ApplicationShutdownContext(ServiceProvider)));
             (ServiceProvider as IDisposable)?.Dispose();
+        }
+
+        private void RunPlatformStep(string step, Action action)
+        {
+            try
+            {
+                action();
+                log($"Platform: {step} done");
+                Steps.Add((step, null));
+            }
+            catch (Exception e)
+            {
+                log($"Platform: {step} failed: {e.GetType().Name}: {e.Message}");
+                Steps.Add((step, e));
+            }
         }
 
         private void Run(string step, Action<InfluxModule> action)

@@ -162,6 +162,8 @@ namespace FendaVia.Em2s.Configuration
 
         void Delete(EntityBase entity);
 
+        void Delete(IEnumerable<EntityBase> entities);
+
         T[] GetAttachedEntitiesMappings<T>(EntityBase owner) where T : AttachedEntityMapping;
     }
 
@@ -283,6 +285,15 @@ namespace FendaVia.Em2s.Configuration
                 entitiesById.Remove(entity.Id);
                 entities.Remove(entity);
                 changed.Remove(entity.Id);
+            }
+        }
+
+        public void Delete(IEnumerable<EntityBase> deleted)
+        {
+            ValidationHelper.IsNotNull(deleted);
+            foreach (EntityBase entity in deleted.ToList())
+            {
+                Delete(entity);
             }
         }
 

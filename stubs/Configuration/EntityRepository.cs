@@ -154,3 +154,31 @@ namespace Lordetro.Em2s.Application.Entities
     {
     }
 }
+
+namespace FendaVia.Em2s
+{
+    public static partial class TypeExtensions
+    {
+        private static readonly HashSet<Type> NumericTypes = new HashSet<Type>
+        {
+            typeof(byte), typeof(sbyte), typeof(short), typeof(ushort), typeof(int), typeof(uint),
+            typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal),
+        };
+
+        /// <summary>True for the numeric types (and their nullable forms).</summary>
+        public static bool IsNumeric(this Type type)
+        {
+            ValidationHelper.IsNotNull(type);
+            return NumericTypes.Contains(Nullable.GetUnderlyingType(type) ?? type);
+        }
+    }
+
+    public static partial class SortOrderExtensions
+    {
+        /// <summary>Sorts in the given order.</summary>
+        public static IOrderedEnumerable<TSource> OrderBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector, SortOrder order)
+        {
+            return order == SortOrder.Descending ? source.OrderByDescending(keySelector) : source.OrderBy(keySelector);
+        }
+    }
+}

@@ -115,7 +115,7 @@ namespace FendaVia.Em2s
         private List<EntityReference<T>> References => references ??= new List<EntityReference<T>>();
 
         /// <summary>The referenced entities, in order (changes go to the references).</summary>
-        public IList<T> Collection => new InstanceList(this);
+        public Collection<T> Collection => new Collection<T>(new InstanceList(this));
 
         public int Count => References.Count;
 

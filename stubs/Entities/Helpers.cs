@@ -14,28 +14,31 @@ namespace FendaVia.Em2s
             }
         }
 
-        public static void IsNotNullOrWhiteSpace(this string value, [CallerArgumentExpression(nameof(value))] string parameterName = null)
+        public static string IsNotNullOrWhiteSpace(this string value, [CallerArgumentExpression(nameof(value))] string parameterName = null)
         {
             if (string.IsNullOrWhiteSpace(value))
             {
                 throw new ArgumentException("The value must not be empty.", parameterName);
             }
+            return value;
         }
 
-        public static void IsUtcDateTime(this DateTime value, [CallerArgumentExpression(nameof(value))] string parameterName = null)
+        public static DateTime IsUtcDateTime(this DateTime value, [CallerArgumentExpression(nameof(value))] string parameterName = null)
         {
             if (value.Kind != DateTimeKind.Utc)
             {
                 throw new ArgumentException("The time must be UTC.", parameterName);
             }
+            return value;
         }
 
-        public static void IsUtcDateTime(this DateTime? value, [CallerArgumentExpression(nameof(value))] string parameterName = null)
+        public static DateTime? IsUtcDateTime(this DateTime? value, [CallerArgumentExpression(nameof(value))] string parameterName = null)
         {
             if (value.HasValue)
             {
                 IsUtcDateTime(value.Value, parameterName);
             }
+            return value;
         }
 
         public static void HasNoMillisecond(this DateTime value, [CallerArgumentExpression(nameof(value))] string parameterName = null)

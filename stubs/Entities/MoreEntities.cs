@@ -28,14 +28,21 @@ namespace FendaVia.Em2s
 
         public TimeZoneInfo TimeZoneInfo => string.IsNullOrEmpty(TimeZoneId) ? TimeZoneInfo.Utc : TimeZoneInfo.FindSystemTimeZoneById(TimeZoneId);
 
-        /// <summary>Converts a time of this zone to UTC.</summary>
-        public DateTime ConvertTimeToUtc(DateTime time)
+        /// <summary>Converts a time of this zone to UTC; null when the time does not exist in this zone
+        /// (skipped by a daylight saving change).</summary>
+        public DateTime? ConvertTimeToUtc(DateTime time)
         {
             if (time.Kind == DateTimeKind.Utc)
             {
                 return time;
             }
-            return TimeZoneInfo.ConvertTimeToUtc(DateTime.SpecifyKind(time, DateTimeKind.Unspecified), TimeZoneInfo);
+            var local = DateTime.SpecifyKind(time, DateTimeKind.Unspecified);
+            var zone = TimeZoneInfo;
+            if (zone.IsInvalidTime(local))
+            {
+                return null;
+            }
+            return TimeZoneInfo.ConvertTimeToUtc(local, zone);
         }
 
         /// <summary>Converts a UTC time to this zone.</summary>

@@ -57,9 +57,9 @@ namespace FendaVia
     /// <summary>Time helpers of the maker's base library: smallest / largest of two times, day steps, checks.</summary>
     public static partial class DateTimeExtensions
     {
-        public static DateTime Min(DateTime first, DateTime second) => first <= second ? first : second;
+        public static DateTime Min(this DateTime first, DateTime second) => first <= second ? first : second;
 
-        public static DateTime Max(DateTime first, DateTime second) => first >= second ? first : second;
+        public static DateTime Max(this DateTime first, DateTime second) => first >= second ? first : second;
 
         /// <summary>The starts of the steps of <paramref name="step"/> from <paramref name="startTime"/> (included) up to <paramref name="endTime"/> (excluded).</summary>
         public static IEnumerable<DateTime> GetIntervals(this DateTime startTime, DateTime endTime, TimeSpan step)

@@ -18,13 +18,14 @@ namespace FendaVia.Em2s
         }
 
         /// <summary>Requires a text that is not empty nor blank (plain static form).</summary>
-        public static void IsNotNullOrWhiteSpace<T>(T value, [CallerArgumentExpression(nameof(value))] string parameterName = null)
+        public static T IsNotNullOrWhiteSpace<T>(T value, [CallerArgumentExpression(nameof(value))] string parameterName = null)
             where T : IEnumerable<char>
         {
             if (value is null || string.IsNullOrWhiteSpace(value as string ?? new string(value.ToArray())))
             {
                 throw new ArgumentException("The value must not be empty.", parameterName);
             }
+            return value;
         }
 
         /// <summary>Requires a valid identifier: a non-empty Guid, a positive number; null is not one (plain static form).</summary>

@@ -445,13 +445,13 @@ namespace FendaVia.Em2s.TimeSeries
     /// <summary>Helpers on data samples.</summary>
     public static partial class DataSampleHelper
     {
-        public static DataSample<T> CreateRaw<T>(DateTime time, T value, bool isValid = true, DataSampleQuality quality = DataSampleQuality.Certain)
+        public static DataSample<T> CreateRaw<T>(this DateTime time, T value, bool isValid = true, DataSampleQuality quality = DataSampleQuality.Certain)
             => new DataSampleBuilder<T>(time, value) { IsValid = isValid, Status = DataSampleStatus.Raw, Quality = quality }.Build();
 
-        public static DataSample<T> CreateUser<T>(DateTime time, T value, bool isValid = true, DataSampleQuality quality = DataSampleQuality.Certain)
+        public static DataSample<T> CreateUser<T>(this DateTime time, T value, bool isValid = true, DataSampleQuality quality = DataSampleQuality.Certain)
             => new DataSampleBuilder<T>(time, value) { IsValid = isValid, Status = DataSampleStatus.User, Quality = quality }.Build();
 
-        public static DataSample<T> CreateMissing<T>(DateTime time) => DataSample<T>.CreateMissing(time);
+        public static DataSample<T> CreateMissing<T>(this DateTime time) => DataSample<T>.CreateMissing(time);
 
         public static bool IsNotMissing(this IDataSample sample) => sample != null && !sample.IsMissing;
 

@@ -113,6 +113,9 @@ namespace FendaVia.Em2s
         void AddPropertyError<T>(Expression<Func<T>> property, string message);
 
         void AddPropertyWarning<T>(Expression<Func<T>> property, string message, string propertyDisplayName);
+
+        /// <summary>Adds an error saying the property must be set.</summary>
+        void AddRequiredPropertyError<T>(Expression<Func<T>> property);
     }
 
     /// <summary>Collects the validation errors of one object within a whole configuration version.</summary>
@@ -134,6 +137,9 @@ namespace FendaVia.Em2s
         void AddPropertyError(PropertyInfo property, string message);
 
         void AddPropertyError<T>(Expression<Func<T>> property, string message);
+
+        /// <summary>Adds an error saying the property must be set.</summary>
+        void AddRequiredPropertyError<T>(Expression<Func<T>> property);
     }
 
     /// <summary>An object that validates itself.</summary>
@@ -197,6 +203,12 @@ namespace FendaVia.Em2s.Validation
 
         public void AddPropertyWarning<T>(Expression<Func<T>> property, string message, string propertyDisplayName)
             => AddError(new PropertyObjectValidationError(ObjectValidationErrorType.Warning, message, propertyDisplayName ?? GetMemberName(property)));
+
+        public void AddRequiredPropertyError<T>(Expression<Func<T>> property)
+        {
+            string name = GetMemberName(property);
+            AddError(new PropertyObjectValidationError(ObjectValidationErrorType.PropertyValueNull, $"{name ?? "The property"} is required.", name));
+        }
 
         private static string GetMemberName(LambdaExpression expression)
         {

@@ -18,13 +18,14 @@ namespace FendaVia.Influx.Tests
         [Fact]
         public async Task HostRunsEveryStepInOrderAndGoesOnPastAFailingOne()
         {
-            var host = new ModuleHost(new ConfigurationBuilder().Build(), _ => { }, new[] { new FailingStartModule() });
+            IConfiguration settings = new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory).AddJsonFile("appsettings.json").Build();
+            var host = new ModuleHost(settings, _ => { }, new[] { new FailingStartModule() });
 
             await host.StartAsync();
             host.Close();
 
             Assert.Equal(
-                new[] { "Initialize", "OnInitialize", "Setup(Configuration)", "Setup(Execution)", "OnConfigureAuthorization",
+                new[] { "Environment", "Initialize", "OnInitialize", "Setup(Configuration)", "Setup(Execution)", "OnConfigureAuthorization",
                         "OnPreConfigurePipeline", "OnConfigurePipeline", "Started(Configuration)", "OnConfigurationApplicationReady",
                         "Loading", "Loaded", "Starting", "Started(Execution)", "OnRuntimeStartedAsync", "Closing", "OnApplicationShutdown" },
                 host.Steps.Select(s => s.Step));

@@ -17,8 +17,24 @@ namespace FendaVia.Influx.Events
 
         public CancellationToken CancellationToken { get; }
 
-        public DateTime StartTime { get; }
+        public DateTime StartTime { get; private set; }
 
-        public DateTime EndTime { get; }
+        public DateTime EndTime { get; private set; }
+
+        /// <summary>
+        /// Widens the detection period so that it covers the given period (no end time: only the start is widened).
+        /// </summary>
+        public void ExtendPeriod(DateTime startTime, DateTime? endTime)
+        {
+            if (startTime < StartTime)
+            {
+                StartTime = startTime;
+            }
+
+            if (endTime.HasValue && endTime.Value > EndTime)
+            {
+                EndTime = endTime.Value;
+            }
+        }
     }
 }

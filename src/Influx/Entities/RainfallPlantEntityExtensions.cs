@@ -19,7 +19,7 @@ namespace FendaVia.Influx.Entities
 
                 if (context.Entity is PumpingStation)
                 {
-                    ((Chart)((StackPanel)details.Sections[0].Content).Widgets[1].Content)
+                    ((Chart)((StackPanel)details.Sections[0].Content).Widgets[1].WidgetConfiguration)
                         .AddRainInSecondaryAxis(rainArea, RainIndicatorPeriod.Intensity);
                 }
                 else if (context.Entity.GetType() == typeof(WasteWaterTreatmentPlant))

@@ -176,5 +176,59 @@ namespace FendaVia.Influx.Client
             return chart;
         }
 
+    
+
+        /// <summary>
+        /// Adds the rain of a rain area to a group of the chart (the given one, else the first one), on a
+        /// vertical axis of its own drawn from the top, so that it doesn't hide the group's main data.
+        /// </summary>
+        public static Chart AddRainInSecondaryAxis(this Chart chart, RainArea rainArea, RainIndicatorPeriod period = RainIndicatorPeriod.Intensity, ChartGroup chartGroup = null)
+        {
+            ValidationHelper.IsNotNull(chart);
+            if (rainArea == null)
+                return chart;
+
+            var group = chartGroup ?? chart.Groups.FirstOrDefault() ?? chart.CreateGroup();
+            var serie = group.CreateRainSerie(rainArea, period);
+            var axis = new ChartVerticalAxis { IsAutoScale = true, IsReverseAxis = true, QuantityId = serie.Quantity?.Id };
+            group.VerticalAxis.Add(axis);
+            serie.Serie.SetVerticalAxisIndex(group.VerticalAxis.Count - 1);
+
+            return chart;
+        }
+
+        /// <summary>
+        /// Adds the rain of a rain area in a small group of its own, above the other groups of the chart.
+        /// </summary>
+        public static Chart AddRainInTopGroup(this Chart chart, RainArea rainArea, RainIndicatorPeriod period = RainIndicatorPeriod.Intensity)
+        {
+            ValidationHelper.IsNotNull(chart);
+            if (rainArea == null)
+                return chart;
+
+            var group = new ChartGroup(chart.Context).SetSmallHeight();
+            chart.Groups.Insert(0, group);
+            group.CreateRainSerie(rainArea, period);
+            group.MainVerticalAxis.IsReverseAxis = true;
+
+            return chart;
+        }
+
+        private static (ChartSerie Serie, Quantity Quantity) CreateRainSerie(this ChartGroup group, RainArea rainArea, RainIndicatorPeriod period)
+        {
+            string indicatorName = period == RainIndicatorPeriod.Intensity
+                ? RainAreaIndicators.RainIntensityIndicator
+                : RainAreaIndicators.RainAccumulationIndicator;
+            TimeSpan? aggregationPeriod = period switch
+            {
+                RainIndicatorPeriod.Hour => TimeSpan.FromHours(1),
+                RainIndicatorPeriod.Day => TimeSpan.FromDays(1),
+                _ => null
+            };
+
+            var serie = group.CreateIndicator<RainArea>(indicatorName, rainArea, ChartSerieType.Column, aggregationPeriod: aggregationPeriod);
+            var quantity = group.Context.IndicatorManager.GetScalarIndicator<RainArea>(indicatorName).Quantity;
+            return (serie, quantity);
+        }
     }
 }

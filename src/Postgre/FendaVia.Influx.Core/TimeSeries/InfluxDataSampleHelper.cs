@@ -963,6 +963,42 @@ public static class InfluxDataSampleHelper
     }
     #endregion
 
+    /// <summary>
+    /// Applies a display scale and offset (value * scale + offset) to the values of the samples; missing samples are kept as they are.
+    /// </summary>
+    public static DataSample<double>[] ApplyDataScale(double dataScale, double dataOffset, DataSample<double>[] dataSamples)
+    {
+        return ApplyDataScale(dataScale, dataOffset, dataSamples, v => (v * dataScale) + dataOffset);
+    }
+
+    /// <summary>
+    /// Applies a display scale and offset to every cell of the spatial fields of the samples.
+    /// </summary>
+    public static DataSample<SpatialField>[] ApplyDataScale(double dataScale, double dataOffset, DataSample<SpatialField>[] dataSamples)
+    {
+        return ApplyDataScale(dataScale, dataOffset, dataSamples, v => v.Scale(dataScale, dataOffset));
+    }
+
+    /// <summary>
+    /// Applies a display scale and offset to both components of every vector of the samples.
+    /// </summary>
+    public static DataSample<SpatialVector2DField>[] ApplyDataScale(double dataScale, double dataOffset, DataSample<SpatialVector2DField>[] dataSamples)
+    {
+        return ApplyDataScale(dataScale, dataOffset, dataSamples, v => v.Scale(dataScale, dataOffset));
+    }
+
+    private static DataSample<TValue>[] ApplyDataScale<TValue>(double dataScale, double dataOffset, DataSample<TValue>[] dataSamples, Func<TValue, TValue> scale)
+    {
+        if (dataSamples == null || (dataScale == 1 && dataOffset == 0))
+        {
+            return dataSamples;
+        }
+
+        return dataSamples
+            .Select(ds => ds == null || ds.IsMissing || ds.Value == null ? ds : TransformSample(ds, scale(ds.Value)))
+            .ToArray();
+    }
+
     private class SynchronizeSeriesSamplesUsingForwardStepAggregator<TValue>
     {
         public List<DataSample<TValue>> OriginalData { get; set; } = null!;

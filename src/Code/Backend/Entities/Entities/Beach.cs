@@ -18,11 +18,11 @@ namespace FendaVia.Influx.Entities
         /// </summary>
         public Beach()
         {
-            IndicatorTimeSeriesReference = new ScalarTimeSeriesReference(true);
-            MeasuredEcoliTimeSeriesReference = new ScalarTimeSeriesReference(true);
-            ModeledEcoliTimeSeriesReference = new ScalarTimeSeriesReference(true);
-            MeasuredFecalColiformTimeSeriesReference = new ScalarTimeSeriesReference(true);
-            ModeledFecalColiformTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            IndicatorTimeSeriesReference = new ScalarTimeSeriesReference();
+            MeasuredEcoliTimeSeriesReference = new ScalarTimeSeriesReference();
+            ModeledEcoliTimeSeriesReference = new ScalarTimeSeriesReference();
+            MeasuredFecalColiformTimeSeriesReference = new ScalarTimeSeriesReference();
+            ModeledFecalColiformTimeSeriesReference = new ScalarTimeSeriesReference();
         }
 
         /// <summary>

@@ -20,10 +20,10 @@ namespace FendaVia.Influx.Entities
         {
             VolumeThresholds = new Collection<SensorThreshold>();
 
-            FlowTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            FlowTimeSeriesReference = new ScalarTimeSeriesReference();
             PumpedFlowTimeSeriesReference = new ScalarTimeSeriesReference(true);
-            IncommingFlowTimeSeriesReference = new ScalarTimeSeriesReference(true);
-            VolumeTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            IncommingFlowTimeSeriesReference = new ScalarTimeSeriesReference();
+            VolumeTimeSeriesReference = new ScalarTimeSeriesReference();
             StoragePercentageTimeSeriesReference = new ScalarTimeSeriesReference(true);
 
             PumpedFlowTimeSeries = new ScalarTimeSeries(

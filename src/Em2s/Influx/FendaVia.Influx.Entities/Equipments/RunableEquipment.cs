@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Entities
 
 		protected RunableEquipment()
         {
-            RunTimeSeriesReference = new ScalarTimeSeriesReference(true);
+            RunTimeSeriesReference = new ScalarTimeSeriesReference();
 
             AvailabilityTimeSeries = new ScalarTimeSeries(
                 CalculateAvailability);

@@ -205,6 +205,43 @@ public partial class StorageTank : Station, IThresholdColorScalable
         }
     }
 
+    private void PopulateMainChart(EntityDetails details, ClientCompositionContext context)
+    {
+        var chart = details.MainChart;
+        if (chart == null)
+        {
+            return;
+        }
+
+        var rainArea = context.HierarchyService.GetFirstAncestorUsingDefaultHierarchy<RainArea>(this);
+        if (rainArea != null)
+        {
+            var rainGroup = chart.CreateGroup().SetSmallHeight();
+            rainGroup.VerticalAxis.Clear();
+            chart.AddRainInSecondaryAxis(rainArea, chartGroup: rainGroup);
+        }
+
+        var volumeGroup = chart
+            .GetOrCreateGroup(context.QuantityService.GetQuantity(StandardQuantities.Volume))
+            .AddTimeSeries(VolumeTimeSeries)
+            .AddTimeSeries(ModelVolumeTimeSeries, ChartDataStyleType.Model)
+            .AddTimeSeries(ModelVolumeTimeSeries, ChartDataStyleType.Forecast);
+        if (MaximumVolume > 0)
+        {
+            volumeGroup.MainVerticalAxis.SetScale(0, MaximumVolume * 1.2);
+        }
+
+        chart.AddAnnotations(VolumeThresholds, StandardQuantities.Volume);
+
+        if (StoragePercentageTimeSeries != null || ModelStoragePercentageTimeSeries != null)
+        {
+            chart.GetOrCreateGroup(context.QuantityService.GetQuantity(StandardQuantities.Percent))
+                .AddTimeSeries(StoragePercentageTimeSeries)
+                .AddTimeSeries(ModelStoragePercentageTimeSeries, ChartDataStyleType.Model)
+                .AddTimeSeries(ModelStoragePercentageTimeSeries, ChartDataStyleType.Forecast);
+        }
+    }
+
     private void PopulateLevelMeterChart(LevelMeter levelMeter, EntityDetails details)
     {
         if (levelMeter != null)
