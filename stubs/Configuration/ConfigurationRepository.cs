@@ -304,7 +304,7 @@ namespace FendaVia.Em2s.Configuration
         }
 
         /// <summary>Saves the given entities (all when none given): runs each entity's saving hook, then validates every
-        /// entity of the version; returns the errors found.</summary>
+        /// entity of the version; returns the errors found (a hook that throws gives an error, the others still run).</summary>
         public IReadOnlyList<ObjectValidationError> SaveChanges(IEnumerable<EntityBase> toSave = null)
         {
             List<EntityBase> saving = (toSave ?? GetAll()).ToList();
@@ -313,11 +313,20 @@ namespace FendaVia.Em2s.Configuration
                 Update(entity);
             }
             var savingContext = new EntitySavingContext(this, ServiceProvider);
+            var saveErrors = new List<ObjectValidationError>();
             foreach (EntityBase entity in saving)
             {
-                entity.Save(savingContext);
+                try
+                {
+                    entity.Save(savingContext);
+                }
+                catch (Exception exception)
+                {
+                    saveErrors.Add(new ObjectValidationError(ObjectValidationErrorType.ApplicationError,
+                        $"Saving {entity.GetType().Name} '{entity.Name}' ({entity.Id}) failed: {exception.Message}", entity));
+                }
             }
-            return Validate();
+            return saveErrors.Concat(Validate()).ToList();
         }
 
         /// <summary>Validates every entity, on its own and within the version, then runs the version validators registered
@@ -329,8 +338,16 @@ namespace FendaVia.Em2s.Configuration
             foreach (EntityBase entity in GetAll())
             {
                 var context = new ObjectValidationContext(entity, versionStore, ServiceProvider);
-                entity.Validate((IObjectValidationContext)context);
-                entity.Validate((IConfigurationVersionObjectValidationContext)context);
+                try
+                {
+                    entity.Validate((IObjectValidationContext)context);
+                    entity.Validate((IConfigurationVersionObjectValidationContext)context);
+                }
+                catch (Exception exception)
+                {
+                    context.AddError(new ObjectValidationError(ObjectValidationErrorType.ValidationCriticalError,
+                        $"Validating {entity.GetType().Name} '{entity.Name}' ({entity.Id}) failed: {exception.Message}"));
+                }
                 errors.AddRange(context.Errors);
             }
             if (ServiceProvider?.TryGetService(typeof(IEnumerable<IConfigurationVersionValidator>)) is IEnumerable<IConfigurationVersionValidator> validators)
@@ -338,7 +355,15 @@ namespace FendaVia.Em2s.Configuration
                 var versionContext = new ConfigurationVersionValidationContext(versionStore, ServiceProvider);
                 foreach (IConfigurationVersionValidator validator in validators)
                 {
-                    validator.Validate(versionContext);
+                    try
+                    {
+                        validator.Validate(versionContext);
+                    }
+                    catch (Exception exception)
+                    {
+                        versionContext.AddError(new ObjectValidationError(ObjectValidationErrorType.ValidationCriticalError,
+                            $"The validator {validator.GetType().Name} failed: {exception.Message}"));
+                    }
                 }
                 errors.AddRange(versionContext.Errors);
             }

@@ -169,7 +169,7 @@ namespace FendaVia.Em2s
 
     /// <summary>A data connector: acquires the samples of the series it feeds.</summary>
     [DataContract(Namespace = "http://schemas.fendavia.com/em2s/1.0.0")]
-    public abstract partial class DataConnector : EntityBase
+    public abstract partial class DataConnector : Connector
     {
         [DataMember(EmitDefaultValue = false)]
         [ConfigurationPersistable]

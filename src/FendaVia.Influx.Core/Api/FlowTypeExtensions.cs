@@ -10,7 +10,7 @@ public static class FlowTypeExtensions
 {
     #region Public Methods and Operators
 
-    public static string GetColor(FlowType flowType)
+    public static string GetColor(this FlowType flowType)
     {
         switch (flowType)
         {

@@ -2,7 +2,7 @@ namespace FendaVia.Influx
 {
     public interface IWebHostService
     {
-        void Start(string name, WebHostConfiguration configuration);
+        void Start(string name, ApplicationConfiguration.InfluxWebHostConfiguration configuration);
 
         void Stop(string name);
     }

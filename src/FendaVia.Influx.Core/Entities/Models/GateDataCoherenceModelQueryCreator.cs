@@ -55,12 +55,12 @@ namespace FendaVia.Influx.Entities.Models
             Func<double, bool> closedCondition;
             switch (gate.OpeningDirection)
             {
-                case Em2s.Entities.Models.EntityModels.OpeningDirectionEnum.Upwards:
+                case OpeningDirectionEnum.Upwards:
                     openedCondition = InferiorCondition(gate.OrificeHeight - positionTolerance);
                     closedCondition = SuperiorCondition(gate.LowInvert + positionTolerance);
                     break;
 
-                case Em2s.Entities.Models.EntityModels.OpeningDirectionEnum.Downwards:
+                case OpeningDirectionEnum.Downwards:
                     openedCondition = SuperiorCondition(gate.LowInvert + positionTolerance);
                     closedCondition = InferiorCondition(gate.OrificeHeight - positionTolerance);
                     break;

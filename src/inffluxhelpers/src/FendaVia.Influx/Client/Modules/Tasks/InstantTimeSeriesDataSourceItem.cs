@@ -74,7 +74,7 @@ namespace FendaVia.Influx.Client
                     quantity = context.GetService<IQuantityService>().GetQuantity(standardQuantity);
                 }
 
-                if (this.Aggregation == AggregationFunction.Instant)
+                if (this.Aggregation == AggregationFunction.None)
                 {
                     var dataSample = await this.GetInstantDataSampleAsync(timeSeries, query.TimeContext.QueryTime).ConfigureAwait(false);
 
