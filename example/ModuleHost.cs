@@ -1,6 +1,7 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Configuration.Options;
+using FendaVia.Em2s.Data.Sql;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.Alarms;
 using FendaVia.Em2s.Metadata;
@@ -66,6 +67,8 @@ namespace FendaVia.Influx.Example
             Services.AddSingleton(Settings);
             Services.AddLogging();
             Services.AddEm2sConfigurator();
+            // The platform's own application entities.
+            ConfiguratorServiceCollectionExtensions.GetOrAddOptions(Services).RegisterObject(typeof(Lordetro.Em2s.Application.Entities.OrganizationalEntity));
             Services.AddEm2sTimeSeries();
             Services.AddEm2sAlarms();
             Services.AddEm2sAuthorization();
@@ -78,7 +81,23 @@ namespace FendaVia.Influx.Example
             Run("Initialize", m => m.Initialize(new EntityApplicationModuleInitializationContext(Services)));
             Run("OnInitialize", m => m.Initialize(new RuntimeInitializationContext(Services)));
             Run("Setup(Configuration)", m => m.Setup(new ConfigurationApplicationModuleSetup(Services)));
-            Run("Setup(Execution)", m => m.Setup(new ExecutionApplicationModuleSetup(Services)));
+            var executionSetup = new ExecutionApplicationModuleSetup(Services);
+            Run("Setup(Execution)", m => m.Setup(executionSetup));
+            RunPlatformStep("Time-series storage", () =>
+            {
+                // The installation's time-series storage: the module's managers over the SQL repositories of its database.
+                string connectionString = SqlConfiguration.GetConnectionStringWithDefaultFallback(Settings, "DefaultEm2sRepository");
+                executionSetup.AddInfluxTimeSeriesManager().UseInfluxSqlTimeSeriesRepositoryManager(options =>
+                {
+                    options.Double.ConnectionString = connectionString;
+                    options.Binary.ConnectionString = connectionString;
+                });
+                executionSetup.AddInfluxTimeSeriesForecastDataManager().UseInfluxTimeSeriesForecastDataRepositoryManager(options =>
+                {
+                    options.Double.ConnectionString = connectionString;
+                    options.Binary.ConnectionString = connectionString;
+                });
+            });
 
             Services.AddSingleton<FendaVia.Em2s.IServiceProvider>(sp => new ServiceProviderAdapter(sp));
             ServiceProvider = Services.BuildServiceProvider();
@@ -97,6 +116,10 @@ namespace FendaVia.Influx.Example
                     IReadOnlyList<EntityBase> entities = ConfigurationFile.Load(options);
                     IReadOnlyList<ObjectValidationError> errors = ServiceProvider.GetRequiredService<IConfigurationStartup>().Start(entities);
                     log($"Configuration: {entities.Count} entities loaded, {errors.Count} validation errors");
+                    foreach (ObjectValidationError error in errors)
+                    {
+                        log($"  {error.Type}: {error.Message}");
+                    }
                 });
             }
 

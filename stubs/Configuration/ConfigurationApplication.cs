@@ -98,7 +98,22 @@ namespace FendaVia.Em2s.Configuration.Options
             return model.Types.Select(t => t.ClrType)
                 .Where(t => !t.IsInterface && !t.ContainsGenericParameters && t.IsDefined(typeof(DataContractAttribute), false))
                 .Distinct()
+                .Where(HasValidDataContract)
                 .ToList();
+        }
+
+        /// <summary>False for a type whose data contract the serializer rejects (e.g. a base type without [DataContract]);
+        /// one such known type would make every read and write fail.</summary>
+        public static bool HasValidDataContract(Type type)
+        {
+            try
+            {
+                return new XsdDataContractExporter().CanExport(type);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public static DataContractSerializer CreateSerializer(IEnumerable<Type> knownTypes)

@@ -14,8 +14,6 @@ namespace FendaVia.Em2s.Configuration
 
         public IServiceCollection Services { get; }
 
-        public List<Type> ConfigurationVersionValidators { get; } = new List<Type>();
-
         public void RegisterService<TService, TImplementation>()
             where TService : class
             where TImplementation : class, TService
@@ -24,10 +22,10 @@ namespace FendaVia.Em2s.Configuration
             Services.AddSingleton<TService>(sp => sp.GetRequiredService<TImplementation>());
         }
 
-        public void RegisterConfigurationVersionValidator<TValidator>() where TValidator : class
+        /// <summary>Registers a validator that the configuration repository runs when it saves a version.</summary>
+        public void RegisterConfigurationVersionValidator<TValidator>() where TValidator : class, IConfigurationVersionValidator
         {
-            ConfigurationVersionValidators.Add(typeof(TValidator));
-            Services.AddTransient<TValidator>();
+            Services.AddTransient<IConfigurationVersionValidator, TValidator>();
         }
     }
 

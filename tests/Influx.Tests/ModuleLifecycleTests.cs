@@ -1,35 +1,48 @@
-using FendaVia.Em2s.Execution;
 using FendaVia.Influx.Example;
+using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace FendaVia.Influx.Tests
 {
     public class ModuleLifecycleTests
     {
-        private sealed class FailingStartModule : InfluxModule
+        private static bool ForWantOfSqlServer(Exception exception)
         {
-            public override void Starting(IExecutionApplicationModuleStartingContext context)
+            for (Exception e = exception; e != null; e = e.InnerException)
             {
-                throw new InvalidOperationException("no database");
+                if (e is SqlException)
+                {
+                    return true;
+                }
             }
+            return false;
         }
 
         [Fact]
-        public async Task HostRunsEveryStepInOrderAndGoesOnPastAFailingOne()
+        public async Task CoreModuleStartsOnTheShippedConfigurationAndCloses()
         {
             IConfiguration settings = new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory).AddJsonFile("appsettings.json").Build();
-            var host = new ModuleHost(settings, _ => { }, new[] { new FailingStartModule() });
+            var host = new ModuleHost(settings, _ => { });
 
-            await host.StartAsync();
+            await host.StartAsync(Path.Combine(AppContext.BaseDirectory, "Configuration.xml"));
+            var unresolved = host.Services
+                .Where(s => s.ServiceType.Assembly == typeof(InfluxModule).Assembly && !s.ServiceType.ContainsGenericParameters)
+                .Select(s => s.ServiceType)
+                .Where(t => { try { return host.ServiceProvider.GetService(t) == null; } catch (Exception e) { return !ForWantOfSqlServer(e); } })
+                .ToList();
             host.Close();
 
+            Assert.IsType<InfluxCoreModule>(Assert.Single(host.Modules));
             Assert.Equal(
-                new[] { "Environment", "Initialize", "OnInitialize", "Setup(Configuration)", "Setup(Execution)", "OnConfigureAuthorization",
-                        "OnPreConfigurePipeline", "OnConfigurePipeline", "Started(Configuration)", "OnConfigurationApplicationReady",
-                        "Loading", "Loaded", "Starting", "Started(Execution)", "OnRuntimeStartedAsync", "Closing", "OnApplicationShutdown" },
+                new[] { "Environment", "Initialize", "OnInitialize", "Setup(Configuration)", "Setup(Execution)", "Time-series storage", "Load configuration",
+                        "OnConfigureAuthorization", "OnPreConfigurePipeline", "OnConfigurePipeline", "Started(Configuration)",
+                        "OnConfigurationApplicationReady", "Loading", "Loaded", "Starting", "Started(Execution)",
+                        "OnRuntimeStartedAsync", "Closing", "OnApplicationShutdown" },
                 host.Steps.Select(s => s.Step));
-            Assert.IsType<InvalidOperationException>(host.Steps.Single(s => s.Error != null && s.Step == "Starting").Error);
+            Assert.All(host.Steps.Where(s => s.Error != null), s => Assert.True(ForWantOfSqlServer(s.Error), s.Error.ToString()));
+            Assert.Empty(unresolved);
         }
     }
 }

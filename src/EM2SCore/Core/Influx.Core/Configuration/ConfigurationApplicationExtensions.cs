@@ -142,8 +142,8 @@ namespace FendaVia.Em2s.Configuration
 			if (result.Length == 1)
 				return (T)(object)result.Single();
 			if (result.Length == 0)
-				throw new InvalidOperationException(StringHelper.FormatCurrentCulture(Em2sExtensionsResources.SingletonEntityDoesntExists, typeof(T).Name));
-			throw new InvalidOperationException(StringHelper.FormatCurrentCulture(Em2sExtensionsResources.SingletonEntityIsNotUnique, typeof(T).Name));
+				throw new InvalidOperationException(StringHelper.FormatCurrentCulture(Em2sExtensionsResources.SingletonEntityDoesntExists, typeof(T).Name, typeof(T).FullName));
+			throw new InvalidOperationException(StringHelper.FormatCurrentCulture(Em2sExtensionsResources.SingletonEntityIsNotUnique, typeof(T).Name, typeof(T).FullName));
 		}
 
 		public static bool CreateOrDeleteEmbeddedTimeSeries(this FendaVia.Influx.ScalarTimeSeriesReference timeSeriesReference, string name, bool createTimeSeries)
