@@ -1,6 +1,5 @@
 using FendaVia.Influx.Example;
 using Microsoft.Data.SqlClient;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -23,10 +22,7 @@ namespace FendaVia.Influx.Tests
         [Fact]
         public async Task CoreModuleStartsOnTheShippedConfigurationAndCloses()
         {
-            IConfiguration settings = new ConfigurationBuilder().SetBasePath(AppContext.BaseDirectory).AddJsonFile("appsettings.json").Build();
-            var host = new ModuleHost(settings, _ => { });
-
-            await host.StartAsync(Path.Combine(AppContext.BaseDirectory, "Configuration.xml"));
+            ModuleHost host = await ModuleHostRun.StartAsync(ModuleHostRun.ShippedConfiguration);
             var unresolved = host.Services
                 .Where(s => s.ServiceType.Assembly == typeof(InfluxModule).Assembly && !s.ServiceType.ContainsGenericParameters)
                 .Select(s => s.ServiceType)

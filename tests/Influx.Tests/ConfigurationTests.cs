@@ -1,0 +1,81 @@
+using FendaVia.Em2s.Configuration.Options;
+using FendaVia.Em2s.Metadata;
+using FendaVia.Influx.Entities;
+using FendaVia.Influx.Example;
+using FendaVia.Influx.Execution;
+using FendaVia.Influx.Hierarchies;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace FendaVia.Influx.Tests
+{
+    public class ConfigurationTests
+    {
+        [Fact]
+        public async Task ShippedConfigurationIsCompletedByTheModuleAtLoad()
+        {
+            ModuleHost host = await ModuleHostRun.StartAsync(ModuleHostRun.ShippedConfiguration);
+            try
+            {
+                var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
+                FlowMeter flowMeter = store.GetEntities<FlowMeter>().Single();
+
+                Assert.Null(host.Steps.Single(s => s.Step == "Load configuration").Error);
+                Assert.NotNull(flowMeter.HourlyVolumeTimeSeries);
+                Assert.NotNull(flowMeter.DailyVolumeTimeSeries);
+                Assert.Single(store.GetEntities<InfluxGlobalSettings>());
+                Assert.Equal("m3/s", host.ServiceProvider.GetRequiredService<IQuantityService>().GetQuantity(StandardQuantities.Flow).Unit.Mnemonic);
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public async Task DefaultHierarchyPutsTheSensorsUnderTheirArea()
+        {
+            ModuleHost host = await ModuleHostRun.StartAsync(ModuleHostRun.ShippedConfiguration);
+            try
+            {
+                var hierarchies = host.ServiceProvider.GetRequiredService<IHierarchyService>();
+
+                HierarchyNodeView area = Assert.Single(hierarchies.GetRootNodes(StandardHierarchies.Default));
+
+                Assert.Equal("North catchment", area.Name.ToString());
+                Assert.Equal(new[] { "Flow meter F1", "Rain gauge R1" }, area.Children.Select(c => c.Name.ToString()).OrderBy(n => n));
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public async Task RainGaugeWithoutPrecipitationSeriesIsReportedAtLoad()
+        {
+            ModuleHost host = await ModuleHostRun.StartAsync(ModuleHostRun.ShippedConfiguration);
+            string file = Path.GetTempFileName();
+            try
+            {
+                var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
+                var area = new GeographicArea { Name = "South catchment" };
+                ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known },
+                    new FendaVia.Em2s.EntityBase[] { area, new RainGaugeWithoutIndex { Name = "Rain gauge R2", Parent = area } });
+                host.Close();
+                var messages = new List<string>();
+                host = new ModuleHost(host.Settings, messages.Add);
+
+                await host.StartAsync(file);
+
+                Assert.Contains(messages, m => m.Contains("1 validation errors"));
+                Assert.Contains(messages, m => m.Contains("Precipitation time series"));
+            }
+            finally
+            {
+                host.Close();
+                File.Delete(file);
+            }
+        }
+    }
+}
