@@ -5,7 +5,6 @@ using FendaVia.Influx.Client;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using static FendaVia.Em2s.AuxiliaryEntityStore;
 
 namespace FendaVia.Influx.Entities
 {

@@ -4,10 +4,8 @@ using System.Text;
 using System.Threading;
 using Microsoft.Data.SqlClient;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Client;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Data.Sql;
-using FendaVia.Em2s.Server;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.Sql;
 

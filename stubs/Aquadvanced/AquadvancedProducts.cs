@@ -1,6 +1,6 @@
 // Stand-in for the maker's Aquadvanced products the module plugs into (pump and energy monitoring,
 // worksites, communication, WWTP simulation, model elements): the contracts the module's entities
-// implement and the services it replaces. Namespaces the module only imports hold one marker each.
+// implement and the services it replaces.
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;
@@ -61,14 +61,6 @@ namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities
     }
 }
 
-namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Waste.Entities
-{
-    /// <summary>Marker of the waste-water pump monitoring entities namespace (the module imports it only).</summary>
-    public static class WasteWaterEntities
-    {
-        public const string ProductName = "PumpAndEnergyMonitoring.Waste";
-    }
-}
 
 namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Services
 {
@@ -79,14 +71,6 @@ namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Services
     }
 }
 
-namespace Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared
-{
-    /// <summary>Marker of the shared pump and energy monitoring namespace (the module imports it only).</summary>
-    public static class PumpAndEnergyMonitoringShared
-    {
-        public const string ProductName = "PumpAndEnergyMonitoring";
-    }
-}
 
 namespace Lordetro.Aquadvanced.Worksites.Application.Management
 {
@@ -96,65 +80,9 @@ namespace Lordetro.Aquadvanced.Worksites.Application.Management
     }
 }
 
-namespace Lordetro.Aquadvanced.Communication.Entities
-{
-    /// <summary>Marker of the communication entities namespace (the module imports it only).</summary>
-    public static class CommunicationEntities
-    {
-        public const string ProductName = "Communication";
-    }
-}
 
-namespace Lordetro.Aquadvanced.Em2s.Community.Mediation
-{
-    /// <summary>Marker of the community mediation namespace (the module imports it only).</summary>
-    public static class CommunityMediation
-    {
-        public const string ProductName = "Community";
-    }
-}
 
-namespace Lordetro.Aquadvanced.Entities.Quantities.Maturation
-{
-    /// <summary>Marker of the maturation quantities namespace (the module imports it only).</summary>
-    public static class MaturationQuantities
-    {
-        public const string ProductName = "Maturation";
-    }
-}
 
-namespace Lordetro.Aquadvanced.ModelElements.Model.Wwtp.Simulation.Model.Hydraulic
-{
-    /// <summary>Marker of the WWTP hydraulic model elements namespace (the module imports it only).</summary>
-    public static class WwtpHydraulicModelElements
-    {
-        public const string ProductName = "WwtpHydraulic";
-    }
-}
 
-namespace Lordetro.Aquadvanced.ModelElements.Model.Wwtp.Simulation.Model.Hydraulic.Indicators
-{
-    /// <summary>Marker of the WWTP hydraulic indicators namespace (the module imports it only).</summary>
-    public static class WwtpHydraulicIndicators
-    {
-        public const string ProductName = "WwtpHydraulicIndicators";
-    }
-}
 
-namespace Lordetro.Aquadvanced.Simulation.Wwtp.Entities.TimeSeries
-{
-    /// <summary>Marker of the WWTP simulation time series namespace (the module imports it only).</summary>
-    public static class WwtpSimulationTimeSeries
-    {
-        public const string ProductName = "WwtpSimulation";
-    }
-}
 
-namespace Lordetro.Aquadvanced.Simulation.Wwtp.Services
-{
-    /// <summary>Marker of the WWTP simulation services namespace (the module imports it only).</summary>
-    public static class WwtpSimulationServices
-    {
-        public const string ProductName = "WwtpSimulationServices";
-    }
-}

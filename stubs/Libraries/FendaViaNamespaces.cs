@@ -1,6 +1,6 @@
 // Stand-in for the maker's FendaVia.Http and FendaVia.Configuration libraries. The module's files import
 // these namespaces (and those of the web UI resources and ISP libraries) but call nothing of them; each
-// namespace holds one small helper or marker so that it exists.
+// namespace holds one small helper so that it exists.
 using System.Net.Http;
 using YamlDotNet.Serialization;
 using YamlDotNet.Serialization.NamingConventions;
@@ -43,20 +43,4 @@ namespace FendaVia.Configuration
     }
 }
 
-namespace FendaVia.Resources.UI.Web
-{
-    /// <summary>Marker of the maker's web UI resources library namespace (the module imports it only).</summary>
-    public static class WebUIResourcesNamespace
-    {
-        public const string Name = "FendaVia.Resources.UI.Web";
-    }
-}
 
-namespace FendaVia.Isp.Entities.TimeSeries.SimulationRun
-{
-    /// <summary>Marker of the maker's ISP simulation-run series namespace (the module imports it only).</summary>
-    public static class SimulationRunNamespace
-    {
-        public const string Name = "FendaVia.Isp.Entities.TimeSeries.SimulationRun";
-    }
-}

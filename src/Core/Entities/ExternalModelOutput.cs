@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.ServiceModel.Configuration;
 using FendaVia.Em2s.IO;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;

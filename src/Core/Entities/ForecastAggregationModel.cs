@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.ServiceModel.Configuration;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.TimeSeries;

@@ -10,7 +10,6 @@ using FendaVia.Em2s.Hierarchies;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Events.CatchpitInlet;
 using FendaVia.Influx.Indicators;
-using FendaVia.Em2s.Client;
 using Lordetro.Em2s.Application;
 
 namespace FendaVia.Influx.Entities.CatchpitInlet

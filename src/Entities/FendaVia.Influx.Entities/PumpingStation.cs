@@ -11,7 +11,6 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.TimeSeries;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;
 using Lordetro.Em2s.Application.Configuration;
-using Lordetro.Em2s.Application.ServiceModel.Dtos.Forecast;
 using Lordetro.Em2s.Application.TimeSeries;
 using FendaVia.Influx.Client;
 using FendaVia.Em2s.Hierarchies;

@@ -1,5 +1,4 @@
 using FendaVia.Em2s;
-using FendaVia.Em2s.Geometries;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;

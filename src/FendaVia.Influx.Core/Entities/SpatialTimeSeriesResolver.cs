@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Core.Common;
-using FendaVia.Em2s.Core.Sql;
 using FendaVia.Em2s.TimeSeries;
 // ReSharper disable once RedundantUsingDirective
 using FendaVia.Em2s.TimeSeries.Sql;

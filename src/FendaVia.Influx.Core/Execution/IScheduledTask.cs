@@ -1,6 +1,5 @@
 using FendaVia.Influx.Entities.Models;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Business;
 
 namespace FendaVia.Influx.Execution
 {

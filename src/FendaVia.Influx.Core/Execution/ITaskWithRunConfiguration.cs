@@ -1,5 +1,4 @@
 using FendaVia.Em2s;
-using FendaVia.Em2s.Business;
 using FendaVia.Influx.Entities.Models;
 
 namespace FendaVia.Influx.Execution

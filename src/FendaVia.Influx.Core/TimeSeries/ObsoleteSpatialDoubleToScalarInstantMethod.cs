@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Core.Connectors;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Utils;
 using FendaVia.Em2s;

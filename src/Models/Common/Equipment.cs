@@ -1,5 +1,4 @@
 using FendaVia.Em2s;
-using FendaVia.Em2s.Common;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.TimeSeries;

@@ -1,5 +1,4 @@
 using FendaVia.Em2s;
-using FendaVia.Em2s.Spatial;
 using FendaVia.Influx.Entities.CatchpitInlet;
 using FendaVia.Influx.Hierarchies;
 using Lordetro.Em2s.Configuration.Services;

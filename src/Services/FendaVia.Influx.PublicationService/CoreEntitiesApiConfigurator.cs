@@ -1,5 +1,3 @@
-using FendaVia.Em2s.Application.BuildingBlocks.Entities;
-using FendaVia.Em2s.CommonInterfaces.Entities.Hydraulic;
 using FendaVia.Em2s.ServiceModel.Publication.Fluent;
 using FendaVia.Influx.Entities;
 using System;

@@ -1,6 +1,5 @@
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
-using Lordetro.Aquadvanced.Em2s.Community.Mediation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Em2s;
-using FendaVia.Resources.UI.Web;
 using Lordetro.Em2s.Application.Entities.Templating;
 using Lordetro.Em2s.Application.Hierarchy;
 using Lordetro.Em2s.Application.Reporting.Dynamic;

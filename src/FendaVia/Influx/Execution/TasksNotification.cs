@@ -5,7 +5,6 @@ using FendaVia.Diagnostics;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Connectors;
 using FendaVia.Em2s.Execution;
-using FendaVia.Em2s.Tasking;
 using FendaVia.Em2s.TimeSeries;
 
 namespace FendaVia.Influx.Execution;

@@ -2,7 +2,6 @@ using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Core.Common;
-using FendaVia.Em2s.Core.Sql;
 using FendaVia.Em2s.Data.Sql;
 using FendaVia.Influx.ApplicationConfiguration;
 using FendaVia.Influx.Execution;

@@ -1,15 +1,11 @@
 using FendaVia.Em2s;
-using FendaVia.Em2s.Application;
 using FendaVia.Em2s.Core;
-using FendaVia.Em2s.Core.Entities;
 using FendaVia.Em2s.Hierarchies;
 using FendaVia.Influx.Em2sExtensions.Hierarchies;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
-using Lordetro.Aquadvanced.Communication.Entities;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Shared.Services;
 using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Water.Entities;
-using Lordetro.Aquadvanced.PumpAndEnergyMonitoring.Waste.Entities;
 using Lordetro.Em2s.Application.Entities;
 using System;
 using System.Collections.Generic;

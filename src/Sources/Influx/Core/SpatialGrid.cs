@@ -1,4 +1,3 @@
-using FendaVia.Em2s.ComponentModel;
 using FendaVia.Em2s.Configuration;
 using System.Runtime.Serialization;
 using FendaVia.Influx.TimeSeries;

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Performance;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities.Models;
 using FendaVia.Influx.Entities.Models.HydraulicDiagnostic;

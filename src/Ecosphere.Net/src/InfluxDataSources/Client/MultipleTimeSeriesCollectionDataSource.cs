@@ -9,8 +9,6 @@ using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 
 using FendaVia.Em2s;
-using FendaVia.Em2s.Management;
-using FendaVia.Em2s.Management.Services.Dto;
 using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
 

@@ -1,6 +1,5 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Infrastructure;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Execution.Containers.DataContainerCriteria;

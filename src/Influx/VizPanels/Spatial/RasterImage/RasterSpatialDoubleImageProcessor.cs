@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using FendaVia.Influx.Utils.Png;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Spatial;
 using FendaVia.Em2s.TimeSeries;
 
 namespace FendaVia.Influx.Spatial;

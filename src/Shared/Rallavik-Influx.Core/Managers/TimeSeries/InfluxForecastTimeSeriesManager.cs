@@ -1,7 +1,6 @@
 using Force.DeepCloner;
 using Lordetro.Em2s.Bus;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Core.Measures;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.DataContainers;
 using FendaVia.Em2s.TimeSeries.ForecastData;

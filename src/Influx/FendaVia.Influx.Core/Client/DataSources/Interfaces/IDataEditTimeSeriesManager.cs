@@ -1,5 +1,4 @@
 using Lordetro.Em2s.Application.TimeSeries;
-using Lordetro.Em2s.Application.Web.API.Abstractions.Unit.Extensions;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.TimeSeries;
 

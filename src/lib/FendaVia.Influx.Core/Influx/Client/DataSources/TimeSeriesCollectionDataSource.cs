@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Xml.Linq;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Metadata;
-using FendaVia.Em2s.Serialization;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client.DataSources;
 using FendaVia.Em2s;
