@@ -1,0 +1,32 @@
+using FendaVia.Influx.Example;
+using FendaVia.Influx.Execution;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace FendaVia.Influx.Tests
+{
+    public class TaskSchedulingTests
+    {
+        [Fact]
+        public async Task TaskManagerRunsTheTasksTheModuleScheduled()
+        {
+            ModuleHost host = await ModuleHostRun.StartAsync(ModuleHostRun.ShippedConfiguration);
+            try
+            {
+                var taskManager = host.ServiceProvider.GetRequiredService<ITaskManager>();
+
+                taskManager.Start();
+                string[] names = taskManager.GetTasks().Select(t => t.Name).ToArray();
+                taskManager.Stop();
+
+                // The purge strategy, the alerts, the time-series synchronization and the signal duration invalidation.
+                Assert.Equal(4, names.Length);
+                Assert.Contains("Purge", names);
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+    }
+}
