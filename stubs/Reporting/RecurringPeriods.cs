@@ -53,6 +53,7 @@ namespace FendaVia.Em2s
     }
 
     /// <summary>Periods of a fixed length, aligned on midnight, shifted by an offset.</summary>
+    [DataContract(Namespace = "http://schemas.fendavia.com/em2s/1.0.0")]
     public abstract partial class FixedLengthRecurringPeriod : RecurringPeriod
     {
         protected abstract TimeSpan Length { get; }
