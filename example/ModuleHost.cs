@@ -31,14 +31,14 @@ namespace FendaVia.Influx.Example
         private readonly Action<string> log;
         private readonly List<InfluxModule> modules;
 
-        /// <param name="modules">The modules to run; by default each module class of the Influx assembly.</param>
-        public ModuleHost(IConfiguration settings, Action<string> log, IEnumerable<InfluxModule> modules = null)
+        /// <summary>Creates each module class of the Influx assembly.</summary>
+        public ModuleHost(IConfiguration settings, Action<string> log)
         {
             Settings = settings;
             this.log = log;
-            this.modules = (modules ?? typeof(InfluxModule).Assembly.GetTypes()
+            modules = typeof(InfluxModule).Assembly.GetTypes()
                 .Where(t => typeof(InfluxModule).IsAssignableFrom(t) && !t.IsAbstract)
-                .Select(t => (InfluxModule)Activator.CreateInstance(t)))
+                .Select(t => (InfluxModule)Activator.CreateInstance(t))
                 .ToList();
         }
 
