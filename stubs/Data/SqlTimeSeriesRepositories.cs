@@ -191,6 +191,39 @@ namespace FendaVia.Em2s.TimeSeries.Sql
 
         protected SqlCommandBuilder NewBuilder() => new SqlCommandBuilder(provider);
 
+        /// <summary>Replaces the row of <paramref name="keyColumn"/> = <paramref name="key"/> at the sample's time
+        /// (delete then insert, in the given transaction).</summary>
+        protected async Task ReplaceSampleAsync(DbConnection connection, DbTransaction transaction, string table, string keyColumn, int key, DataSample<TValue> sample, CancellationToken cancellationToken)
+        {
+            using (SqlCommandBuilder builder = NewBuilder())
+            {
+                builder.WriteKeyword("DELETE FROM");
+                builder.WriteTable(table);
+                builder.WriteKeyword("WHERE");
+                builder.WriteColumn(keyColumn);
+                builder.WriteOperator("=");
+                builder.WriteParameter("key", DbType.Int32, key);
+                builder.WriteOperator("AND");
+                builder.WriteColumn("time");
+                builder.WriteOperator("=");
+                builder.WriteParameter("time", DbType.DateTime2, sample.Time);
+                using DbCommand delete = CreateCommand(connection, builder);
+                delete.Transaction = transaction;
+                await delete.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
+            }
+            var insert = new SqlInsertCommandBuilder(table);
+            insert.Values.Add(new SqlColumnValue(keyColumn, DbType.Int32, key));
+            foreach (SqlColumnValue column in SampleColumns(sample))
+            {
+                insert.Values.Add(column);
+            }
+            using DbCommand command = insert.Build(SqlClientFactory.Instance, true);
+            command.Connection = connection;
+            command.Transaction = transaction;
+            await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
+        }
+
+
         /// <summary>The id of the series instance in the container; created when <paramref name="create"/> is set.</summary>
         protected async Task<int?> GetInstanceIdAsync(DbConnection connection, TimeSeriesDataContainer dataContainer, ITimeSeries timeSeries, bool create, CancellationToken cancellationToken)
         {
@@ -398,32 +431,7 @@ namespace FendaVia.Em2s.TimeSeries.Sql
             using DbTransaction transaction = await connection.BeginTransactionAsync(cancellationToken).ConfigureAwait(false);
             foreach (DataSample<TValue> sample in dataSamples)
             {
-                using (SqlCommandBuilder builder = NewBuilder())
-                {
-                    builder.WriteKeyword("DELETE FROM");
-                    builder.WriteTable(TableName);
-                    builder.WriteKeyword("WHERE");
-                    builder.WriteColumn("InstanceId");
-                    builder.WriteOperator("=");
-                    builder.WriteParameter("instanceId", DbType.Int32, instanceId);
-                    builder.WriteOperator("AND");
-                    builder.WriteColumn("time");
-                    builder.WriteOperator("=");
-                    builder.WriteParameter("time", DbType.DateTime2, sample.Time);
-                    using DbCommand delete = CreateCommand(connection, builder);
-                    delete.Transaction = transaction;
-                    await delete.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
-                }
-                var insert = new SqlInsertCommandBuilder(TableName);
-                insert.Values.Add(new SqlColumnValue("InstanceId", DbType.Int32, instanceId));
-                foreach (SqlColumnValue column in SampleColumns(sample))
-                {
-                    insert.Values.Add(column);
-                }
-                using DbCommand command = insert.Build(SqlClientFactory.Instance, true);
-                command.Connection = connection;
-                command.Transaction = transaction;
-                await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
+                await ReplaceSampleAsync(connection, transaction, TableName, "InstanceId", instanceId, sample, cancellationToken).ConfigureAwait(false);
             }
             await transaction.CommitAsync(cancellationToken).ConfigureAwait(false);
         }
@@ -615,32 +623,7 @@ namespace FendaVia.Em2s.TimeSeries.ForecastData.Sql
             int forecastId = (await GetForecastIdAsync(connection, transaction, dataContainer, timeSeries, forecastDataSamples.Forecast.Time, true, cancellationToken).ConfigureAwait(false)).Value;
             foreach (DataSample<TValue> sample in forecastDataSamples.DataSamples)
             {
-                using (SqlCommandBuilder builder = NewBuilder())
-                {
-                    builder.WriteKeyword("DELETE FROM");
-                    builder.WriteTable(SampleTableName);
-                    builder.WriteKeyword("WHERE");
-                    builder.WriteColumn("ForecastId");
-                    builder.WriteOperator("=");
-                    builder.WriteParameter("forecastId", DbType.Int32, forecastId);
-                    builder.WriteOperator("AND");
-                    builder.WriteColumn("time");
-                    builder.WriteOperator("=");
-                    builder.WriteParameter("time", DbType.DateTime2, sample.Time);
-                    using DbCommand delete = CreateCommand(connection, builder);
-                    delete.Transaction = transaction;
-                    await delete.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
-                }
-                var insert = new SqlInsertCommandBuilder(SampleTableName);
-                insert.Values.Add(new SqlColumnValue("ForecastId", DbType.Int32, forecastId));
-                foreach (SqlColumnValue column in SampleColumns(sample))
-                {
-                    insert.Values.Add(column);
-                }
-                using DbCommand command = insert.Build(SqlClientFactory.Instance, true);
-                command.Connection = connection;
-                command.Transaction = transaction;
-                await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
+                await ReplaceSampleAsync(connection, transaction, SampleTableName, "ForecastId", forecastId, sample, cancellationToken).ConfigureAwait(false);
             }
             await transaction.CommitAsync(cancellationToken).ConfigureAwait(false);
         }
