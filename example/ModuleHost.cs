@@ -1,6 +1,9 @@
+using System.Diagnostics;
+using Em2s.Stubs.SqlServer;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Configuration.Options;
+using FendaVia.Em2s.Diagnostics;
 using FendaVia.Em2s.Data.Sql;
 using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.Alarms;
@@ -28,14 +31,18 @@ namespace FendaVia.Influx.Example
     /// </summary>
     public sealed class ModuleHost
     {
+        private static readonly object DatabaseLock = new object();
+        private static SqlServerReplacement database;
         private readonly Action<string> log;
         private readonly List<InfluxModule> modules;
+        private readonly LogTraceListener traceListener;
 
         /// <summary>Creates each module class of the Influx assembly.</summary>
         public ModuleHost(IConfiguration settings, Action<string> log)
         {
             Settings = settings;
             this.log = log;
+            traceListener = new LogTraceListener(log);
             modules = typeof(InfluxModule).Assembly.GetTypes()
                 .Where(t => typeof(InfluxModule).IsAssignableFrom(t) && !t.IsAbstract)
                 .Select(t => (InfluxModule)Activator.CreateInstance(t))
@@ -63,6 +70,9 @@ namespace FendaVia.Influx.Example
                 Settings.GetSection("Influx").Bind(influxConfiguration);
                 InfluxEnvironment.InitializeConfiguration(ApplicationInstanceMode.Execution, influxConfiguration, Settings);
             });
+            // The module's traces (warnings and errors), so that a task that fails says why.
+            TraceSources.GetOrCreate(typeof(InfluxModule).Namespace).Listeners.Add(traceListener);
+            RunPlatformStep("SQL Server replacement", StartDatabase);
 
             Services.AddSingleton(Settings);
             Services.AddLogging();
@@ -144,6 +154,30 @@ namespace FendaVia.Influx.Example
             Run("Closing", m => m.Closing(context));
             Run("OnApplicationShutdown", m => m.ApplicationShutdown(new ApplicationShutdownContext(ServiceProvider)));
             (ServiceProvider as IDisposable)?.Dispose();
+            TraceSources.GetOrCreate(typeof(InfluxModule).Namespace).Listeners.Remove(traceListener);
+        }
+
+        /// <summary>
+        /// Starts the replacement of SQL Server (once a process, on the port of the settings) that serves the module's
+        /// database; a database that doesn't exist yet is created from the platform's and the module's schemas.
+        /// </summary>
+        private void StartDatabase()
+        {
+            lock (DatabaseLock)
+            {
+                if (database != null)
+                {
+                    return;
+                }
+                IConfigurationSection section = Settings.GetSection("SqlServerReplacement");
+                string directory = section["DatabaseDirectory"] ?? InfluxEnvironment.DataDirectory;
+                string[] schemas =
+                {
+                    Path.Combine(AppContext.BaseDirectory, "SqlServer", "Em2s.sql"),
+                    Path.Combine(AppContext.BaseDirectory, "Data", "Influx.sql"),
+                };
+                database = SqlServerReplacement.Start(directory, section.GetValue<int>("Port"), schemas, log);
+            }
         }
 
         private void RunPlatformStep(string step, Action action)
@@ -181,6 +215,35 @@ namespace FendaVia.Influx.Example
             {
                 log($"{module.GetType().Name}: {step} failed: {e.GetType().Name}: {e.Message}");
                 Steps.Add((step, e));
+            }
+        }
+
+        /// <summary>Writes the traces of the module to the host's log.</summary>
+        private sealed class LogTraceListener : TraceListener
+        {
+            private readonly Action<string> log;
+
+            public LogTraceListener(Action<string> log)
+            {
+                this.log = log;
+                Filter = new EventTypeFilter(SourceLevels.Warning);
+            }
+
+            public override void Write(string message) => log(message);
+
+            public override void WriteLine(string message) => log(message);
+
+            public override void TraceEvent(TraceEventCache eventCache, string source, TraceEventType eventType, int id, string message)
+            {
+                if (Filter == null || Filter.ShouldTrace(eventCache, source, eventType, id, message, null, null, null))
+                {
+                    log($"{source} {eventType}: {message}");
+                }
+            }
+
+            public override void TraceEvent(TraceEventCache eventCache, string source, TraceEventType eventType, int id, string format, params object[] args)
+            {
+                TraceEvent(eventCache, source, eventType, id, args == null || args.Length == 0 ? format : string.Format(format, args));
             }
         }
     }

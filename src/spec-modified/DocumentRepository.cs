@@ -82,17 +82,6 @@ public class DocumentRepository : IDocumentRepository
                        Id = document.Id
                      };
         repository.Document.Add(dbDocument);
-
-        // Handle document / object link if object id is not null.
-        if (document.ObjectId.HasValue)
-        {
-          var dbDocumentObject = new DocumentObjectDatabase
-                                 {
-                                   DocumentId = document.Id,
-                                   ObjectId = document.ObjectId.Value
-                                 };
-          repository.DocumentObject.Add(dbDocumentObject);
-        }
       }
 
       dbDocument.SiteId = SiteApplicationId;

@@ -1,5 +1,4 @@
 using FendaVia.Influx.Example;
-using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -7,18 +6,6 @@ namespace FendaVia.Influx.Tests
 {
     public class ModuleLifecycleTests
     {
-        private static bool ForWantOfSqlServer(Exception exception)
-        {
-            for (Exception e = exception; e != null; e = e.InnerException)
-            {
-                if (e is SqlException)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         [Fact]
         public async Task CoreModuleStartsOnTheShippedConfigurationAndCloses()
         {
@@ -26,18 +13,18 @@ namespace FendaVia.Influx.Tests
             var unresolved = host.Services
                 .Where(s => s.ServiceType.Assembly == typeof(InfluxModule).Assembly && !s.ServiceType.ContainsGenericParameters)
                 .Select(s => s.ServiceType)
-                .Where(t => { try { return host.ServiceProvider.GetService(t) == null; } catch (Exception e) { return !ForWantOfSqlServer(e); } })
+                .Where(t => { try { return host.ServiceProvider.GetService(t) == null; } catch (Exception) { return true; } })
                 .ToList();
             host.Close();
 
             Assert.IsType<InfluxCoreModule>(Assert.Single(host.Modules));
             Assert.Equal(
-                new[] { "Environment", "Initialize", "OnInitialize", "Setup(Configuration)", "Setup(Execution)", "Time-series storage", "Load configuration",
-                        "OnConfigureAuthorization", "OnPreConfigurePipeline", "OnConfigurePipeline", "Started(Configuration)",
-                        "OnConfigurationApplicationReady", "Loading", "Loaded", "Starting", "Started(Execution)",
+                new[] { "Environment", "SQL Server replacement", "Initialize", "OnInitialize", "Setup(Configuration)", "Setup(Execution)",
+                        "Time-series storage", "Load configuration", "OnConfigureAuthorization", "OnPreConfigurePipeline", "OnConfigurePipeline",
+                        "Started(Configuration)", "OnConfigurationApplicationReady", "Loading", "Loaded", "Starting", "Started(Execution)",
                         "OnRuntimeStartedAsync", "Closing", "OnApplicationShutdown" },
                 host.Steps.Select(s => s.Step));
-            Assert.All(host.Steps.Where(s => s.Error != null), s => Assert.True(ForWantOfSqlServer(s.Error), s.Error.ToString()));
+            Assert.All(host.Steps, s => Assert.True(s.Error == null, s.Error?.ToString()));
             Assert.Empty(unresolved);
         }
     }

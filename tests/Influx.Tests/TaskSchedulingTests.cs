@@ -15,9 +15,8 @@ namespace FendaVia.Influx.Tests
             {
                 var taskManager = host.ServiceProvider.GetRequiredService<ITaskManager>();
 
-                taskManager.Start();
+                // Started(Execution) started it.
                 string[] names = taskManager.GetTasks().Select(t => t.Name).ToArray();
-                taskManager.Stop();
 
                 // The purge strategy, the alerts, the time-series synchronization and the signal duration invalidation.
                 Assert.Equal(4, names.Length);
