@@ -12,6 +12,7 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.Runtime;
 using FendaVia.Influx.ApplicationConfiguration;
 using FendaVia.Influx.Execution;
+using FendaVia.Influx.Module;
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.Configuration.Abstractions;
 using Lordetro.Em2s.Application.Configurator;
@@ -77,8 +78,10 @@ namespace FendaVia.Influx.Example
             Services.AddSingleton(Settings);
             Services.AddLogging();
             Services.AddEm2sConfigurator();
-            // The platform's own application entities.
-            ConfiguratorServiceCollectionExtensions.GetOrAddOptions(Services).RegisterObject(typeof(Lordetro.Em2s.Application.Entities.OrganizationalEntity));
+            // The platform's own application entities, and those of the maker's other products installed beside the module.
+            Em2sConfiguratorFeatureOptions configurator = ConfiguratorServiceCollectionExtensions.GetOrAddOptions(Services);
+            configurator.RegisterObject(typeof(Lordetro.Em2s.Application.Entities.OrganizationalEntity));
+            configurator.RegisterObjectEntitiesFromAssembly(typeof(Lordetro.Aquadvanced.Models.SewerNetworkModel).Assembly);
             Services.AddEm2sTimeSeries();
             Services.AddEm2sAlarms();
             Services.AddEm2sAuthorization();
