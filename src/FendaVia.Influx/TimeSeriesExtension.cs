@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
@@ -77,11 +78,34 @@ public static class TimeSeriesExtension
         return AsyncHelper.RunSynchronously(() => TimeSeriesExtensionAsync.GetBestValidDataSamplesAsync(timeSeries, startTime, endTime, includePrevious, options));
     }
 
+    /// <summary>
+    /// Gets the best valid samples of the range; with <paramref name="alsoGetDataSampleBeforeAndAfterRange"/>, the last
+    /// valid sample before the range and the first one after it are included too.
+    /// </summary>
     public static DataSample<T>[] GetBestValidDataSamples<T>(this TimeSeriesBase<T> timeSeries,
-        DateTime startTime, DateTime endTime, bool includePrevious, bool loadMultipleForecasts, TimeSpan maximumLookupPeriod,
+        DateTime startTime, DateTime endTime, bool includePrevious, bool alsoGetDataSampleBeforeAndAfterRange, TimeSpan maximumLookupPeriod,
         TimeSeriesExtensionQueryFlags options = TimeSeriesExtensionQueryFlags.Empty)
     {
-        return AsyncHelper.RunSynchronously(() => TimeSeriesExtensionAsync.GetBestValidDataSamplesAsync(timeSeries, startTime, endTime, includePrevious, loadMultipleForecasts, maximumLookupPeriod, options));
+        return AsyncHelper.RunSynchronously(async () =>
+        {
+            var samples = (await TimeSeriesExtensionAsync.GetBestValidDataSamplesAsync(timeSeries, startTime, endTime, includePrevious, false, maximumLookupPeriod, options).ConfigureAwait(false)).ToList();
+            if (alsoGetDataSampleBeforeAndAfterRange)
+            {
+                var before = await timeSeries.GetDataSampleAsync(new InstantTimeSeriesQuery(startTime.AddSeconds(-1)) { IsValid = true, IsMissing = false }).ConfigureAwait(false);
+                if (before != null && (samples.Count == 0 || before.Time < samples[0].Time))
+                {
+                    samples.Insert(0, before);
+                }
+
+                var after = await timeSeries.GetDataSampleAsync(new InstantTimeSeriesQuery(endTime.AddSeconds(1)) { IsValid = true, IsMissing = false, AfterTime = true }).ConfigureAwait(false);
+                if (after != null && (samples.Count == 0 || after.Time > samples[samples.Count - 1].Time))
+                {
+                    samples.Add(after);
+                }
+            }
+
+            return samples.ToArray();
+        });
     }
 
     public static DataSample<T>[] GetHindcastAndForecastDataSamples<T>(this TimeSeriesBase<T> timeSeries,

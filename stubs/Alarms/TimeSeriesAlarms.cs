@@ -1,8 +1,10 @@
 // Stand-in for the Em2s platform's alarm definitions on scalar time series (FendaVia.Em2s.TimeSeries):
-// an alarm raised when its conditions on the series' values are met.
+// an alarm raised when its conditions on the series' values are met, evaluated when samples are saved.
 using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
 using FendaVia.Em2s.Alarms;
+using FendaVia.Em2s.Execution;
+using Lordetro.Em2s.Bus;
 
 namespace FendaVia.Em2s.TimeSeries
 {
@@ -62,5 +64,53 @@ namespace FendaVia.Em2s.TimeSeries
 
         /// <summary>True when the value meets every condition (and there is at least one).</summary>
         public bool IsVerified(double value) => Conditions?.Count > 0 && Conditions.All(c => c != null && c.IsVerified(value));
+    }
+
+    /// <summary>
+    /// Evaluates the alarms of the scalar series whose samples were saved in the default data container: from the first
+    /// saved time on, each valid sample that meets an alarm's conditions raises it (at that sample's time) and each one that
+    /// does not ends it.
+    /// </summary>
+    public partial class TimeSeriesAlarmEvaluator : IInternalEventHandler<IScalarTimeSeriesDataSamplesSaved>
+    {
+        private readonly IEntityStore entityStore;
+        private readonly AlarmManager alarmManager;
+
+        public TimeSeriesAlarmEvaluator(IEntityStore entityStore, AlarmManager alarmManager)
+        {
+            this.entityStore = entityStore;
+            this.alarmManager = alarmManager;
+        }
+
+        public async Task HandleAsync(IInternalEventReceptionContext<IScalarTimeSeriesDataSamplesSaved> context, CancellationToken cancellationToken = default)
+        {
+            if (context.Event.TimeSeriesDataContainerInfo != null && context.Event.TimeSeriesDataContainerInfo.Id != TimeSeriesDataContainer.DefaultId)
+            {
+                return;
+            }
+            foreach (SavedTimeSeriesDataSamplesInfo saved in context.Event.SavedDataSamples.Where(s => s.Times.Count > 0))
+            {
+                if (entityStore.FindEntity(saved.TimeSeriesId) is not TimeSeriesBase<double> series || series.Alarms.Count == 0)
+                {
+                    continue;
+                }
+                IReadOnlyList<DataSample<double>> samples = await series
+                    .GetDataSamplesAsync(new IntervalTimeSeriesQuery(saved.Times.Min(), DateTimeHelper.UtcMaxValueInSeconds), cancellationToken).ConfigureAwait(false);
+                foreach (DataSample<double> sample in samples.Where(s => !s.IsMissing && s.IsValid))
+                {
+                    foreach (ScalarTimeSeriesAlarm alarm in series.Alarms.Where(a => a != null))
+                    {
+                        if (alarm.IsVerified(sample.Value))
+                        {
+                            alarmManager.Raise(alarm, sample.Time);
+                        }
+                        else
+                        {
+                            alarmManager.End(alarm, sample.Time);
+                        }
+                    }
+                }
+            }
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace FendaVia.Em2s.Execution
     {
         public List<InputTimeSeriesComputeInterval> TimeSeries { get; } = new List<InputTimeSeriesComputeInterval>();
 
-        /// <summary>Also computes the periods of periodic methods that end after the requested end.</summary>
+        /// <summary>Also computes the periods of periodic methods that are still running (end after now).</summary>
         public bool ComputeLastIncompletePeriods { get; set; } = true;
 
         public override IEnumerable<InputTimeSeriesComputeInterval> GetIntervals() => TimeSeries;
@@ -133,8 +133,7 @@ namespace FendaVia.Em2s.Execution
             }
             var results = new ComputeResults();
             TimeSeriesDependencies dependencies = BuildDependencies();
-            List<InputTimeSeriesComputeInterval> requests = options.GetIntervals().Where(i => i.TimeSeries.IsComputed && !i.TimeSeries.IsDisabled).ToList();
-            List<InputTimeSeriesComputeInterval> ordered = Order(requests, dependencies);
+            List<InputTimeSeriesComputeInterval> ordered = Plan(options.GetIntervals().ToList(), dependencies);
             for (int index = 0; index < ordered.Count; index++)
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -176,37 +175,141 @@ namespace FendaVia.Em2s.Execution
             return dependencies;
         }
 
-        /// <summary>Puts each requested series after the requested series it reads (cycles keep the request order).</summary>
-        private static List<InputTimeSeriesComputeInterval> Order(List<InputTimeSeriesComputeInterval> requests, TimeSeriesDependencies dependencies)
+        /// <summary>
+        /// What to compute, inputs first: the requested series that are computed, over their intervals, and every computed
+        /// series that depends on a requested one (directly or through others), over the instants and periods that the
+        /// changes of its inputs touch. Disabled series are left out, and so is what depends only on them.
+        /// </summary>
+        private List<InputTimeSeriesComputeInterval> Plan(List<InputTimeSeriesComputeInterval> requests, TimeSeriesDependencies dependencies)
         {
-            var result = new List<InputTimeSeriesComputeInterval>();
-            var visiting = new HashSet<TimeSeriesBase>();
-            var done = new HashSet<InputTimeSeriesComputeInterval>();
-            void Visit(InputTimeSeriesComputeInterval request)
+            var dependents = new Dictionary<TimeSeriesBase, List<TimeSeriesBase>>();
+            foreach (KeyValuePair<TimeSeriesBase, HashSet<TimeSeriesBase>> target in dependencies.Inputs)
             {
-                if (done.Contains(request) || !visiting.Add(request.TimeSeries))
+                foreach (TimeSeriesBase input in target.Value)
+                {
+                    if (!dependents.TryGetValue(input, out List<TimeSeriesBase> list))
+                    {
+                        list = new List<TimeSeriesBase>();
+                        dependents[input] = list;
+                    }
+                    list.Add(target.Key);
+                }
+            }
+
+            // The requested intervals, one per series.
+            var requested = new Dictionary<TimeSeriesBase, (DateTime Start, DateTime End)>();
+            foreach (InputTimeSeriesComputeInterval request in requests)
+            {
+                requested[request.TimeSeries] = requested.TryGetValue(request.TimeSeries, out var known)
+                    ? (Min(known.Start, request.StartTime), Max(known.End, request.EndTime))
+                    : (request.StartTime, request.EndTime);
+            }
+
+            // Every series reached from a requested one through its dependents, inputs before the series that read them.
+            var affected = new List<TimeSeriesBase>();
+            var done = new HashSet<TimeSeriesBase>();
+            var visiting = new HashSet<TimeSeriesBase>();
+            void Visit(TimeSeriesBase series)
+            {
+                if (done.Contains(series) || !visiting.Add(series))
                 {
                     return;
                 }
-                foreach (TimeSeriesBase input in dependencies.GetInputs(request.TimeSeries))
+                if (dependents.TryGetValue(series, out List<TimeSeriesBase> readers))
                 {
-                    foreach (InputTimeSeriesComputeInterval inputRequest in requests.Where(r => r.TimeSeries == input))
+                    foreach (TimeSeriesBase reader in readers)
                     {
-                        Visit(inputRequest);
+                        Visit(reader);
                     }
                 }
-                visiting.Remove(request.TimeSeries);
-                if (done.Add(request))
+                visiting.Remove(series);
+                done.Add(series);
+                affected.Add(series);
+            }
+            foreach (TimeSeriesBase series in requested.Keys)
+            {
+                Visit(series);
+            }
+            affected.Reverse();
+
+            // The interval each series changes over, from its request and the changes of its inputs.
+            var changed = new Dictionary<TimeSeriesBase, (DateTime Start, DateTime End)>();
+            var plan = new List<InputTimeSeriesComputeInterval>();
+            foreach (TimeSeriesBase series in affected)
+            {
+                (DateTime Start, DateTime End)? interval = requested.TryGetValue(series, out var own) ? own : null;
+                bool computable = series.IsComputed && !series.IsDisabled;
+                if (computable)
                 {
-                    result.Add(request);
+                    foreach (TimeSeriesBase input in dependencies.GetInputs(series))
+                    {
+                        if (changed.TryGetValue(input, out var inputChange))
+                        {
+                            (DateTime Start, DateTime End)? touched = Touched(series.UntypedComputeMethod, input, inputChange.Start, inputChange.End);
+                            if (touched.HasValue)
+                            {
+                                interval = interval.HasValue
+                                    ? (Min(interval.Value.Start, touched.Value.Start), Max(interval.Value.End, touched.Value.End))
+                                    : touched;
+                            }
+                        }
+                    }
+                }
+                if (!interval.HasValue || (!computable && !requested.ContainsKey(series)))
+                {
+                    continue;
+                }
+                if (computable)
+                {
+                    plan.Add(new InputTimeSeriesComputeInterval(series, interval.Value.Start, interval.Value.End));
+                    changed[series] = series.UntypedComputeMethod.IsPeriodic ? OutputTimes((IPeriodicComputeMethod)series.UntypedComputeMethod, interval.Value) : interval.Value;
+                }
+                else if (!series.IsDisabled)
+                {
+                    changed[series] = interval.Value;
                 }
             }
-            foreach (InputTimeSeriesComputeInterval request in requests)
-            {
-                Visit(request);
-            }
-            return result;
+            return plan;
         }
+
+        /// <summary>The interval of a series that a change of one of its inputs over [start, end] touches: the instants up to
+        /// the method's look-back after it, or the periods whose input windows hold a changed sample (null when none).</summary>
+        private (DateTime Start, DateTime End)? Touched(IComputeMethod method, TimeSeriesBase input, DateTime start, DateTime end)
+        {
+            if (method is not IPeriodicComputeMethod periodic)
+            {
+                return (start, end + method.InputLookBack);
+            }
+            PeriodicComputeMethodConfiguration configuration = periodic.CreateConfiguration(entityStore);
+            TimeSpan period = configuration.Period;
+            List<PeriodicComputeMethodConfiguration.InputWindow> windows = configuration.InputWindows.Where(w => w.Inputs.Contains(input)).ToList();
+            DateTime low = start - period + TimeSpan.FromSeconds(1);
+            DateTime high = end;
+            foreach (PeriodicComputeMethodConfiguration.InputWindow window in windows)
+            {
+                // A period starting at p reads [p - before, p + after]: a sample at t is read by the periods starting in
+                // [t - after, t + before], and also by the next (previous) one when it takes the sample before (after) its window.
+                DateTime origin = DateTime.SpecifyKind(new DateTime(2000, 1, 1), DateTimeKind.Utc);
+                (DateTime windowStart, DateTime windowEnd) = window.GetWindow(origin);
+                DateTime windowLow = start - (windowEnd - origin) - (window.IncludesEnding ? period : TimeSpan.Zero);
+                DateTime windowHigh = end + (origin - windowStart) + (window.IncludesBeginning ? period : TimeSpan.Zero);
+                low = window == windows[0] ? windowLow : Min(low, windowLow);
+                high = window == windows[0] ? windowHigh : Max(high, windowHigh);
+            }
+            List<DateTime> starts = configuration.GetPeriodStarts(low, high).Where(p => p >= low && p <= high).ToList();
+            return starts.Count == 0 ? null : (starts[0], starts[starts.Count - 1]);
+        }
+
+        /// <summary>The times of the samples a periodic method gives over an interval: the starts of its periods.</summary>
+        private (DateTime Start, DateTime End) OutputTimes(IPeriodicComputeMethod periodic, (DateTime Start, DateTime End) interval)
+        {
+            IReadOnlyList<DateTime> starts = periodic.CreateConfiguration(entityStore).GetPeriodStarts(interval.Start, interval.End);
+            return starts.Count == 0 ? interval : (starts[0], starts[starts.Count - 1]);
+        }
+
+        private static DateTime Min(DateTime left, DateTime right) => left < right ? left : right;
+
+        private static DateTime Max(DateTime left, DateTime right) => left > right ? left : right;
 
         private Task<int> ComputeSeriesAsync(InputTimeSeriesComputeInterval request, ComputeOptionsBase options, TimeSeriesDependencies dependencies, CancellationToken cancellationToken)
         {
@@ -249,12 +352,14 @@ namespace FendaVia.Em2s.Execution
             {
                 PeriodicComputeMethodConfiguration configuration = periodic.CreateConfiguration(entityStore);
                 bool lastIncomplete = (options as InputTimeSeriesComputeOptions)?.ComputeLastIncompletePeriods ?? true;
+                DateTime now = DateTime.UtcNow;
                 foreach (DateTime periodStart in configuration.GetPeriodStarts(request.StartTime, request.EndTime))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     DateTime periodEnd = periodStart + configuration.Period;
-                    if (!lastIncomplete && periodEnd > request.EndTime)
+                    if (!lastIncomplete && periodEnd > now)
                     {
+                        // The period is still running.
                         continue;
                     }
                     context.PeriodStartTime = periodStart;

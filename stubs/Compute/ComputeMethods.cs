@@ -66,6 +66,7 @@ namespace FendaVia.Em2s.TimeSeries
 
     /// <summary>Base of the compute methods of a series of <typeparamref name="TValue"/>.</summary>
     [DataContract(Name = "ComputeMethodBaseOf{0}", Namespace = TimeSeriesXmlNamespaces.Em2s)]
+    [KnownType(typeof(DefaultDataSampleQualityMethod))]
     public abstract partial class ComputeMethodBase<TValue> : IComputeMethod
     {
         [DataMember(Name = "DataSampleQualityMethod", EmitDefaultValue = false)]
@@ -160,9 +161,15 @@ namespace FendaVia.Em2s.TimeSeries
         public DataSample<T> Get<T>(TimeSeriesBase<T> timeSeries) => dataSamples.Get(timeSeries, Time);
     }
 
+    /// <summary>Untyped view of a periodic compute method, for the compute manager.</summary>
+    internal interface IPeriodicComputeMethod : IComputeMethod
+    {
+        PeriodicComputeMethodConfiguration CreateConfiguration(FendaVia.Em2s.IServiceProvider serviceProvider);
+    }
+
     /// <summary>A method computing one sample per period from windows of input samples.</summary>
     [DataContract(Name = "PeriodicComputeMethodBaseOf{0}", Namespace = TimeSeriesXmlNamespaces.Em2s)]
-    public abstract partial class PeriodicComputeMethodBase<TValue> : ComputeMethodBase<TValue>
+    public abstract partial class PeriodicComputeMethodBase<TValue> : ComputeMethodBase<TValue>, IPeriodicComputeMethod
     {
         public override bool IsPeriodic => true;
 

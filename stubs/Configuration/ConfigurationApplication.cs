@@ -168,8 +168,9 @@ namespace Lordetro.Em2s.Application.Configuration.Abstractions
     /// <summary>Loads a configuration and makes it the running one.</summary>
     public partial interface IConfigurationStartup
     {
-        /// <summary>Loads the entities into the configuration repository, runs the auto-configurators, saves (entities' saving
-        /// hooks, validation), then loads the result into the execution entity store; returns what validation found.</summary>
+        /// <summary>Loads the entities into the configuration repository, creates the registered attached series the entities
+        /// lack, runs the auto-configurators, saves (entities' saving hooks, validation), then loads the result into the
+        /// execution entity store; returns what validation found.</summary>
         IReadOnlyList<ObjectValidationError> Start(IEnumerable<EntityBase> configuration);
     }
 }
@@ -184,14 +185,17 @@ namespace Lordetro.Em2s.Application.Configuration
         private readonly ConfigurationVersionManager versionManager;
         private readonly EntityStore entityStore;
         private readonly Lordetro.Em2s.Application.Configurator.Em2sConfiguratorFeatureOptions options;
+        private readonly IReadOnlyList<AttachedScalarTimeSeriesRegistration> attachedScalarTimeSeries;
 
         public ConfigurationStartup(ConfigurationRepository repository, ConfigurationVersionManager versionManager, EntityStore entityStore,
-            Lordetro.Em2s.Application.Configurator.Em2sConfiguratorFeatureOptions options = null)
+            Lordetro.Em2s.Application.Configurator.Em2sConfiguratorFeatureOptions options = null,
+            IEnumerable<AttachedScalarTimeSeriesRegistration> attachedScalarTimeSeries = null)
         {
             this.repository = repository;
             this.versionManager = versionManager;
             this.entityStore = entityStore;
             this.options = options;
+            this.attachedScalarTimeSeries = (attachedScalarTimeSeries ?? Enumerable.Empty<AttachedScalarTimeSeriesRegistration>()).ToList();
         }
 
         /// <summary>The auto-configurators that failed during the last start, with their exception.</summary>
@@ -204,13 +208,26 @@ namespace Lordetro.Em2s.Application.Configuration
             AddMissingSingletons(entities);
             AttachRegisteredProperties(entities);
             repository.Load(entities);
+            repository.CreateAttachedScalarTimeSeries(attachedScalarTimeSeries);
             ConfigurationVersion version = versionManager.GetCurrent() ?? versionManager.CreateVersion("Initial");
             AutoConfiguratorFailures = versionManager.RunAutoConfigurators();
             AttachRegisteredProperties(repository.GetAll());
             IReadOnlyList<ObjectValidationError> errors = repository.SaveChanges();
             entityStore.Simulation.VersionId = version.Id;
             entityStore.Load(repository.GetAll());
+            repository.Saved = ApplySavedChanges;
             return errors;
+        }
+
+        /// <summary>The running version follows the later saves of its configuration: the deleted entities leave the
+        /// execution entity store, the entities it lacks are added to it.</summary>
+        private void ApplySavedChanges(IReadOnlyList<EntityBase> deleted)
+        {
+            foreach (EntityBase entity in deleted)
+            {
+                entityStore.RemoveEntity(entity);
+            }
+            entityStore.AddEntities(repository.GetAll().Where(e => entityStore.GetEntity(e.Id) == null).ToList());
         }
 
         /// <summary>Adds an instance of each registered singleton entity type the configuration lacks (named after its type's display name).</summary>

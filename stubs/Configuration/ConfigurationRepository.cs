@@ -175,6 +175,7 @@ namespace FendaVia.Em2s.Configuration
         private readonly List<EntityBase> entities = new List<EntityBase>();
         private readonly Dictionary<Guid, EntityBase> entitiesById = new Dictionary<Guid, EntityBase>();
         private readonly HashSet<Guid> changed = new HashSet<Guid>();
+        private readonly List<EntityBase> deletedSinceSave = new List<EntityBase>();
 
         public ConfigurationRepository(IServiceProvider serviceProvider = null)
         {
@@ -186,6 +187,10 @@ namespace FendaVia.Em2s.Configuration
 
         public bool IsLoaded { get; private set; }
 
+        /// <summary>Called after each save with the entities deleted since the previous one (set by the start-up, so that
+        /// the running version follows its saved configuration).</summary>
+        public Action<IReadOnlyList<EntityBase>> Saved { get; set; }
+
         /// <summary>Replaces the content by the given entities (and those they embed) and resolves their references.</summary>
         public void Load(IEnumerable<EntityBase> configuration)
         {
@@ -195,6 +200,7 @@ namespace FendaVia.Em2s.Configuration
                 entities.Clear();
                 entitiesById.Clear();
                 changed.Clear();
+                deletedSinceSave.Clear();
                 foreach (EntityBase entity in configuration.Where(e => e != null))
                 {
                     AddWithEmbedded(entity);
@@ -285,6 +291,7 @@ namespace FendaVia.Em2s.Configuration
                 entitiesById.Remove(entity.Id);
                 entities.Remove(entity);
                 changed.Remove(entity.Id);
+                deletedSinceSave.Add(entity);
             }
         }
 
@@ -326,7 +333,15 @@ namespace FendaVia.Em2s.Configuration
                         $"Saving {entity.GetType().Name} '{entity.Name}' ({entity.Id}) failed: {exception.Message}", entity));
                 }
             }
-            return saveErrors.Concat(Validate()).ToList();
+            IReadOnlyList<ObjectValidationError> errors = saveErrors.Concat(Validate()).ToList();
+            List<EntityBase> deleted;
+            lock (sync)
+            {
+                deleted = deletedSinceSave.ToList();
+                deletedSinceSave.Clear();
+            }
+            Saved?.Invoke(deleted);
+            return errors;
         }
 
         /// <summary>Validates every entity, on its own and within the version, then runs the version validators registered

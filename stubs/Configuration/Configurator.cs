@@ -162,7 +162,8 @@ namespace Lordetro.Em2s.Application.Configurator
             services.TryAddSingleton<FendaVia.Em2s.Configuration.App.ConfigurationApplication>(sp => new FendaVia.Em2s.Configuration.App.ConfigurationApplication(sp));
             services.TryAddSingleton<IConfigurationApplication>(sp => sp.GetRequiredService<FendaVia.Em2s.Configuration.App.ConfigurationApplication>());
             services.TryAddSingleton<Lordetro.Em2s.Application.Configuration.ConfigurationStartup>(sp => new Lordetro.Em2s.Application.Configuration.ConfigurationStartup(
-                sp.GetRequiredService<ConfigurationRepository>(), sp.GetRequiredService<ConfigurationVersionManager>(), sp.GetRequiredService<EntityStore>(), options));
+                sp.GetRequiredService<ConfigurationRepository>(), sp.GetRequiredService<ConfigurationVersionManager>(), sp.GetRequiredService<EntityStore>(), options,
+                sp.GetServices<AttachedScalarTimeSeriesRegistration>()));
             services.TryAddSingleton<Lordetro.Em2s.Application.Configuration.Abstractions.IConfigurationStartup>(sp => sp.GetRequiredService<Lordetro.Em2s.Application.Configuration.ConfigurationStartup>());
             services.TryAddSingleton<IFormMetadataService>(sp => FormMetadataService.Build(options.FormMetadataBuilders.Select(t => (IFormMetadataBuilder)ActivatorUtilities.CreateInstance(sp, t))));
             services.TryAddSingleton<IConfigurationTreeService>(sp => ConfigurationTreeService.Build(options.TreeBuilders.Select(t => (IConfigurationTreeServiceBuilder)ActivatorUtilities.CreateInstance(sp, t))));

@@ -237,7 +237,8 @@ namespace FendaVia.Em2s
             return Task.FromResult(0);
         }
 
-        /// <summary>Saves acquired scalar samples into the series (after deleting the interval's samples when asked).</summary>
+        /// <summary>Saves acquired scalar samples through the series' source (so its validators and user rules judge them),
+        /// after deleting the interval's samples when asked.</summary>
         protected static async Task<int> SaveAcquiredDataSamplesAsync(TimeSeriesBase timeSeries, IReadOnlyList<DataSample<double>> dataSamples, DataConnectorAcquisitionOptions options)
         {
             if (timeSeries is not TimeSeriesBase<double> scalar)
@@ -252,7 +253,7 @@ namespace FendaVia.Em2s
             {
                 return 0;
             }
-            var saved = await scalar.SaveDataSamplesAsync(dataSamples, options.CancellationToken).ConfigureAwait(false);
+            var saved = await scalar.Source.SaveDataSamplesAsync(dataSamples, options.CancellationToken).ConfigureAwait(false);
             return saved.Count;
         }
     }

@@ -46,6 +46,7 @@ namespace FendaVia.Em2s.Configuration
 
     /// <summary>Base of what triggers a scheduled task.</summary>
     [DataContract(Namespace = "http://schemas.fendavia.com/em2s/1.0.0")]
+    [KnownType(typeof(ScheduledTaskTriggerConfiguration))]
     public abstract partial class TaskTriggerConfiguration
     {
     }

@@ -175,6 +175,39 @@ namespace FendaVia.Em2s
 
         public override string ToString() => Name ?? GetType().Name;
 
+        /// <summary>The data members as the constructor set them, kept while the entity is deserialised.</summary>
+        private Dictionary<MemberInfo, object> builtMembers;
+
+        /// <summary>
+        /// Runs the entity's parameterless constructor before its data members are read (the serializer runs none), so that
+        /// field initialisers, constructor defaults and the series that the constructor gives a coded compute method are
+        /// there as when the entity is built in code; keeps the data members as the constructor set them.
+        /// </summary>
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            ConstructorInfo constructor = GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            if (constructor == null)
+            {
+                return;
+            }
+            constructor.Invoke(this, null);
+            builtMembers = EntityReflection.GetDataMemberValuesByMember(this);
+        }
+
+        /// <summary>Gives the deserialised series that took the place of series built with a coded compute method that method.</summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if (builtMembers == null)
+            {
+                return;
+            }
+            Dictionary<MemberInfo, object> built = builtMembers;
+            builtMembers = null;
+            EntityReflection.TakeCodedComputeMethods(built, this, new HashSet<object>(ReferenceEqualityComparer.Instance));
+        }
+
         /// <summary>Every entity reference the entity holds (its data members), for the store to resolve.</summary>
         internal IEnumerable<IEntityReference> GetEntityReferences()
         {
@@ -194,6 +227,50 @@ namespace FendaVia.Em2s
                 yield return member is PropertyInfo p ? (p.GetIndexParameters().Length == 0 ? p.GetValue(instance) : null) : ((FieldInfo)member).GetValue(instance);
             }
         }
+
+        /// <summary>The values of an object's data members, by member.</summary>
+        public static Dictionary<MemberInfo, object> GetDataMemberValuesByMember(object instance)
+        {
+            var values = new Dictionary<MemberInfo, object>();
+            foreach (MemberInfo member in GetDataMembers(instance.GetType()))
+            {
+                values[member] = GetValue(member, instance);
+            }
+            return values;
+        }
+
+        /// <summary>
+        /// Pairs the data members an entity's constructor set (<paramref name="built"/>) with those it has now, and gives each
+        /// series now in the place of a series built with a coded compute method that method; follows embedded entities.
+        /// </summary>
+        public static void TakeCodedComputeMethods(Dictionary<MemberInfo, object> built, object instance, HashSet<object> visited)
+        {
+            if (!visited.Add(instance))
+            {
+                return;
+            }
+            foreach (KeyValuePair<MemberInfo, object> pair in built)
+            {
+                object builtValue = pair.Value is IEntityReference builtReference ? builtReference.Instance : pair.Value;
+                object value = GetValue(pair.Key, instance);
+                value = value is IEntityReference reference ? reference.Instance : value;
+                if (builtValue == null || value == null || ReferenceEquals(builtValue, value))
+                {
+                    continue;
+                }
+                if (builtValue is TimeSeries.TimeSeriesBase builtSeries && value is TimeSeries.TimeSeriesBase series)
+                {
+                    series.TakeCodedComputeMethod(builtSeries);
+                }
+                if (builtValue is EntityBase builtEntity && value is EntityBase entity && builtEntity.GetType() == entity.GetType())
+                {
+                    TakeCodedComputeMethods(GetDataMemberValuesByMember(builtEntity), entity, visited);
+                }
+            }
+        }
+
+        private static object GetValue(MemberInfo member, object instance)
+            => member is PropertyInfo p ? (p.GetIndexParameters().Length == 0 ? p.GetValue(instance) : null) : ((FieldInfo)member).GetValue(instance);
 
         public static IEnumerable<IEntityReference> GetReferences(object instance)
         {

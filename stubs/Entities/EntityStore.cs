@@ -54,6 +54,9 @@ namespace FendaVia.Em2s.Execution
         TEntity GetSingleton<TEntity>() where TEntity : class;
 
         IReadOnlyList<EntityBase> GetChildren(IEntityBase parent);
+
+        /// <summary>Adds entities (execution objects built at start) to the store.</summary>
+        void AddEntities(IEnumerable<EntityBase> newEntities);
     }
 
     /// <summary>In-memory entity store.</summary>

@@ -230,7 +230,7 @@ namespace FendaVia.Em2s
             {
                 return null;
             }
-            return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal | DateTimeStyles.RoundtripKind, out DateTime time)
+            return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out DateTime time)
                 ? DateTime.SpecifyKind(time, DateTimeKind.Utc)
                 : null;
         }

@@ -23,6 +23,8 @@ namespace Lordetro.Em2s.Application.Settings
     public partial interface IUserSettingsService
     {
         void UpdateUserSettings(string userName, UserSettings userSettings);
+
+        UserSettings GetUserSettings(string userName);
     }
 
     public partial class UserSettingsService : IUserSettingsService

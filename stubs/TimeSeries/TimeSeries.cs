@@ -67,6 +67,9 @@ namespace FendaVia.Em2s.TimeSeries
         /// <summary>The compute method as an untyped object, for the compute manager.</summary>
         public abstract IComputeMethod UntypedComputeMethod { get; }
 
+        /// <summary>Takes the coded compute method of the series an owner's constructor built in this one's place.</summary>
+        internal abstract void TakeCodedComputeMethod(TimeSeriesBase builtInCode);
+
         /// <summary>The source as an untyped object.</summary>
         public abstract ITimeSeriesSource UntypedSource { get; }
 
@@ -240,6 +243,37 @@ namespace FendaVia.Em2s.TimeSeries
         {
             source?.Attach(this);
             computeMethod?.Attach(this);
+        }
+
+        /// <summary>Gives this series the coded compute method of <paramref name="builtInCode"/> (the series its owner's
+        /// constructor built) when it has none, e.g. after it was deserialised in that series' place.</summary>
+        internal override void TakeCodedComputeMethod(TimeSeriesBase builtInCode)
+        {
+            if (codedComputeMethod == null && builtInCode is TimeSeriesBase<TValue> other && other.codedComputeMethod != null)
+            {
+                codedComputeMethod = other.codedComputeMethod;
+                codedComputeMethod.Attach(this);
+            }
+        }
+
+        /// <summary>Validates the series, then its configured compute method, its source and its validators.</summary>
+        protected override void OnValidate(IObjectValidationContext context)
+        {
+            base.OnValidate(context);
+            ComputeMethod?.Validate(context);
+            Source?.Validate(context);
+            foreach (ValidatorBase<TValue> validator in Validators.Where(v => v != null))
+            {
+                validator.Validate(context);
+            }
+        }
+
+        /// <summary>Validates the series, then its configured compute method and its source, within the configuration version.</summary>
+        protected override void OnValidate(IConfigurationVersionObjectValidationContext context)
+        {
+            base.OnValidate(context);
+            ComputeMethod?.Validate(context);
+            Source?.Validate(context);
         }
 
         /// <summary>The time of the last sample saved (null when there is none).</summary>

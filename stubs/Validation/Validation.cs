@@ -112,6 +112,7 @@ namespace FendaVia.Em2s
 
         void AddPropertyError<T>(Expression<Func<T>> property, string message);
 
+        /// <summary>Adds a warning on the property; the message's placeholder is filled with the property's display name.</summary>
         void AddPropertyWarning<T>(Expression<Func<T>> property, string message, string propertyDisplayName);
 
         /// <summary>Adds an error saying the property must be set.</summary>
@@ -202,7 +203,8 @@ namespace FendaVia.Em2s.Validation
             => AddError(new PropertyObjectValidationError(ObjectValidationErrorType.Error, message, GetMemberName(property)));
 
         public void AddPropertyWarning<T>(Expression<Func<T>> property, string message, string propertyDisplayName)
-            => AddError(new PropertyObjectValidationError(ObjectValidationErrorType.Warning, message, propertyDisplayName ?? GetMemberName(property)));
+            => AddError(new PropertyObjectValidationError(ObjectValidationErrorType.Warning,
+                string.Format(System.Globalization.CultureInfo.CurrentCulture, message ?? string.Empty, propertyDisplayName), propertyDisplayName ?? GetMemberName(property)));
 
         public void AddRequiredPropertyError<T>(Expression<Func<T>> property)
         {

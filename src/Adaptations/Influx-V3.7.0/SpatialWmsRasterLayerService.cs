@@ -297,7 +297,11 @@ public class SpatialWmsRasterLayerService : ISpatialWmsRasterLayerService, IServ
 
         foreach (DataSample<SpatialField> sample in samples)
         {
-
+            if (sample.IsMissing)
+            {
+                singleValueSamples.Add(sample);
+                continue;
+            }
 
             SpatialField value = sample.Value.ExtractLayer(layerItem.Layer.LayerLevel - 1);
 

@@ -146,13 +146,7 @@ namespace FendaVia.Influx.Execution
 
         private void AddToStore(List<EntityBase> entities)
         {
-            if (entityStore is Em2s.Execution.EntityStore memoryStore)
-            {
-                memoryStore.AddEntities(entities);
-                return;
-            }
-
-            throw new NotSupportedException("The entity store " + entityStore.GetType().FullName + " does not accept new entities.");
+            entityStore.AddEntities(entities);
         }
 
         private Dictionary<Guid, EntityBase[]> GetChildrenIndex()

@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Spatial;
 
 namespace FendaVia.Influx.TimeSeries
 {
@@ -72,7 +73,7 @@ namespace FendaVia.Influx.TimeSeries
 
             if (DataScale <= 0)
             {
-                errors.Add(new ObjectValidationError(ObjectValidationErrorType.Error, TimeSeriesResourcesUI.DataScaleError));
+                errors.Add(new ObjectValidationError(ObjectValidationErrorType.Error, StringHelper.FormatCurrentCulture(TimeSeriesResourcesUI.DataScaleError, TimeSeriesResourcesUI.DataScale)));
             }
         }
 
@@ -109,8 +110,9 @@ namespace FendaVia.Influx.TimeSeries
         }
 
         /// <summary>
-        /// Interpolates with <paramref name="interpoler"/> on the grid of the computed spatial time series (its cells'
-        /// bounding box cut into its columns and rows).
+        /// Interpolates with <paramref name="interpoler"/> over the bounding box of the cells of the computed spatial time
+        /// series' grid (cut into its columns and rows); each cell, walked with its own column and row, takes the value
+        /// interpolated where its center lies.
         /// </summary>
         protected DataSample<SpatialField> ComputeInterpolation(TimeSeriesInputsDataSamples inputDataSamples, DateTime time, ISpatialInterpolerFunction interpoler)
         {
@@ -120,38 +122,55 @@ namespace FendaVia.Influx.TimeSeries
                 return DataSample<SpatialField>.CreateMissing(time);
             }
 
-            var corners = new List<Location>();
+            var cells = GetCells(grid);
+            var vertices = cells.SelectMany(c => c.Vertices).Where(v => v != null).ToList();
+            if (vertices.Count == 0)
+            {
+                return DataSample<SpatialField>.CreateMissing(time);
+            }
+
+            double west = vertices.Min(v => v.Longitude);
+            double south = vertices.Min(v => v.Latitude);
+            double east = vertices.Max(v => v.Longitude);
+            double north = vertices.Max(v => v.Latitude);
+            var values = interpoler.GetInterpolatedGrid(grid.Columns, grid.Rows, west, south, east, north);
+
+            var field = new SpatialField(grid.Columns, grid.Rows);
+            foreach (var cell in cells)
+            {
+                var center = cell.Center;
+                double value = values[GetIndex(center.Longitude, west, east, grid.Columns), GetIndex(center.Latitude, south, north, grid.Rows)];
+                field[cell.Column, cell.Row] = double.IsFinite(value) ? value : null;
+            }
+
+            return new DataSample<SpatialField>(time, field);
+        }
+
+        // The module's grids give their cells; the platform's grids give each cell by row and column.
+        private static List<SpatialCell> GetCells(SpatialGrid grid)
+        {
+            if (grid is SpatialGridInflux influxGrid)
+            {
+                return influxGrid.Cells.ToList();
+            }
+
+            var cells = new List<SpatialCell>();
             for (int row = 0; row < grid.Rows; row++)
             {
                 for (int column = 0; column < grid.Columns; column++)
                 {
                     var cell = grid.GetCell(row, column);
-                    if (cell != null)
-                    {
-                        corners.AddRange(new[] { cell.TopLeft, cell.TopRight, cell.BottomRight, cell.BottomLeft }.Where(c => c != null));
-                    }
+                    cells.Add(new SpatialCell(row, column, cell.TopLeft, cell.TopRight, cell.BottomRight, cell.BottomLeft));
                 }
             }
 
-            if (corners.Count == 0)
-            {
-                return DataSample<SpatialField>.CreateMissing(time);
-            }
+            return cells;
+        }
 
-            var values = interpoler.GetInterpolatedGrid(grid.Columns, grid.Rows,
-                corners.Min(c => c.Longitude), corners.Min(c => c.Latitude), corners.Max(c => c.Longitude), corners.Max(c => c.Latitude));
-
-            var field = new SpatialField(grid.Columns, grid.Rows);
-            for (int x = 0; x < grid.Columns; x++)
-            {
-                for (int y = 0; y < grid.Rows; y++)
-                {
-                    double value = values[x, y];
-                    field[x, y] = double.IsFinite(value) ? value : null;
-                }
-            }
-
-            return new DataSample<SpatialField>(time, field);
+        // Index, among count equal parts of [min, max], of the part holding position.
+        private static int GetIndex(double position, double min, double max, int count)
+        {
+            return max > min ? Math.Clamp((int)Math.Floor((position - min) / (max - min) * count), 0, count - 1) : 0;
         }
 
         private IEnumerable<ScalarTimeSeries> GetInputTimeSeries()

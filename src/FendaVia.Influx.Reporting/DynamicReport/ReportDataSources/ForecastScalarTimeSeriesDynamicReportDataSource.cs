@@ -133,7 +133,7 @@ public class ForecastScalarTimeSeriesDynamicReportDataSource
         };
 
         dataSource.AggregationPeriod = AggregationPeriod;
-        dataSource.Aggregation = AggregationFunction switch { AggregationFunction.Avg => DataSamplesAggregation.Average, AggregationFunction.Sum => DataSamplesAggregation.Sum, AggregationFunction.Min => DataSamplesAggregation.Minimum, AggregationFunction.Max => DataSamplesAggregation.Maximum, AggregationFunction.LastValue => DataSamplesAggregation.Last, _ => DataSamplesAggregation.None };
+        dataSource.Aggregation = AggregationFunction;
 
         return dataSource.GetDataAsync(context, dataSourceQuery);
     }

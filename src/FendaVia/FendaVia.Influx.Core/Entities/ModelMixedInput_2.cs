@@ -284,7 +284,7 @@ namespace FendaVia.Influx.Entities
                                 break;
                             case ModelInputDataSamplesTypes.Best:
 
-                                dataSamples = timeSeries.GetBestValidDataSamples(rangeStart, rangeEnd, allowExtrapolate, loadMultipleForecasts: true, lookupPeriodForBestData).ToList();
+                                dataSamples = timeSeries.GetBestValidDataSamples(rangeStart, rangeEnd, allowExtrapolate, alsoGetDataSampleBeforeAndAfterRange: true, lookupPeriodForBestData).ToList();
 
                                 break;
                             default:
@@ -317,7 +317,7 @@ namespace FendaVia.Influx.Entities
                                 break;
                             case ModelInputDataSamplesTypes.Best:
 
-                                dataSamples = timeSeries.GetBestValidDataSamples(rangeStart, rangeEnd, allowExtrapolate, loadMultipleForecasts: true, lookupPeriodForBestData).ToList();
+                                dataSamples = timeSeries.GetBestValidDataSamples(rangeStart, rangeEnd, allowExtrapolate, alsoGetDataSampleBeforeAndAfterRange: true, lookupPeriodForBestData).ToList();
 
                                 break;
                             default:

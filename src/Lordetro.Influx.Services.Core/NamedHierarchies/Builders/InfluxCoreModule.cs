@@ -109,6 +109,7 @@ namespace FendaVia.Influx
 
             setup.RegisterService<FendaVia.Influx.Em2sExtensions.Hierarchies.IHierarchyGroupProvider, FendaVia.Influx.Em2sExtensions.Hierarchies.HierarchyGroupProvider>();
             setup.RegisterService<FendaVia.Influx.Entities.ICatchmentImportService, FendaVia.Influx.Entities.CatchmentImportService>();
+            setup.RegisterService<FendaVia.Influx.Configuration.IConfigurationImportService, FendaVia.Influx.Configuration.ConfigurationImportService>();
         
             setup.RegisterConfigurationVersionValidator<FendaVia.Influx.TimeSeries.TimeSeriesConfigurationValidator>();
         }
@@ -135,6 +136,7 @@ namespace FendaVia.Influx
             setup.RegisterEntityStoreService<IUserDataValidationManager, UserDataValidationManager>();
             setup.RegisterEntityStoreService<IHierarchyService, HierarchyService>();
             setup.RegisterEntityStoreService<INotificationManager, NotificationManager>();
+            setup.RegisterEntityStoreService<IAlarmListener, AlarmListener>();
             setup.RegisterEntityStoreService<IComputeDispatcherFactory, ComputeDispatcherFactory>();
             setup.RegisterEntityStoreService<IInfluxSettingsService, InfluxSettingsService>();
             setup.RegisterEntityStoreService<IInfluxContext, InfluxContext>();

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Xml.Linq;
@@ -51,8 +50,9 @@ namespace FendaVia.Influx
         public PublicationRepository Repository { get; set; }
 
         /// <summary>
-        /// Gets or sets the name of the published files and directory; <c>{0}</c> stands for the run time
-        /// (yyyyMMddHHmmss). The publication's name followed by the run time when empty.
+        /// Gets or sets the name of the published files and directory; <c>{0}</c> stands for the run time, formatted as
+        /// the template says (e.g. <c>{0:yyyyMMdd}</c>). The publication's name followed by the run time (yyyyMMddHHmmss)
+        /// when empty.
         /// </summary>
         [DataMember]
         [ConfigurationPersistable]
@@ -69,11 +69,10 @@ namespace FendaVia.Influx
         /// </summary>
         public string GetPublicationName(DateTime time)
         {
-            string stamp = time.ToString(TimeStampFormat, CultureInfo.InvariantCulture);
             string name = string.IsNullOrWhiteSpace(PublicationNameTemplate)
-                ? (Name ?? GetType().Name) + "_" + stamp
-                : string.Format(CultureInfo.InvariantCulture, PublicationNameTemplate, stamp);
-            return string.Concat(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c));
+                ? (Name ?? GetType().Name) + "_" + time.ToString(TimeStampFormat, CultureInfo.InvariantCulture)
+                : StringHelper.FormatCurrentUICulture(PublicationNameTemplate, time);
+            return PathHelper.GetValidStringForFileName(name);
         }
 
         /// <summary>

@@ -1,0 +1,139 @@
+using System.IO.Compression;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Configuration.Options;
+using FendaVia.Em2s.Metadata;
+using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Configuration;
+using FendaVia.Influx.Entities;
+using FendaVia.Influx.Example;
+using FendaVia.Influx.Execution;
+using FendaVia.Influx.Spatial;
+using FendaVia.Influx.TimeSeries;
+using FendaVia.Influx.TimeSeries.SpatialToSpatial;
+using FendaVia.Influx.Users;
+using Lordetro.Em2s.Application.Authorization;
+using Lordetro.Em2s.Application.Entities;
+using Lordetro.Em2s.Application.Settings;
+using Microsoft.Extensions.DependencyInjection;
+using NetTopologySuite.Features;
+using Xunit;
+using Coordinate = NetTopologySuite.Geometries.Coordinate;
+
+namespace FendaVia.Influx.Tests
+{
+    public class ImportsAndUserSettingsTests
+    {
+        [Fact]
+        public async Task GeographicAreaShapefileImportedUnderAnOrganisationReachesTheEntityStore()
+        {
+            string file = Path.GetTempFileName();
+            string shapes = Directory.CreateTempSubdirectory("areas-").FullName;
+            ModuleHost host = await ModuleHostRun.StartAsync(null);
+            try
+            {
+                var organisation = new OrganizationalEntity { Name = "Metropolis" };
+                var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
+                ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, new EntityBase[] { organisation });
+                host.Close();
+                host = await ModuleHostRun.StartAsync(file);
+                var ring = new[] { new Coordinate(2.30, 48.80), new Coordinate(2.40, 48.80), new Coordinate(2.40, 48.90), new Coordinate(2.30, 48.80) };
+                NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(
+                    new[] { new Feature(new NetTopologySuite.Geometries.GeometryFactory().CreatePolygon(ring), new AttributesTable { { "NAME", "Zone A" } }) }, Path.Combine(shapes, "areas.shp"));
+                ZipFile.CreateFromDirectory(shapes, shapes + ".zip");
+
+                var imports = host.ServiceProvider.GetRequiredService<IConfigurationImportService>();
+                imports.Initialize("GeographicArea");
+                imports.StartUpdate(organisation.Id, File.ReadAllBytes(shapes + ".zip"));
+                imports.ValidateImport();
+
+                var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
+                GeographicArea area = Assert.Single(store.GetEntities<GeographicArea>());
+                Assert.Equal("Zone A", area.Name);
+                Assert.Equal(organisation.Id, area.Parent.Id);
+                Assert.Contains(area.Polygon.ExteriorRing, l => Math.Abs(l.Latitude - 48.90) < 1e-6 && Math.Abs(l.Longitude - 2.40) < 1e-6);
+            }
+            finally
+            {
+                host.Close();
+                File.Delete(file);
+                File.Delete(shapes + ".zip");
+                Directory.Delete(shapes, true);
+            }
+        }
+
+        [Fact]
+        public async Task IsohyetMapIsWettestNextToTheWettestRainGauge()
+        {
+            string file = Path.GetTempFileName();
+            ModuleHost host = await ModuleHostRun.StartAsync(null);
+            try
+            {
+                // Three gauges at the centers of cells (1, 0), (2, 2) and (0, 2) of a 3 x 3 grid (row 2 to the north); the second is the wettest.
+                var gauges = new[] { (2.375, 48.825), (2.425, 48.925), (2.325, 48.925) }.Select((g, i) => new RainGaugeWithoutIndex
+                {
+                    Name = "R" + i, Location = new Location(g.Item2, g.Item1), PrecipitationTimeSeries = new ScalarTimeSeries { Name = "R" + i + " precipitation" },
+                }).ToList();
+                var grid = new RectangularRegularySpacedSpatialGrid
+                {
+                    Name = "Grid", Columns = 3, Rows = 3, HorizontalFirstPoint = 2.30, VerticalFirstPoint = 48.80, HorizontalIncrement = 0.05, VerticalIncrement = 0.05,
+                };
+                var spline = new SplineInterpoler();
+                gauges.ForEach(g => spline.Inputs.Add(new IsohyetInputEntity { Entity = g, TimeSeriesPropertyName = nameof(RainGauge.PrecipitationTimeSeries) }));
+                var isohyets = new SpatialTimeSeries { Name = "Isohyets", SpatialGrid = grid, ComputeMethod = spline };
+                var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
+                ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, gauges.Concat(new EntityBase[] { grid, isohyets }));
+                host.Close();
+                host = await ModuleHostRun.StartAsync(file);
+                var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
+                var time = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Utc);
+                foreach (var (gauge, rain) in store.GetEntities<RainGaugeWithoutIndex>().OrderBy(g => g.Name).Zip(new[] { 1.0, 9.0, 3.0 }))
+                {
+                    await gauge.PrecipitationTimeSeries.SaveDataSamplesAsync(new[] { new DataSample<double>(time.AddMinutes(10), rain) });
+                }
+
+                var series = store.GetEntities<SpatialTimeSeries>().Single();
+                using (var dispatcher = host.ServiceProvider.GetRequiredService<IComputeDispatcherFactory>().Create("Isohyets"))
+                {
+                    dispatcher.AppendObservedCompute(time, time.AddHours(1), new[] { series });
+                    dispatcher.Flush();
+                }
+
+                SpatialField map = (await series.GetDataSampleAsync(new InstantTimeSeriesQuery(time))).Value;
+                var wettest = (from x in Enumerable.Range(0, 3) from y in Enumerable.Range(0, 3) orderby map[x, y] descending select (x, y)).First();
+                Assert.True(wettest.x >= 1 && wettest.y >= 1, $"wettest cell {wettest}");
+            }
+            finally
+            {
+                host.Close();
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public async Task FlowIsGivenInTheUnitOfTheUserUnitsSetting()
+        {
+            ModuleHost host = await ModuleHostRun.StartAsync(ModuleHostRun.ShippedConfiguration);
+            try
+            {
+                var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
+                Quantity flow = host.ServiceProvider.GetRequiredService<IQuantityService>().GetQuantity(StandardQuantities.Flow);
+                Unit litresPerSecond = store.GetEntities<Unit>().Single(u => u.Mnemonic == "l/s");
+                User user = await host.ServiceProvider.GetRequiredService<IUserManagementService>().GetCurrentUserAsync();
+                host.ServiceProvider.GetRequiredService<IUserSettingsService>().UpdateUserSettings(user.UserName, new UserSettings
+                {
+                    ["app.user.UNITS"] = new DisplayUnitsUserSettings { Units = new[] { new DisplayUnitUserSettings(flow.Id, litresPerSecond.Id) } },
+                });
+
+                var converter = host.ServiceProvider.GetRequiredService<IExtendedFormattedDataSampleConverter>();
+                var formatted = converter.GetFormattedDataSample(flow, new DataSample<double>(new DateTime(2024, 5, 1, 0, 0, 0, DateTimeKind.Utc), 0.25));
+
+                Assert.Equal(250, formatted.Value, 6);
+                Assert.EndsWith("l/s", formatted.DisplayValue);
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+    }
+}
