@@ -3,6 +3,7 @@
 // (original samples, or aggregated by recurring period), and the data provider a module gives to read them.
 using FendaVia.Em2s.Reporting.TimeSeries;
 using FendaVia.Em2s.TimeSeries;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace FendaVia.Em2s.Reporting
 {
@@ -233,10 +234,10 @@ namespace FendaVia.Em2s.Reporting.TimeSeries
     {
         public List<TimeSeriesReportGroup> Groups { get; } = new List<TimeSeriesReportGroup>();
 
-        /// <summary>Reads the samples of every series of every group through the data provider.</summary>
-        public async Task<IReadOnlyList<(TimeSeriesReportGroup Group, IReadOnlyList<TimeSeriesReportSeriesData> Series)>> GenerateAsync(ITimeSeriesReportDataProvider dataProvider, IntervalTime intervalTime, CancellationToken cancellationToken = default)
+        /// <summary>Reads the samples of every series of every group through the data provider the module registered.</summary>
+        public async Task<IReadOnlyList<(TimeSeriesReportGroup Group, IReadOnlyList<TimeSeriesReportSeriesData> Series)>> GenerateAsync(System.IServiceProvider services, IntervalTime intervalTime, CancellationToken cancellationToken = default)
         {
-            ArgumentNullException.ThrowIfNull(dataProvider);
+            var dataProvider = services.GetRequiredService<ITimeSeriesReportDataProvider>();
             var result = new List<(TimeSeriesReportGroup, IReadOnlyList<TimeSeriesReportSeriesData>)>();
             foreach (var group in Groups)
             {

@@ -12,7 +12,7 @@ namespace FendaVia.Influx;
 
 [DataContract(Name = "PublicationWebApi", Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
 [LocalizableDisplayName(typeof(SystemResourcesUI), nameof(SystemResourcesUI.PublicationWebApi))]
-public class PublicationWebApi : InfluxEntityTask
+public class PublicationWebApi : InfluxEntityTask, IScheduledTask
 {
     #region con/destructor
 

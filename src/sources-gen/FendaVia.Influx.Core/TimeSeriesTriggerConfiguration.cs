@@ -20,7 +20,7 @@ public class TimeSeriesTriggerConfiguration
 {
     public TimeSeriesTriggerConfiguration()
     {
-        TimeSeries = new Collection<ScalarTimeSeries>();
+        TimeSeriesCollection = new EntityCollection<ScalarTimeSeries>();
     }
 
     /// <summary>
@@ -40,12 +40,17 @@ public class TimeSeriesTriggerConfiguration
     public TimeSpan Delaying { get; set; }
 
     /// <summary>
-    /// Gets or sets the time series whose new data triggers the task.
+    /// Gets the time series whose new data triggers the task.
     /// </summary>
-    [DataMember]
+    public Collection<ScalarTimeSeries> TimeSeries => TimeSeriesCollection.Collection;
+
+    /// <summary>
+    /// References to the time series (the series are entities of the configuration, resolved at load).
+    /// </summary>
+    [DataMember(Name = nameof(TimeSeries))]
     [ConfigurationPersistable]
     [LocalizableDisplayName(typeof(SystemResourcesUI), "TimeSeries")]
-    public Collection<ScalarTimeSeries> TimeSeries { get; set; }
+    private EntityCollection<ScalarTimeSeries> TimeSeriesCollection { get; set; }
 
     /// <summary>
     /// Creates the task trigger watching the time series.

@@ -16,7 +16,7 @@ namespace FendaVia.Influx
     /// </summary>
     [DataContract(Namespace = "http://schemas.fendavia.com/influx/1.0.0")]
     [LocalizableDisplayName(typeof(SystemResources), nameof(SystemResources.SequentialScheduler))]
-    public class SequentialScheduler : InfluxEntityTask, ITaskWithUserOptions
+    public class SequentialScheduler : InfluxEntityTask, ITaskWithUserOptions, ITriggeredTask
     {
         private static readonly TraceSource TraceSource = Consts.CreateTraceSource();
 

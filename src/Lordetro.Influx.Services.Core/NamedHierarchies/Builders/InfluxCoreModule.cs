@@ -610,6 +610,7 @@ namespace FendaVia.Influx
             context.Services.RegisterTableCellConverterManager();
 
             DynamicReportInitialization.ConfigureDynamicReportEntities(context.Features);
+            context.Services.TryAddSingleton<FendaVia.Em2s.Reporting.TimeSeries.ITimeSeriesReportDataProvider, FendaVia.Influx.Reporting.TimeSeriesReportDataProvider>();
             context.Services.TryAddSingleton<IModelFutureFallbackTimeSeriesService, ModelFutureFallbackTimeSeriesService>();
             #endregion
 

@@ -18,7 +18,7 @@ namespace FendaVia.Influx.Entities
 {
     [DataContract(Namespace = Consts.XmlNamespace)]
     [LocalizableDisplayName(typeof(EntitiesResources), nameof(EntitiesResources.WeatherContext))]
-    public class WeatherContext : InfluxEntity, IWeatherContext
+    public class WeatherContext : InfluxEntity, IWeatherContext, IScheduledTask
     {
         static readonly TraceSource TraceSource = Consts.CreateTraceSource();
 

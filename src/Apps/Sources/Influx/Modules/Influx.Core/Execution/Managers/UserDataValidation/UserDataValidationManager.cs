@@ -49,7 +49,7 @@ namespace FendaVia.Influx.Execution
                 // Copy of loop elements in case we remove some
                 foreach (UserDataValidationRule rule in rules.ToList())
                 {
-                    ScalarTimeSeries timeSeries = this.entityStore.GetEntity<ScalarTimeSeries>(rule.TimeSeriesId);
+                    ScalarTimeSeries timeSeries = this.entityStore.TryGetEntity<ScalarTimeSeries>(rule.TimeSeriesId);
                     if (timeSeries == null)
                     {
                         continue; // Source might be not reloaded
