@@ -413,7 +413,7 @@ namespace Em2s.Stubs.SqlServer
                         }
                         DateTime value = DateTime.MinValue.AddDays(Read3()).Add(timeOfDay);
                         return kind == SqlKind.DateTime2
-                            ? (SqlType.DateTime2, value)
+                            ? (SqlType.DateTime2, (object)value)
                             : (new SqlType(kind), new DateTimeOffset(value, TimeSpan.Zero).ToOffset(TimeSpan.FromMinutes((short)UShort())));
                     }
                 case 0xE7:

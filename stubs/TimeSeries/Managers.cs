@@ -1,8 +1,12 @@
 // Stand-in for the Em2s platform's time-series storage (FendaVia.Em2s.TimeSeries): data containers and
-// the time-series / forecast managers. Samples are kept in memory per data container and series,
-// returned in time order, and a saved sample replaces the one at the same time.
+// the time-series / forecast managers. A manager given a repository manager saves, reads and deletes the
+// samples and forecasts through its repositories (the installation's database); the others keep them in
+// memory per data container and series. Samples are returned in time order, and a saved sample replaces
+// the one at the same time. Lock times and series properties are kept in memory.
 using System.Collections.Concurrent;
+using System.Reflection;
 using System.Runtime.Serialization;
+using FendaVia.Em2s.TimeSeries.DataSamples;
 using FendaVia.Em2s.TimeSeries.ForecastData;
 
 namespace FendaVia.Em2s.TimeSeries
@@ -166,7 +170,8 @@ namespace FendaVia.Em2s.TimeSeries
         Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, IntervalTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>In-memory samples: per data container, per series, ordered by time, plus the replaced versions.</summary>
+    /// <summary>In-memory samples: per data container, per series, ordered by time, plus the replaced versions; the lock
+    /// times and properties of the series.</summary>
     public sealed partial class InMemoryTimeSeriesStore
     {
         private readonly ConcurrentDictionary<(int Container, Guid Series), SeriesData> series = new ConcurrentDictionary<(int, Guid), SeriesData>();
@@ -203,7 +208,8 @@ namespace FendaVia.Em2s.TimeSeries
         internal static int ContainerId(TimeSeriesDataContainer dataContainer) => dataContainer?.Id ?? TimeSeriesDataContainer.DefaultId;
     }
 
-    /// <summary>The time-series manager: samples in memory per data container and series.</summary>
+    /// <summary>The time-series manager: samples in the repositories of the repository manager, else in memory per data
+    /// container and series.</summary>
     public partial class TimeSeriesManager : ITimeSeriesManager
     {
         private static readonly Lazy<TimeSeriesManager> DefaultInstance = new Lazy<TimeSeriesManager>(() => new TimeSeriesManager());
@@ -214,7 +220,7 @@ namespace FendaVia.Em2s.TimeSeries
         {
         }
 
-        /// <summary>The platform's constructor: the samples stay in the process-wide memory store.</summary>
+        /// <summary>The platform's constructor: the samples are in the repositories <paramref name="repositoryManager"/> gives.</summary>
         public TimeSeriesManager(ITimeSeriesDataContainerManager dataContainerManager, ITimeSeriesRepositoryManager repositoryManager, FendaVia.Em2s.Execution.IExecutionApplication executionApplication, Microsoft.Extensions.Options.IOptions<TimeSeriesManagerOptions> options)
             : this(InMemoryTimeSeriesStore.Shared)
         {
@@ -238,8 +244,10 @@ namespace FendaVia.Em2s.TimeSeries
 
         public ITimeSeriesDataContainerManager DataContainerManager { get; }
 
-        /// <summary>The SQL repositories of the platform (not used: the samples stay in memory).</summary>
+        /// <summary>Gives the repository of each series (null: the samples are in memory).</summary>
         public ITimeSeriesRepositoryManager RepositoryManager { get; }
+
+        private static readonly MethodInfo DeleteInTypedRepositoryMethod = typeof(TimeSeriesManager).GetMethod(nameof(DeleteInTypedRepositoryAsync), BindingFlags.NonPublic | BindingFlags.Instance);
 
         /// <summary>When set, an <see cref="IScalarTimeSeriesDataSamplesSaved"/> event is published after scalar samples are saved.</summary>
         public Lordetro.Em2s.Bus.IInternalEventBus EventBus
@@ -275,13 +283,30 @@ namespace FendaVia.Em2s.TimeSeries
             return Task.CompletedTask;
         }
 
-        public Task<SavedDataSamplesResult<TValue>> SaveDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesDataSamples<TValue>> timeSeriesDataSamples, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        public async Task<SavedDataSamplesResult<TValue>> SaveDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesDataSamples<TValue>> timeSeriesDataSamples, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
             int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
             var result = new List<SavedTimeSeriesDataSamples<TValue>>();
             foreach (TimeSeriesDataSamples<TValue> item in timeSeriesDataSamples ?? Array.Empty<TimeSeriesDataSamples<TValue>>())
             {
                 cancellationToken.ThrowIfCancellationRequested();
+                if (RepositoryManager != null)
+                {
+                    DateTime? lockTime = null;
+                    if (Store.TryGet(containerId, item.TimeSeries.Id, out var locked))
+                    {
+                        lock (locked)
+                        {
+                            lockTime = locked.LockTime;
+                        }
+                    }
+                    List<DataSample<TValue>> finals = item.DataSamples.Where(s => s != null).Select(Normalize)
+                        .Where(s => !lockTime.HasValue || s.Time > lockTime.Value).ToList();
+                    IReadOnlyList<SavedDataSample<TValue>> stored = await RepositoryManager.GetRepository((TimeSeriesBase<TValue>)item.TimeSeries)
+                        .SaveDataSamplesAsync(dataContainer, item.TimeSeries, finals, cancellationToken).ConfigureAwait(false);
+                    result.Add(new SavedTimeSeriesDataSamples<TValue>(item.TimeSeries, stored));
+                    continue;
+                }
                 var data = Store.Get(containerId, item.TimeSeries.Id);
                 var saved = new List<SavedDataSample<TValue>>();
                 lock (data)
@@ -304,7 +329,7 @@ namespace FendaVia.Em2s.TimeSeries
                 }
                 result.Add(new SavedTimeSeriesDataSamples<TValue>(item.TimeSeries, saved));
             }
-            return PublishAsync(new SavedDataSamplesResult<TValue>(result), dataContainer, cancellationToken);
+            return await PublishAsync(new SavedDataSamplesResult<TValue>(result), dataContainer, cancellationToken).ConfigureAwait(false);
         }
 
         private async Task<SavedDataSamplesResult<TValue>> PublishAsync<TValue>(SavedDataSamplesResult<TValue> result, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken)
@@ -321,12 +346,17 @@ namespace FendaVia.Em2s.TimeSeries
             return result;
         }
 
-        public Task<DeletedDataSamplesResult> DeleteDataSamplesAsync(TimeSeriesDataSamplesDeletionCriteria criteria, TimeSeriesDataSamplesDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        public async Task<DeletedDataSamplesResult> DeleteDataSamplesAsync(TimeSeriesDataSamplesDeletionCriteria criteria, TimeSeriesDataSamplesDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
             int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
             int count = 0;
             foreach (TimeSeriesDataSamplesDeletion deletion in criteria?.TimeSeries ?? new List<TimeSeriesDataSamplesDeletion>())
             {
+                if (deletion.TimeSeries != null && RepositoryManager != null)
+                {
+                    count += await DeleteInRepositoryAsync(deletion.TimeSeries, deletion.StartTime, deletion.EndTime, true, options?.DeleteStatusRecords ?? true, dataContainer, cancellationToken).ConfigureAwait(false);
+                    continue;
+                }
                 if (deletion.TimeSeries == null || !Store.TryGet(containerId, deletion.TimeSeries.Id, out var data))
                 {
                     continue;
@@ -344,14 +374,19 @@ namespace FendaVia.Em2s.TimeSeries
                     }
                 }
             }
-            return Task.FromResult(new DeletedDataSamplesResult(count));
+            return new DeletedDataSamplesResult(count);
         }
 
-        public Task DeleteDataSamplesStatusRecordsAsync(TimeSeriesDataSamplesStatusRecordsDeletionCriteria criteria, TimeSeriesDataSamplesStatusRecordsDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        public async Task DeleteDataSamplesStatusRecordsAsync(TimeSeriesDataSamplesStatusRecordsDeletionCriteria criteria, TimeSeriesDataSamplesStatusRecordsDeletionOptions options, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
             int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
             foreach (ITimeSeries timeSeries in criteria?.TimeSeries ?? new List<ITimeSeries>())
             {
+                if (RepositoryManager != null)
+                {
+                    await DeleteInRepositoryAsync(timeSeries, criteria.StartTime, criteria.EndTime, false, true, dataContainer, cancellationToken).ConfigureAwait(false);
+                    continue;
+                }
                 if (!Store.TryGet(containerId, timeSeries.Id, out var data))
                 {
                     continue;
@@ -361,15 +396,20 @@ namespace FendaVia.Em2s.TimeSeries
                     data.History.RemoveAll(s => (!criteria.StartTime.HasValue || s.Time >= criteria.StartTime) && (!criteria.EndTime.HasValue || s.Time <= criteria.EndTime));
                 }
             }
-            return Task.CompletedTask;
         }
 
-        public Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, InstantTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        public async Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, InstantTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
             int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
             var result = new List<TimeSeriesDataSamples<TValue>>();
             foreach (TimeSeriesBase<TValue> series in timeSeries ?? Array.Empty<TimeSeriesBase<TValue>>())
             {
+                if (RepositoryManager != null)
+                {
+                    DataSample<TValue> stored = await RepositoryManager.GetRepository(series).GetDataSampleAsync(dataContainer, series, query, cancellationToken).ConfigureAwait(false);
+                    result.Add(new TimeSeriesDataSamples<TValue>(series, stored == null ? Array.Empty<DataSample<TValue>>() : new[] { stored }));
+                    continue;
+                }
                 var samples = new List<DataSample<TValue>>();
                 if (Store.TryGet(containerId, series.Id, out var data))
                 {
@@ -387,15 +427,20 @@ namespace FendaVia.Em2s.TimeSeries
                 }
                 result.Add(new TimeSeriesDataSamples<TValue>(series, samples));
             }
-            return Task.FromResult<IReadOnlyList<TimeSeriesDataSamples<TValue>>>(result);
+            return result;
         }
 
-        public Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, IntervalTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        public async Task<IReadOnlyList<TimeSeriesDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, IntervalTimeSeriesQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
             int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
             var result = new List<TimeSeriesDataSamples<TValue>>();
             foreach (TimeSeriesBase<TValue> series in timeSeries ?? Array.Empty<TimeSeriesBase<TValue>>())
             {
+                if (RepositoryManager != null)
+                {
+                    result.Add(new TimeSeriesDataSamples<TValue>(series, await RepositoryManager.GetRepository(series).GetDataSamplesAsync(dataContainer, series, query, cancellationToken).ConfigureAwait(false)));
+                    continue;
+                }
                 var samples = new List<DataSample<TValue>>();
                 if (Store.TryGet(containerId, series.Id, out var data))
                 {
@@ -411,7 +456,21 @@ namespace FendaVia.Em2s.TimeSeries
                 }
                 result.Add(new TimeSeriesDataSamples<TValue>(series, samples));
             }
-            return Task.FromResult<IReadOnlyList<TimeSeriesDataSamples<TValue>>>(result);
+            return result;
+        }
+
+        /// <summary>Deletes through the repository of the series' value type: the samples between the times (with their
+        /// history when <paramref name="statusRecords"/> is set) or, when <paramref name="samples"/> is not set, only the history.</summary>
+        private Task<int> DeleteInRepositoryAsync(ITimeSeries timeSeries, DateTime? startTime, DateTime? endTime, bool samples, bool statusRecords, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken)
+            => (Task<int>)DeleteInTypedRepositoryMethod.MakeGenericMethod(timeSeries.ValueType)
+                .Invoke(this, new object[] { timeSeries, startTime, endTime, samples, statusRecords, dataContainer, cancellationToken });
+
+        private async Task<int> DeleteInTypedRepositoryAsync<TValue>(TimeSeriesBase<TValue> timeSeries, DateTime? startTime, DateTime? endTime, bool samples, bool statusRecords, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken)
+        {
+            ITimeSeriesRepository<TValue> repository = RepositoryManager.GetRepository(timeSeries);
+            return samples
+                ? await repository.DeleteDataSamplesAsync(dataContainer, timeSeries, startTime, endTime, statusRecords, cancellationToken).ConfigureAwait(false)
+                : await repository.DeleteStatusRecordsAsync(dataContainer, timeSeries, startTime, endTime, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>A copy of the sample carrying, per status, the last version of it saved with that status.</summary>
@@ -465,7 +524,8 @@ namespace FendaVia.Em2s.TimeSeries
         Task<IReadOnlyList<TimeSeriesForecasts>> GetForecastsAsync(IReadOnlyList<TimeSeriesBase> timeSeries, ForecastIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>The forecast manager: forecast samples in memory per data container, series and forecast time.</summary>
+    /// <summary>The forecast manager: forecasts in the repositories of the repository manager, else in memory per data
+    /// container, series and forecast time.</summary>
     public partial class TimeSeriesForecastDataManager : ITimeSeriesForecastDataManager
     {
         private static readonly Lazy<TimeSeriesForecastDataManager> DefaultInstance = new Lazy<TimeSeriesForecastDataManager>(() => new TimeSeriesForecastDataManager());
@@ -480,7 +540,7 @@ namespace FendaVia.Em2s.TimeSeries
         {
         }
 
-        /// <summary>The platform's constructor: the forecasts stay in the process-wide memory store.</summary>
+        /// <summary>The platform's constructor: the forecasts are in the repositories <paramref name="repositoryManager"/> gives.</summary>
         public TimeSeriesForecastDataManager(ITimeSeriesDataContainerManager dataContainerManager, ITimeSeriesForecastDataRepositoryManager repositoryManager)
         {
             DataContainerManager = dataContainerManager;
@@ -489,19 +549,25 @@ namespace FendaVia.Em2s.TimeSeries
 
         public ITimeSeriesDataContainerManager DataContainerManager { get; }
 
-        /// <summary>The SQL repositories of the platform (not used: the forecasts stay in memory).</summary>
+        /// <summary>Gives the repository of each series (null: the forecasts are in memory).</summary>
         public ITimeSeriesForecastDataRepositoryManager RepositoryManager { get; }
+
+        private static readonly MethodInfo GetForecastsInTypedRepositoryMethod = typeof(TimeSeriesForecastDataManager).GetMethod(nameof(GetForecastsInTypedRepositoryAsync), BindingFlags.NonPublic | BindingFlags.Instance);
 
         public static TimeSeriesForecastDataManager Default => DefaultInstance.Value;
 
-        public Task<IReadOnlyList<TimeSeriesForecastDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, TimeSeriesForecastDataIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        public async Task<IReadOnlyList<TimeSeriesForecastDataSamples<TValue>>> GetDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesBase<TValue>> timeSeries, TimeSeriesForecastDataIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
             int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
             var result = new List<TimeSeriesForecastDataSamples<TValue>>();
             foreach (TimeSeriesBase<TValue> series in timeSeries ?? Array.Empty<TimeSeriesBase<TValue>>())
             {
                 var samples = new List<DataSample<TValue>>();
-                if (forecasts.TryGetValue((containerId, series.Id), out var byForecast))
+                if (RepositoryManager != null)
+                {
+                    samples.AddRange(await RepositoryManager.GetRepository(series).GetDataSamplesAsync(dataContainer, series, query, cancellationToken).ConfigureAwait(false));
+                }
+                else if (forecasts.TryGetValue((containerId, series.Id), out var byForecast))
                 {
                     lock (byForecast)
                     {
@@ -517,15 +583,22 @@ namespace FendaVia.Em2s.TimeSeries
                 }
                 result.Add(new TimeSeriesForecastDataSamples<TValue>(series, new ForecastDataSamples<TValue>(new Forecast(query.ForecastTime), samples)));
             }
-            return Task.FromResult<IReadOnlyList<TimeSeriesForecastDataSamples<TValue>>>(result);
+            return result;
         }
 
-        public Task<SavedForecastDataSamplesResult<TValue>> SaveDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesForecastDataSamples<TValue>> timeSeriesForecastDataSamples, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        public async Task<SavedForecastDataSamplesResult<TValue>> SaveDataSamplesAsync<TValue>(IReadOnlyList<TimeSeriesForecastDataSamples<TValue>> timeSeriesForecastDataSamples, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
             int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
             var result = new List<SavedTimeSeriesForecastDataSamples<TValue>>();
             foreach (TimeSeriesForecastDataSamples<TValue> item in timeSeriesForecastDataSamples ?? Array.Empty<TimeSeriesForecastDataSamples<TValue>>())
             {
+                if (RepositoryManager != null)
+                {
+                    IReadOnlyList<SavedDataSample<TValue>> stored = await RepositoryManager.GetRepository((TimeSeriesBase<TValue>)item.TimeSeries)
+                        .SaveDataSamplesAsync(dataContainer, item.TimeSeries, new ForecastDataSamples<TValue>(item.Forecast, item.DataSamples.Where(s => s != null)), cancellationToken).ConfigureAwait(false);
+                    result.Add(new SavedTimeSeriesForecastDataSamples<TValue>(item.TimeSeries, item.Forecast, stored));
+                    continue;
+                }
                 var byForecast = forecasts.GetOrAdd((containerId, item.TimeSeries.Id), _ => new SortedDictionary<DateTime, SortedDictionary<DateTime, DataSample>>());
                 var saved = new List<SavedDataSample<TValue>>();
                 lock (byForecast)
@@ -544,17 +617,22 @@ namespace FendaVia.Em2s.TimeSeries
                 }
                 result.Add(new SavedTimeSeriesForecastDataSamples<TValue>(item.TimeSeries, item.Forecast, saved));
             }
-            return Task.FromResult(new SavedForecastDataSamplesResult<TValue>(result));
+            return new SavedForecastDataSamplesResult<TValue>(result);
         }
 
-        public Task<IReadOnlyList<TimeSeriesForecasts>> GetForecastsAsync(IReadOnlyList<TimeSeriesBase> timeSeries, ForecastIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
+        public async Task<IReadOnlyList<TimeSeriesForecasts>> GetForecastsAsync(IReadOnlyList<TimeSeriesBase> timeSeries, ForecastIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
         {
             int containerId = InMemoryTimeSeriesStore.ContainerId(dataContainer);
             var result = new List<TimeSeriesForecasts>();
             foreach (TimeSeriesBase series in timeSeries ?? Array.Empty<TimeSeriesBase>())
             {
                 var times = new List<Forecast>();
-                if (forecasts.TryGetValue((containerId, series.Id), out var byForecast))
+                if (RepositoryManager != null)
+                {
+                    times.AddRange(await ((Task<IReadOnlyList<Forecast>>)GetForecastsInTypedRepositoryMethod.MakeGenericMethod(series.ValueType)
+                        .Invoke(this, new object[] { series, query, dataContainer, cancellationToken })).ConfigureAwait(false));
+                }
+                else if (forecasts.TryGetValue((containerId, series.Id), out var byForecast))
                 {
                     lock (byForecast)
                     {
@@ -563,23 +641,11 @@ namespace FendaVia.Em2s.TimeSeries
                 }
                 result.Add(new TimeSeriesForecasts(series, times));
             }
-            return Task.FromResult<IReadOnlyList<TimeSeriesForecasts>>(result);
+            return result;
         }
 
-        /// <summary>Deletes the forecasts of a series made between two times (all when no time is given).</summary>
-        public Task DeleteForecastsAsync(TimeSeriesBase timeSeries, DateTime? startTime, DateTime? endTime, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken = default)
-        {
-            if (forecasts.TryGetValue((InMemoryTimeSeriesStore.ContainerId(dataContainer), timeSeries.Id), out var byForecast))
-            {
-                lock (byForecast)
-                {
-                    foreach (DateTime time in byForecast.Keys.Where(t => (!startTime.HasValue || t >= startTime) && (!endTime.HasValue || t <= endTime)).ToList())
-                    {
-                        byForecast.Remove(time);
-                    }
-                }
-            }
-            return Task.CompletedTask;
-        }
+        /// <summary>The forecasts of the series in the repository of its value type.</summary>
+        private async Task<IReadOnlyList<Forecast>> GetForecastsInTypedRepositoryAsync<TValue>(TimeSeriesBase<TValue> timeSeries, ForecastIntervalQuery query, TimeSeriesDataContainer dataContainer, CancellationToken cancellationToken)
+            => await RepositoryManager.GetRepository(timeSeries).GetForecastsAsync(dataContainer, timeSeries, query, cancellationToken).ConfigureAwait(false);
     }
 }

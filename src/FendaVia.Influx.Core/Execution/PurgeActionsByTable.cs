@@ -26,10 +26,9 @@ namespace FendaVia.Influx.Execution
 
         private readonly List<PurgeAction> actions = new List<PurgeAction>();
 
-        /// <param name="tableName">The table whose rows are deleted (rows with InstanceId and time columns).</param>
-        /// <param name="forecastSamplesTableName">For a table of forecasts, the table of their samples (rows with a
-        /// ForecastId column), deleted first; <c>null</c> otherwise.</param>
-        public PurgeActionsByTable(string tableName, string forecastSamplesTableName = null)
+        /// <param name="tableName">The table whose rows are deleted (rows with InstanceId and time columns; for a table of
+        /// forecasts, time is the forecast time and the forecast's samples go with it).</param>
+        public PurgeActionsByTable(string tableName)
         {
             if (string.IsNullOrWhiteSpace(tableName))
             {
@@ -37,7 +36,6 @@ namespace FendaVia.Influx.Execution
             }
 
             TableName = tableName;
-            ForecastSamplesTableName = forecastSamplesTableName;
         }
 
         /// <summary>
@@ -46,8 +44,6 @@ namespace FendaVia.Influx.Execution
         public string Type => TableName;
 
         public string TableName { get; }
-
-        public string ForecastSamplesTableName { get; }
 
         public IReadOnlyList<PurgeAction> Actions => actions;
 
@@ -77,14 +73,8 @@ namespace FendaVia.Influx.Execution
                 {
                     var block = timeSeriesIds.Skip(start).Take(TimeSeriesPerCommand).ToList();
                     string where = BuildWhere(block, byDeletionTime.Key, dataContainerIdsToIgnore);
-                    chains.Add(ForecastSamplesTableName == null
-                        ? new PurgeSqlInfoChain(new PurgeSqlCommand(
-                            $"DELETE TOP ({BlockSize}) T FROM {TableName} T INNER JOIN {InstanceTable} TSI ON T.InstanceId = TSI.Id WHERE {where}"))
-                        : new PurgeSqlInfoChain(
-                            new PurgeSqlCommand(
-                                $"DELETE TOP ({BlockSize}) S FROM {ForecastSamplesTableName} S INNER JOIN {TableName} T ON S.ForecastId = T.Id INNER JOIN {InstanceTable} TSI ON T.InstanceId = TSI.Id WHERE {where}"),
-                            new PurgeSqlCommand(
-                                $"DELETE TOP ({BlockSize}) T FROM {TableName} T INNER JOIN {InstanceTable} TSI ON T.InstanceId = TSI.Id WHERE {where}")));
+                    chains.Add(new PurgeSqlInfoChain(new PurgeSqlCommand(
+                        $"DELETE TOP ({BlockSize}) T FROM {TableName} T INNER JOIN {InstanceTable} TSI ON T.InstanceId = TSI.Id WHERE {where}")));
                 }
             }
 

@@ -5,8 +5,8 @@ using System.Linq;
 namespace FendaVia.Influx.Execution
 {
     /// <summary>
-    /// Sorts the purge actions by the table of the time series repository they delete from: observed or forecast
-    /// data, samples or their history, double values or binary (serialized) values.
+    /// Sorts the purge actions by the table of the time series repository they delete from: observed samples,
+    /// forecasts (their samples go with them) or the history of either, double values or binary (serialized) values.
     /// </summary>
     public class PurgeActionsByTableFactory : IPurgeActionsByTableFactory
     {
@@ -22,18 +22,9 @@ namespace FendaVia.Influx.Execution
 
                 string valueKind = action.TimeSeries.ValueType == typeof(double) ? "Double" : "Binary";
                 string tableName;
-                string forecastSamplesTableName = null;
                 if (action.IsForecast)
                 {
-                    if (action.IsHistorical)
-                    {
-                        tableName = "TimeSeriesForecastDataSampleHistory" + valueKind;
-                    }
-                    else
-                    {
-                        tableName = "TimeSeriesForecast" + valueKind;
-                        forecastSamplesTableName = "TimeSeriesForecastDataSample" + valueKind;
-                    }
+                    tableName = (action.IsHistorical ? "TimeSeriesForecastDataSampleHistory" : "TimeSeriesForecast") + valueKind;
                 }
                 else
                 {
@@ -42,7 +33,7 @@ namespace FendaVia.Influx.Execution
 
                 if (!tables.TryGetValue(tableName, out var table))
                 {
-                    table = new PurgeActionsByTable(tableName, forecastSamplesTableName);
+                    table = new PurgeActionsByTable(tableName);
                     tables.Add(tableName, table);
                 }
 
