@@ -62,7 +62,7 @@ namespace FendaVia.Influx.Example
         public List<(string Step, Exception Error)> Steps { get; } = new();
 
         /// <summary>Starts the modules; <paramref name="configurationFile"/> holds the entities to run (DataContract
-        /// serialisation of the entity list), none when null.</summary>
+        /// serialisation of the entity list); an empty configuration when null.</summary>
         public async Task StartAsync(string configurationFile = null)
         {
             RunPlatformStep("Environment", () =>
@@ -117,24 +117,21 @@ namespace FendaVia.Influx.Example
             var context = new ModuleContext(ServiceProvider);
             var applicationBuilder = new ApplicationBuilder(ServiceProvider);
 
-            if (configurationFile != null)
+            RunPlatformStep("Load configuration", () =>
             {
-                RunPlatformStep("Load configuration", () =>
+                var options = new ConfigurationFileOptions
                 {
-                    var options = new ConfigurationFileOptions
-                    {
-                        FilePath = configurationFile,
-                        KnownTypes = ConfigurationFile.GetKnownTypes(ServiceProvider.GetRequiredService<IModelMetadata>()).ToList(),
-                    };
-                    IReadOnlyList<EntityBase> entities = ConfigurationFile.Load(options);
-                    IReadOnlyList<ObjectValidationError> errors = ServiceProvider.GetRequiredService<IConfigurationStartup>().Start(entities);
-                    log($"Configuration: {entities.Count} entities loaded, {errors.Count} validation errors");
-                    foreach (ObjectValidationError error in errors)
-                    {
-                        log($"  {error.Type}: {error.Message}");
-                    }
-                });
-            }
+                    FilePath = configurationFile,
+                    KnownTypes = ConfigurationFile.GetKnownTypes(ServiceProvider.GetRequiredService<IModelMetadata>()).ToList(),
+                };
+                IReadOnlyList<EntityBase> entities = configurationFile == null ? Array.Empty<EntityBase>() : ConfigurationFile.Load(options);
+                IReadOnlyList<ObjectValidationError> errors = ServiceProvider.GetRequiredService<IConfigurationStartup>().Start(entities);
+                log($"Configuration: {entities.Count} entities loaded, {errors.Count} validation errors");
+                foreach (ObjectValidationError error in errors)
+                {
+                    log($"  {error.Type}: {error.Message}");
+                }
+            });
 
             Run("OnConfigureAuthorization", m => m.ConfigureAuthorization(new AuthorizationConfigurationContext()));
             Run("OnPreConfigurePipeline", m => m.PreConfigurePipeline(applicationBuilder));

@@ -1,5 +1,3 @@
-using FendaVia.Em2s.Configuration.Options;
-using FendaVia.Em2s.Metadata;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Example;
 using FendaVia.Influx.Execution;
@@ -54,20 +52,13 @@ namespace FendaVia.Influx.Tests
         [Fact]
         public async Task RainGaugeWithoutPrecipitationSeriesIsReportedAtLoad()
         {
-            ModuleHost host = await ModuleHostRun.StartAsync(ModuleHostRun.ShippedConfiguration);
-            string file = Path.GetTempFileName();
+            var area = new GeographicArea { Name = "South catchment" };
+            string file = await ModuleHostRun.SaveConfigurationAsync(area, new RainGaugeWithoutIndex { Name = "Rain gauge R2", Parent = area });
+            var messages = new List<string>();
+
+            ModuleHost host = await ModuleHostRun.StartAsync(file, messages.Add);
             try
             {
-                var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
-                var area = new GeographicArea { Name = "South catchment" };
-                ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known },
-                    new FendaVia.Em2s.EntityBase[] { area, new RainGaugeWithoutIndex { Name = "Rain gauge R2", Parent = area } });
-                host.Close();
-                var messages = new List<string>();
-                host = new ModuleHost(host.Settings, messages.Add);
-
-                await host.StartAsync(file);
-
                 Assert.Contains(messages, m => m.Contains("1 validation errors"));
                 Assert.Contains(messages, m => m.Contains("Precipitation time series"));
             }

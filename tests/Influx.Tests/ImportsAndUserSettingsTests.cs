@@ -1,7 +1,5 @@
 using System.IO.Compression;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration.Options;
-using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Configuration;
 using FendaVia.Influx.Entities;
@@ -26,16 +24,11 @@ namespace FendaVia.Influx.Tests
         [Fact]
         public async Task GeographicAreaShapefileImportedUnderAnOrganisationReachesTheEntityStore()
         {
-            string file = Path.GetTempFileName();
             string shapes = Directory.CreateTempSubdirectory("areas-").FullName;
-            ModuleHost host = await ModuleHostRun.StartAsync(null);
+            var organisation = new OrganizationalEntity { Name = "Metropolis" };
+            ModuleHost host = await ModuleHostRun.StartOnAsync(organisation);
             try
             {
-                var organisation = new OrganizationalEntity { Name = "Metropolis" };
-                var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
-                ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, new EntityBase[] { organisation });
-                host.Close();
-                host = await ModuleHostRun.StartAsync(file);
                 var ring = new[] { new Coordinate(2.30, 48.80), new Coordinate(2.40, 48.80), new Coordinate(2.40, 48.90), new Coordinate(2.30, 48.80) };
                 NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(
                     new[] { new Feature(new NetTopologySuite.Geometries.GeometryFactory().CreatePolygon(ring), new AttributesTable { { "NAME", "Zone A" } }) }, Path.Combine(shapes, "areas.shp"));
@@ -55,7 +48,6 @@ namespace FendaVia.Influx.Tests
             finally
             {
                 host.Close();
-                File.Delete(file);
                 File.Delete(shapes + ".zip");
                 Directory.Delete(shapes, true);
             }
@@ -64,26 +56,21 @@ namespace FendaVia.Influx.Tests
         [Fact]
         public async Task IsohyetMapIsWettestNextToTheWettestRainGauge()
         {
-            string file = Path.GetTempFileName();
-            ModuleHost host = await ModuleHostRun.StartAsync(null);
+            // Three gauges at the centers of cells (1, 0), (2, 2) and (0, 2) of a 3 x 3 grid (row 2 to the north); the second is the wettest.
+            var gauges = new[] { (2.375, 48.825), (2.425, 48.925), (2.325, 48.925) }.Select((g, i) => new RainGaugeWithoutIndex
+            {
+                Name = "R" + i, Location = new Location(g.Item2, g.Item1), PrecipitationTimeSeries = new ScalarTimeSeries { Name = "R" + i + " precipitation" },
+            }).ToList();
+            var grid = new RectangularRegularySpacedSpatialGrid
+            {
+                Name = "Grid", Columns = 3, Rows = 3, HorizontalFirstPoint = 2.30, VerticalFirstPoint = 48.80, HorizontalIncrement = 0.05, VerticalIncrement = 0.05,
+            };
+            var spline = new SplineInterpoler();
+            gauges.ForEach(g => spline.Inputs.Add(new IsohyetInputEntity { Entity = g, TimeSeriesPropertyName = nameof(RainGauge.PrecipitationTimeSeries) }));
+            var isohyets = new SpatialTimeSeries { Name = "Isohyets", SpatialGrid = grid, ComputeMethod = spline };
+            ModuleHost host = await ModuleHostRun.StartOnAsync(gauges.Concat(new EntityBase[] { grid, isohyets }).ToArray());
             try
             {
-                // Three gauges at the centers of cells (1, 0), (2, 2) and (0, 2) of a 3 x 3 grid (row 2 to the north); the second is the wettest.
-                var gauges = new[] { (2.375, 48.825), (2.425, 48.925), (2.325, 48.925) }.Select((g, i) => new RainGaugeWithoutIndex
-                {
-                    Name = "R" + i, Location = new Location(g.Item2, g.Item1), PrecipitationTimeSeries = new ScalarTimeSeries { Name = "R" + i + " precipitation" },
-                }).ToList();
-                var grid = new RectangularRegularySpacedSpatialGrid
-                {
-                    Name = "Grid", Columns = 3, Rows = 3, HorizontalFirstPoint = 2.30, VerticalFirstPoint = 48.80, HorizontalIncrement = 0.05, VerticalIncrement = 0.05,
-                };
-                var spline = new SplineInterpoler();
-                gauges.ForEach(g => spline.Inputs.Add(new IsohyetInputEntity { Entity = g, TimeSeriesPropertyName = nameof(RainGauge.PrecipitationTimeSeries) }));
-                var isohyets = new SpatialTimeSeries { Name = "Isohyets", SpatialGrid = grid, ComputeMethod = spline };
-                var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
-                ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, gauges.Concat(new EntityBase[] { grid, isohyets }));
-                host.Close();
-                host = await ModuleHostRun.StartAsync(file);
                 var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
                 var time = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Utc);
                 foreach (var (gauge, rain) in store.GetEntities<RainGaugeWithoutIndex>().OrderBy(g => g.Name).Zip(new[] { 1.0, 9.0, 3.0 }))
@@ -105,7 +92,6 @@ namespace FendaVia.Influx.Tests
             finally
             {
                 host.Close();
-                File.Delete(file);
             }
         }
 

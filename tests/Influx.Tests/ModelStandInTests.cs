@@ -1,13 +1,10 @@
 using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration.Options;
-using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Example;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Indicators;
 using FendaVia.Influx.Sewer;
-using FendaVia.Influx.TimeSeries;
 using Lordetro.Aquadvanced.Models;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -29,8 +26,7 @@ namespace FendaVia.Influx.Tests
             }).ToArray();
             var sewer = new Entities.Sewer { Name = "Main sewer", Model = model, LinkNames = { "C0", "C1", "C2" } };
             var time = new DateTime(2026, 5, 1, 12, 0, 0, DateTimeKind.Utc);
-            string file = Path.GetTempFileName();
-            ModuleHost host = await StartOnAsync(file, new EntityBase[] { model, sewer }.Concat(nodes).Concat(conduits));
+            ModuleHost host = await ModuleHostRun.StartOnAsync(new EntityBase[] { model, sewer }.Concat(nodes).Concat(conduits).ToArray());
             try
             {
                 var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
@@ -51,7 +47,6 @@ namespace FendaVia.Influx.Tests
             finally
             {
                 host.Close();
-                File.Delete(file);
             }
         }
 
@@ -62,8 +57,7 @@ namespace FendaVia.Influx.Tests
             var rainfall = new CatchmentRainfallModel { Name = "Rainfall", Catchment = catchments, TimeStep = TimeSpan.FromMinutes(5) };
             var aggregation = new RainFallAggregationModel { Name = "Hourly rain", Catchment = catchments, RainfallModel = rainfall };
             aggregation.Aggregations.Add(new RainFallAggregation { Name = "Rain 1h", AggregationFunction = AggregationFunction.Sum, InputDataType = DataSamplesTypes.Hindcast });
-            string file = Path.GetTempFileName();
-            ModuleHost host = await StartOnAsync(file, new EntityBase[]
+            ModuleHost host = await ModuleHostRun.StartOnAsync(new EntityBase[]
             {
                 catchments, new Catchment { Name = "A", Parent = catchments }, new Catchment { Name = "B", Parent = catchments }, rainfall, aggregation,
             });
@@ -96,7 +90,6 @@ namespace FendaVia.Influx.Tests
             finally
             {
                 host.Close();
-                File.Delete(file);
             }
         }
 
@@ -108,8 +101,7 @@ namespace FendaVia.Influx.Tests
             var area = new GeographicArea { Name = "Rain area" };
             area.AttachedProperties.Add(new RainSetting { Enable = true, RainfallModel = model });
             var day = new DateTime(2026, 5, 1, 0, 0, 0, DateTimeKind.Utc);
-            string file = Path.GetTempFileName();
-            ModuleHost host = await StartOnAsync(file, new EntityBase[] { model, area });
+            ModuleHost host = await ModuleHostRun.StartOnAsync(model, area);
             try
             {
                 var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
@@ -127,26 +119,10 @@ namespace FendaVia.Influx.Tests
             finally
             {
                 host.Close();
-                File.Delete(file);
             }
         }
 
-        /// <summary>Writes the entities to a configuration file with the model's known types, then starts the module on it.</summary>
-        private static async Task<ModuleHost> StartOnAsync(string file, IEnumerable<EntityBase> entities)
-        {
-            ModuleHost host = await ModuleHostRun.StartAsync(null);
-            var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
-            host.Close();
-            ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, entities);
-            return await ModuleHostRun.StartAsync(file);
-        }
-
-        private static async Task WaitForRunAsync(ITaskManager taskManager, Guid taskId)
-        {
-            for (int i = 0; i < 300 && taskManager.GetTasks().Single(t => t.Id == taskId).HasRunningTasks; i++)
-            {
-                await Task.Delay(100);
-            }
-        }
+        private static Task WaitForRunAsync(ITaskManager taskManager, Guid taskId)
+            => ModuleHostRun.WaitUntilAsync(() => !taskManager.GetTasks().Single(t => t.Id == taskId).HasRunningTasks);
     }
 }

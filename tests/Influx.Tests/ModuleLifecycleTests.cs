@@ -1,5 +1,4 @@
 using FendaVia.Influx.Example;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace FendaVia.Influx.Tests

@@ -2,9 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration.Options;
 using FendaVia.Em2s.Execution;
-using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Example;
@@ -32,7 +30,7 @@ namespace FendaVia.Influx.Tests
                 Name = "Hourly sum",
                 ComputeMethod = new PeriodicAggregation { InputTimeSeries = raw, AggregationFunction = PeriodicAggregationFunction.Sum },
             };
-            ModuleHost host = await StartAsync(ModuleHostRun.Settings, raw, sum);
+            ModuleHost host = await ModuleHostRun.StartOnAsync(raw, sum);
             try
             {
                 var store = host.ServiceProvider.GetRequiredService<IEntityStore>();
@@ -63,7 +61,7 @@ namespace FendaVia.Influx.Tests
                 OpenedLimitSwitchTimeSeries = new ScalarTimeSeries { Name = "G1 opened", Source = new ManualScalarDataSource() },
                 ClosedLimitSwitchTimeSeries = new ScalarTimeSeries { Name = "G1 closed", Source = new ManualScalarDataSource() },
             };
-            ModuleHost host = await StartAsync(ModuleHostRun.Settings, gate);
+            ModuleHost host = await ModuleHostRun.StartOnAsync(gate);
             try
             {
                 var loaded = host.ServiceProvider.GetRequiredService<IEntityStore>().Get<RectangularGate>(gate.Id);
@@ -101,7 +99,7 @@ namespace FendaVia.Influx.Tests
                 Conditions = { new AlertQueryAlarmMnemonic { Mnemonic = "A1" } },
                 BodyWhenAlertStarts = new AlertMessageBody { Send = true, Body = "F1 flow is high" },
             };
-            ModuleHost host = await StartAsync(settings, flow, alert);
+            ModuleHost host = await ModuleHostRun.StartOnAsync(settings, flow, alert);
             try
             {
                 Task<string> mail = ReceiveMailAsync(smtp);
@@ -124,21 +122,6 @@ namespace FendaVia.Influx.Tests
                 host.Close();
                 smtp.Stop();
             }
-        }
-
-        /// <summary>Starts the module on a configuration file holding the entities (saved with the model's known types).</summary>
-        private static async Task<ModuleHost> StartAsync(IConfiguration settings, params EntityBase[] entities)
-        {
-            var host = new ModuleHost(settings, _ => { });
-            await host.StartAsync();
-            string file = Path.GetTempFileName();
-            var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
-            ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, entities);
-            host.Close();
-            host = new ModuleHost(settings, _ => { });
-            await host.StartAsync(file);
-            File.Delete(file);
-            return host;
         }
 
         /// <summary>Answers one SMTP dialogue and returns the mail's data (headers and body).</summary>

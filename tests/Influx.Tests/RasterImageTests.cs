@@ -1,7 +1,5 @@
 using System.Drawing;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration.Options;
-using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Client;
 using FendaVia.Influx.Example;
@@ -26,13 +24,7 @@ namespace FendaVia.Influx.Tests
             var field = new SpatialTimeSeries { Name = "Rain field", SpatialGrid = grid, Source = new ModelSpatialDataSource() };
             var scale = new ColorScale { Name = "Blue to red", ColorIdentifier = "BlueRed", Values = { new ColorScaleValue(0, 255, 0, 0, 255), new ColorScaleValue(1, 255, 255, 0, 0) } };
             var layer = new SpatialWmsRasterLayer { Name = "Rain layer", SpatialTimeSeries = field, ColorScale = scale, CacheStrategy = SpatialWmsRasterLayerCache.ProActiveCache, Maximum = 3, LayerLevel = 1 };
-            var host = new ModuleHost(ModuleHostRun.Settings, _ => { });
-            await host.StartAsync();
-            string file = Path.GetTempFileName();
-            var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
-            ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, new EntityBase[] { grid, field, scale, layer });
-            host.Close();
-            host = await ModuleHostRun.StartAsync(file);
+            ModuleHost host = await ModuleHostRun.StartOnAsync(grid, field, scale, layer);
             try
             {
                 var series = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>().GetEntity<SpatialTimeSeries>(field.Id);
@@ -50,10 +42,7 @@ namespace FendaVia.Influx.Tests
                 }
                 string cache = Path.Combine(InfluxEnvironment.DataDirectory, "SpatialWmsRasterCache");
                 string xml = Path.Combine(cache, $"{layer.Id}_{time:yyyyMMdd-HHmmss}.xml");
-                for (int i = 0; i < 100 && !File.Exists(xml); i++)
-                {
-                    await Task.Delay(100);
-                }
+                await ModuleHostRun.WaitUntilAsync(() => File.Exists(xml), TimeSpan.FromSeconds(10));
 
                 RasterImageResult result = host.ServiceProvider.GetRequiredService<ISpatialWmsRasterLayerService>().GetRasterData(layer.Id, time);
                 using var image = new Bitmap(Path.Combine(cache, "Images", result.Data.Last().ImageFileName));
@@ -67,7 +56,6 @@ namespace FendaVia.Influx.Tests
             finally
             {
                 host.Close();
-                File.Delete(file);
             }
         }
     }

@@ -1,7 +1,4 @@
-using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration.Options;
 using FendaVia.Em2s.Execution;
-using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.ForecastData;
 using FendaVia.Influx.Entities;
@@ -27,7 +24,7 @@ namespace FendaVia.Influx.Tests
             var flow = new ScalarTimeSeries { Name = "F1 flow", Source = new ManualScalarDataSource() };
             var meter = new FlowMeter { Name = "Flow meter F1", Flow = new EmbeddedFlowAndVolumes { FlowTimeSeries = flow } };
             var sum = new ScalarTimeSeries { Name = "F1 hourly sum", ComputeMethod = new PeriodicAggregation { InputTimeSeries = flow, AggregationFunction = PeriodicAggregationFunction.Sum } };
-            string file = SaveConfiguration(meter, sum);
+            string file = await ModuleHostRun.SaveConfigurationAsync(meter, sum);
             ModuleHost host = await ModuleHostRun.StartAsync(file);
             var operations = host.ServiceProvider.GetRequiredService<ITimeSeriesOperationsService>();
             foreach (int minutes in new[] { 0, 20, 40 })
@@ -65,8 +62,7 @@ namespace FendaVia.Influx.Tests
         {
             var raw = new ScalarTimeSeries { Name = "Level", Source = new ManualScalarDataSource() };
             var retention = new PurgeStrategyItem { EnableObservedPurge = true, ObservedRetention = TimeSpan.FromDays(2), EnableForecastPurge = true, ForecastRetention = TimeSpan.FromDays(2) };
-            string file = SaveConfiguration(raw, new PurgeStrategy { Name = "Purge", AcquiredScalarData = retention });
-            ModuleHost host = await ModuleHostRun.StartAsync(file);
+            ModuleHost host = await ModuleHostRun.StartOnAsync(raw, new PurgeStrategy { Name = "Purge", AcquiredScalarData = retention });
             try
             {
                 ScalarTimeSeries loaded = Get(host, raw);
@@ -80,14 +76,13 @@ namespace FendaVia.Influx.Tests
 
                 tasks.StartNewTask(tasks.GetTasks().Single(t => t.Name == "Purge").Id, new TaskServiceExecutionOptions());
 
-                Assert.True(SpinWait.SpinUntil(() => Rows(host, "TimeSeriesDataSampleDouble", raw.Id) == 1 && Rows(host, "TimeSeriesForecastDouble", raw.Id) == 1, TimeSpan.FromSeconds(30)));
+                Assert.True(await ModuleHostRun.WaitUntilAsync(() => Rows(host, "TimeSeriesDataSampleDouble", raw.Id) == 1 && Rows(host, "TimeSeriesForecastDouble", raw.Id) == 1));
                 Assert.Equal(recent, (await loaded.GetDataSamplesAsync(new IntervalTimeSeriesQuery(old, recent))).Single().Time);
                 Assert.Equal(recent, (await loaded.GetForecastsAsync(new ForecastIntervalQuery(old, recent))).Single().Time);
             }
             finally
             {
                 host.Close();
-                File.Delete(file);
             }
         }
 
@@ -102,18 +97,6 @@ namespace FendaVia.Influx.Tests
             using var command = new SqlCommand($"SELECT COUNT(*) FROM [{table}] T INNER JOIN [TimeSeriesInstance] I ON T.[InstanceId] = I.[Id] WHERE I.[TimeSeriesId] = @id", connection);
             command.Parameters.AddWithValue("@id", seriesId);
             return Convert.ToInt32(command.ExecuteScalar());
-        }
-
-        /// <summary>A configuration file holding the entities (saved with the model's known types).</summary>
-        private static string SaveConfiguration(params EntityBase[] entities)
-        {
-            var host = new ModuleHost(ModuleHostRun.Settings, _ => { });
-            host.StartAsync().GetAwaiter().GetResult();
-            string file = Path.GetTempFileName();
-            var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
-            ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, entities);
-            host.Close();
-            return file;
         }
     }
 }

@@ -1,8 +1,5 @@
 using System.Net;
-using System.Net.Sockets;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration.Options;
-using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.Reporting.TimeSeries;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
@@ -43,7 +40,7 @@ namespace FendaVia.Influx.Tests
             {
                 Entity<ScalarTimeSeries>(host, trigger).Source.SaveDataSample(DateTimeHelper.UtcNowInSeconds.CreateRaw(1.0));
 
-                DataSample<double> type = await PollAsync(() => Entity<PCAModel>(host, pca).WeatherTypeTimeSeries.GetDataSamples(DateTime.UtcNow.AddHours(-2), DateTime.UtcNow).LastOrDefault());
+                DataSample<double> type = await ModuleHostRun.PollAsync(() => Entity<PCAModel>(host, pca).WeatherTypeTimeSeries.GetDataSamples(DateTime.UtcNow.AddHours(-2), DateTime.UtcNow).LastOrDefault());
                 Assert.Equal((double)PCAGroupType.LocalHigh, type.Value);
             });
         }
@@ -51,7 +48,7 @@ namespace FendaVia.Influx.Tests
         [Fact]
         public async Task PublicationWebApiPostsTheSamplesOfItsSeries()
         {
-            int port = FreePort();
+            int port = ModuleHostRun.FreePort();
             using var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
@@ -68,7 +65,7 @@ namespace FendaVia.Influx.Tests
             {
                 Entity<ScalarTimeSeries>(host, outflow).Source.SaveDataSample(DateTimeHelper.UtcNowInSeconds.AddMinutes(-10).CreateRaw(42.5));
 
-                string request = await PollAsync(async () =>
+                string request = await ModuleHostRun.PollAsync(async () =>
                 {
                     HttpListenerContext call = await listener.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(10));
                     string body = $"{call.Request.Url.AbsolutePath} {await new StreamReader(call.Request.InputStream).ReadToEndAsync()}";
@@ -99,7 +96,7 @@ namespace FendaVia.Influx.Tests
                 Entity<ScalarTimeSeries>(host, rain).Source.SaveDataSamples(new[] { now.AddMinutes(-55).CreateRaw(2.0), now.AddMinutes(-5).CreateRaw(2.0) });
 
                 ScalarTimeSeries state = Entity<WeatherContext>(host, weather).PrecipitationContextTimeSeries;
-                await PollAsync(() => state.GetDataSamples(now.AddHours(-1), DateTime.UtcNow).LastOrDefault(s => s.Value == (double)WeatherState.Rain));
+                await ModuleHostRun.PollAsync(() => state.GetDataSamples(now.AddHours(-1), DateTime.UtcNow).LastOrDefault(s => s.Value == (double)WeatherState.Rain));
             });
         }
 
@@ -131,12 +128,7 @@ namespace FendaVia.Influx.Tests
         /// <summary>Saves the entities as a configuration file, starts the module on it, runs <paramref name="test"/> and closes.</summary>
         private static async Task RunAsync(EntityBase[] entities, Func<ModuleHost, Task> test)
         {
-            string file = Path.GetTempFileName();
-            ModuleHost host = await ModuleHostRun.StartAsync(null);
-            var known = ConfigurationFile.GetKnownTypes(host.ServiceProvider.GetRequiredService<IModelMetadata>()).ToList();
-            host.Close();
-            ConfigurationFile.Save(new ConfigurationFileOptions { FilePath = file, KnownTypes = known }, entities);
-            host = await ModuleHostRun.StartAsync(file);
+            ModuleHost host = await ModuleHostRun.StartOnAsync(entities);
             try
             {
                 await test(host);
@@ -144,32 +136,7 @@ namespace FendaVia.Influx.Tests
             finally
             {
                 host.Close();
-                File.Delete(file);
             }
-        }
-
-        private static Task<T> PollAsync<T>(Func<T> read) where T : class => PollAsync(() => Task.FromResult(read()));
-
-        private static async Task<T> PollAsync<T>(Func<Task<T>> read) where T : class
-        {
-            for (DateTime end = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < end; await Task.Delay(200))
-            {
-                T result = await read();
-                if (result != null)
-                {
-                    return result;
-                }
-            }
-            throw new TimeoutException();
-        }
-
-        private static int FreePort()
-        {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
-            return port;
         }
     }
 }
