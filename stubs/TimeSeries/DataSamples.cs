@@ -251,18 +251,9 @@ namespace FendaVia.Em2s.TimeSeries
             this.value = isMissing ? default : value;
         }
 
-        /// <summary>The value; reading it on a missing sample throws.</summary>
-        public T Value
-        {
-            get
-            {
-                if (IsMissing)
-                {
-                    throw new InvalidOperationException($"The data sample at {Time:o} is missing and has no value.");
-                }
-                return value;
-            }
-        }
+        /// <summary>The value; the default of <typeparamref name="T"/> on a missing sample (the module reads it unchecked, e.g.
+        /// the aggregate of a period without data).</summary>
+        public T Value => value;
 
         /// <summary>The value, or the default of <typeparamref name="T"/> when the sample is missing.</summary>
         public T ValueOrDefault => IsMissing ? default : value;
