@@ -43,7 +43,8 @@ namespace FendaVia.Influx.SpecializedRepositories
 
         /// <summary>
         /// Creates an unsaved copy of <paramref name="fluxDiagram"/>, attached to no hierarchy node (a node shows one
-        /// flux diagram only), with the same drawing and background document.
+        /// flux diagram only), with the same drawing and a copy of its background document (saved as a new document, so
+        /// that deleting one diagram leaves the other's background).
         /// </summary>
         public static FluxDiagram Copy(FluxDiagram fluxDiagram)
         {
@@ -71,7 +72,16 @@ namespace FendaVia.Influx.SpecializedRepositories
                                 Y = fluxDiagram.Diagram.Background.Y,
                                 Height = fluxDiagram.Diagram.Background.Height,
                                 Width = fluxDiagram.Diagram.Background.Width,
-                                Document = fluxDiagram.Diagram.Background.Document
+                                Document = fluxDiagram.Diagram.Background.Document == null
+                                    ? null
+                                    : new Document
+                                    {
+                                        FileName = fluxDiagram.Diagram.Background.Document.FileName,
+                                        ObjectId = fluxDiagram.Diagram.Background.Document.ObjectId,
+                                        MimeType = fluxDiagram.Diagram.Background.Document.MimeType,
+                                        Description = fluxDiagram.Diagram.Background.Document.Description,
+                                        DocumentContent = fluxDiagram.Diagram.Background.Document.DocumentContent
+                                    }
                             }
                     }
             };
