@@ -208,31 +208,19 @@ namespace FendaVia.Em2s.TimeSeries.Sql
         protected async Task<int?> GetInstanceIdAsync(DbConnection connection, DbTransaction transaction, TimeSeriesDataContainer dataContainer, ITimeSeries timeSeries, bool create, CancellationToken cancellationToken)
         {
             int containerId = dataContainer?.Id ?? TimeSeriesDataContainer.DefaultId;
-            using (SqlCommandBuilder builder = NewBuilder())
-            {
-                builder.WriteKeyword("SELECT");
-                builder.WriteColumn("Id");
-                builder.WriteKeyword("FROM");
-                builder.WriteTable(InstanceTableName);
-                builder.WriteKeyword("WHERE");
-                builder.WriteColumn("TimeSeriesId");
-                builder.WriteOperator("=");
-                builder.WriteParameter("timeSeriesId", DbType.Guid, timeSeries.Id);
-                builder.WriteOperator("AND");
-                builder.WriteColumn("DataContainerId");
-                builder.WriteOperator("=");
-                builder.WriteParameter("dataContainerId", DbType.Int32, containerId);
-                using DbCommand command = CreateCommand(connection, transaction, builder);
-                object id = await command.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false);
-                if (id != null && id is not DBNull)
-                {
-                    return Convert.ToInt32(id, System.Globalization.CultureInfo.InvariantCulture);
-                }
-            }
-            if (!create)
-            {
-                return null;
-            }
+            using SqlCommandBuilder builder = NewBuilder();
+            builder.WriteKeyword("SELECT");
+            builder.WriteColumn("Id");
+            builder.WriteKeyword("FROM");
+            builder.WriteTable(InstanceTableName);
+            builder.WriteKeyword("WHERE");
+            builder.WriteColumn("TimeSeriesId");
+            builder.WriteOperator("=");
+            builder.WriteParameter("timeSeriesId", DbType.Guid, timeSeries.Id);
+            builder.WriteOperator("AND");
+            builder.WriteColumn("DataContainerId");
+            builder.WriteOperator("=");
+            builder.WriteParameter("dataContainerId", DbType.Int32, containerId);
             var insert = new SqlInsertCommandBuilder(InstanceTableName)
             {
                 Values =
@@ -241,6 +229,25 @@ namespace FendaVia.Em2s.TimeSeries.Sql
                     new SqlColumnValue("DataContainerId", DbType.Int32, containerId),
                 },
             };
+            return await FindOrAddIdAsync(connection, transaction, builder, create ? insert : null, cancellationToken).ConfigureAwait(false);
+        }
+
+        /// <summary>The id that <paramref name="select"/> finds; else the identity of the row that <paramref name="insert"/>
+        /// adds, or null when there is no insert.</summary>
+        protected async Task<int?> FindOrAddIdAsync(DbConnection connection, DbTransaction transaction, SqlCommandBuilder select, SqlInsertCommandBuilder insert, CancellationToken cancellationToken)
+        {
+            using (DbCommand command = CreateCommand(connection, transaction, select))
+            {
+                object id = await command.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false);
+                if (id != null && id is not DBNull)
+                {
+                    return Convert.ToInt32(id, System.Globalization.CultureInfo.InvariantCulture);
+                }
+            }
+            if (insert == null)
+            {
+                return null;
+            }
             using DbCommand insertCommand = CreateCommand(connection, transaction, insert, false);
             return Convert.ToInt32(await insertCommand.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false), System.Globalization.CultureInfo.InvariantCulture);
         }
@@ -740,25 +747,13 @@ namespace FendaVia.Em2s.TimeSeries.ForecastData.Sql
             {
                 return null;
             }
-            using (SqlCommandBuilder builder = NewBuilder())
-            {
-                builder.WriteKeyword("SELECT");
-                builder.WriteColumn("Id");
-                builder.WriteKeyword("FROM");
-                builder.WriteTable(ForecastTableName);
-                builder.WriteKeyword("WHERE");
-                WriteKeyAndTimes(builder, "InstanceId", instanceId.Value, forecastTime, forecastTime);
-                using DbCommand command = CreateCommand(connection, transaction, builder);
-                object id = await command.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false);
-                if (id != null && id is not DBNull)
-                {
-                    return Convert.ToInt32(id, System.Globalization.CultureInfo.InvariantCulture);
-                }
-            }
-            if (!create)
-            {
-                return null;
-            }
+            using SqlCommandBuilder builder = NewBuilder();
+            builder.WriteKeyword("SELECT");
+            builder.WriteColumn("Id");
+            builder.WriteKeyword("FROM");
+            builder.WriteTable(ForecastTableName);
+            builder.WriteKeyword("WHERE");
+            WriteKeyAndTimes(builder, "InstanceId", instanceId.Value, forecastTime, forecastTime);
             var insert = new SqlInsertCommandBuilder(ForecastTableName)
             {
                 Values =
@@ -767,8 +762,7 @@ namespace FendaVia.Em2s.TimeSeries.ForecastData.Sql
                     new SqlColumnValue("time", DbType.DateTime2, forecastTime),
                 },
             };
-            using DbCommand insertCommand = CreateCommand(connection, transaction, insert, false);
-            return Convert.ToInt32(await insertCommand.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false), System.Globalization.CultureInfo.InvariantCulture);
+            return await FindOrAddIdAsync(connection, transaction, builder, create ? insert : null, cancellationToken).ConfigureAwait(false);
         }
     }
 

@@ -224,7 +224,7 @@ namespace FendaVia.Em2s
         {
             foreach (MemberInfo member in GetDataMembers(instance.GetType()))
             {
-                yield return member is PropertyInfo p ? (p.GetIndexParameters().Length == 0 ? p.GetValue(instance) : null) : ((FieldInfo)member).GetValue(instance);
+                yield return GetValue(member, instance);
             }
         }
 
@@ -276,7 +276,7 @@ namespace FendaVia.Em2s
         {
             foreach (MemberInfo member in GetDataMembers(instance.GetType()))
             {
-                object value = member is PropertyInfo p ? (p.GetIndexParameters().Length == 0 ? p.GetValue(instance) : null) : ((FieldInfo)member).GetValue(instance);
+                object value = GetValue(member, instance);
                 if (value is IEntityReference reference)
                 {
                     yield return reference;
