@@ -360,7 +360,7 @@ namespace FendaVia.Em2s.TimeSeries
         /// <summary>The target is computed from the sources.</summary>
         void Register(TimeSeriesBase target, params TimeSeriesBase[] sources);
 
-        /// <summary>Registers when every source is set.</summary>
+        /// <summary>Registers the sources that are set.</summary>
         void RegisterNonNullTimeSeries(TimeSeriesBase target, params TimeSeriesBase[] sources);
 
         /// <summary>Registers when every source is set, else disables the target.</summary>
@@ -419,10 +419,7 @@ namespace FendaVia.Em2s.TimeSeries
 
         public void RegisterNonNullTimeSeries(TimeSeriesBase target, params TimeSeriesBase[] sources)
         {
-            if (target != null && sources != null && sources.All(s => s != null))
-            {
-                Register(target, sources);
-            }
+            Register(target, sources);
         }
 
         public void RegisterNonNullTimeSeriesOrDisable(TimeSeriesBase target, params TimeSeriesBase[] sources)

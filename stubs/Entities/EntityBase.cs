@@ -1,6 +1,8 @@
 // Stand-in for the Em2s platform's entity base class and entity contract: every configured object
 // (entity) has an identifier, a name, an optional parent, attached properties and validation / save hooks.
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using System.Runtime.Serialization;
 using FendaVia.Em2s.Configuration;
@@ -113,17 +115,23 @@ namespace FendaVia.Em2s
             }
         }
 
-        /// <summary>Validates the entity on its own and adds the errors to the context.</summary>
+        /// <summary>
+        /// Validates the entity on its own and adds the errors to the context: the validation attributes of its properties, its data
+        /// members that validate themselves, then (as DataAnnotations' Validator, once the properties pass their attributes) its own checks.
+        /// </summary>
         public void Validate(IObjectValidationContext context)
         {
             ValidationHelper.IsNotNull(context);
-            var errors = new List<ObjectValidationError>();
-            OnValidate(errors);
-            foreach (ObjectValidationError error in errors)
+            if (EntityReflection.ValidateMembers(this, context))
             {
-                context.AddError(error);
+                var errors = new List<ObjectValidationError>();
+                OnValidate(errors);
+                foreach (ObjectValidationError error in errors)
+                {
+                    context.AddError(error);
+                }
+                OnValidate(context);
             }
-            OnValidate(context);
             foreach (AttachedProperty property in AttachedProperties.Where(p => p != null))
             {
                 property.Validate(context);
@@ -267,6 +275,41 @@ namespace FendaVia.Em2s
                     TakeCodedComputeMethods(GetDataMemberValuesByMember(builtEntity), entity, visited);
                 }
             }
+        }
+
+        /// <summary>
+        /// Applies the validation attributes of the object's properties (non-public ones too), each error naming the property by its display
+        /// name; then validates the data members, and the items of data-member collections, that validate themselves, the same way (entities,
+        /// entity references and attached properties are validated on their own). Tells whether the object's properties passed.
+        /// </summary>
+        public static bool ValidateMembers(object instance, IObjectValidationContext context)
+        {
+            bool valid = true;
+            foreach (PropertyInfo property in ReflectionTools.GetProperties(instance.GetType()))
+            {
+                foreach (ValidationAttribute attribute in property.GetCustomAttributes<ValidationAttribute>(true))
+                {
+                    string name = property.GetCustomAttributes<DisplayNameAttribute>(true).Select(a => a.DisplayName).FirstOrDefault(n => !string.IsNullOrWhiteSpace(n)) ?? property.Name;
+                    ValidationResult result = attribute.GetValidationResult(property.GetValue(instance), new ValidationContext(instance) { DisplayName = name, MemberName = property.Name });
+                    if (result != ValidationResult.Success)
+                    {
+                        context.AddPropertyError(property, result.ErrorMessage);
+                        valid = false;
+                    }
+                }
+            }
+            foreach (object value in GetDataMemberValues(instance))
+            {
+                IEnumerable<object> items = value is System.Collections.IEnumerable collection && value is not string ? collection.Cast<object>() : new[] { value };
+                foreach (IContextualValidatableObject member in items.OfType<IContextualValidatableObject>().Where(m => m is not EntityBase && m is not AttachedProperty))
+                {
+                    if (ValidateMembers(member, context))
+                    {
+                        member.Validate(context);
+                    }
+                }
+            }
+            return valid;
         }
 
         private static object GetValue(MemberInfo member, object instance)

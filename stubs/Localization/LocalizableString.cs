@@ -9,7 +9,7 @@ namespace FendaVia.Em2s
     /// A text shown to users: either a fixed string, or a key of a resource class looked up each time
     /// <see cref="Value"/> is read, in the current UI culture.
     /// </summary>
-    public sealed class LocalizableString : IEquatable<LocalizableString>
+    public sealed class LocalizableString : IEquatable<LocalizableString>, IComparable<LocalizableString>, IComparable
     {
         private readonly string text;
         private readonly object[] formatArguments;
@@ -117,6 +117,17 @@ namespace FendaVia.Em2s
             }
 
             return string.Equals(this.Value, other.Value, StringComparison.Ordinal);
+        }
+
+        /// <summary>Orders by the text users read (<see cref="Value"/>, current culture); null comes first.</summary>
+        public int CompareTo(LocalizableString other)
+        {
+            return other is null ? 1 : string.Compare(this.Value, other.Value, StringComparison.CurrentCulture);
+        }
+
+        public int CompareTo(object obj)
+        {
+            return this.CompareTo(obj as LocalizableString);
         }
 
         public override bool Equals(object obj)
