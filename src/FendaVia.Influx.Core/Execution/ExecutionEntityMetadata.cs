@@ -117,7 +117,8 @@ namespace FendaVia.Influx.Execution
                 return false;
             }
 
-            if (property.GetValue(objectInstance) is TValue typedValue)
+            var memberValue = property.GetValue(objectInstance);
+            if ((memberValue is not TValue && memberValue is IEntityReference reference ? reference.Instance : memberValue) is TValue typedValue)
             {
                 value = typedValue;
                 return true;

@@ -18,7 +18,7 @@ namespace FendaVia.Influx.Execution
         private readonly Em2s.Execution.IEntityStore entityStore;
         private readonly object sync = new object();
         private Dictionary<Guid, EntityBase[]> childrenByParent;
-        private int indexedCount = -1;
+        private IReadOnlyList<EntityBase> indexedEntities;
         private readonly Dictionary<Type, EntityBase[]> entitiesByType = new Dictionary<Type, EntityBase[]>();
 
         public ExecutionEntityStore(Em2s.Execution.IEntityStore entityStore)
@@ -172,20 +172,20 @@ namespace FendaVia.Influx.Execution
             {
                 childrenByParent = null;
                 entitiesByType.Clear();
-                indexedCount = -1;
+                indexedEntities = null;
             }
         }
 
         // The platform's store may be filled or changed without this view (configuration loading): the indexes
-        // are dropped whenever its size is not the one they were built for.
+        // are dropped whenever its entities are not the ones they were built for.
         private void DropIndexesIfStoreChanged()
         {
-            int count = entityStore.Count;
-            if (count != indexedCount)
+            var entities = entityStore.Entities;
+            if (indexedEntities == null || !entities.SequenceEqual(indexedEntities, ReferenceEqualityComparer.Instance))
             {
                 childrenByParent = null;
                 entitiesByType.Clear();
-                indexedCount = count;
+                indexedEntities = entities;
             }
         }
     }
