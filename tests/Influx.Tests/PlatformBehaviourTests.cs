@@ -125,7 +125,7 @@ namespace FendaVia.Influx.Tests
         }
 
         /// <summary>Answers one SMTP dialogue and returns the mail's data (headers and body).</summary>
-        private static async Task<string> ReceiveMailAsync(TcpListener listener)
+        internal static async Task<string> ReceiveMailAsync(TcpListener listener)
         {
             using TcpClient client = await listener.AcceptTcpClientAsync();
             using NetworkStream stream = client.GetStream();

@@ -106,7 +106,7 @@ namespace FendaVia.Influx.SpecializedRepositories
         {
             using (var dataContext = CreateDataContext())
             {
-                var hydraulicEvent = dataContext.HydraulicEvent.SingleOrDefault(d => d.Id == eventId);
+                var hydraulicEvent = dataContext.HydraulicEvent.Include(e => e.ReferenceValues).SingleOrDefault(d => d.Id == eventId);
                 if (hydraulicEvent == null)
                 {
                     throw new InvalidOperationException($"No HydraulicEvent found with the specified ID #{eventId}.");

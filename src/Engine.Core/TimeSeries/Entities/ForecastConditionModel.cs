@@ -77,7 +77,6 @@ namespace FendaVia.Influx.Entities
 
         public void Execute(IInfluxTaskExecutionContext context, TaskProgress task, DateTime startTime, DateTime endTime)
         {
-            var value = DefaultValue;
             var currentTime = context.CurrentTime;
 
             var progress = 0d;
@@ -92,6 +91,7 @@ namespace FendaVia.Influx.Entities
                 var forecastTimes = condition.TimeSeries.GetAllForecastTimes(startTime, endTime);
                 foreach (var date in forecastTimes)
                 {
+                    var value = DefaultValue;
                     var outValidComputation = false;
                     var currentOutputSample = InfluxDataSampleHelper.CreateMissing<double>(date);
 

@@ -191,13 +191,12 @@ namespace FendaVia.Influx.Events
         {
             @event.ChangeStatus(changeInfo.NewStatus);
             @event.ManuallyChanged = true;
+            this.worflowManager.ProcessEvent(@event);
             using (var scope = new TransactionScope())
             {
                 this.repository.Save(@event);
                 scope.Complete();
             }
-
-            this.worflowManager.ProcessEvent(@event);
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace FendaVia.Influx.TimeSeries
                   var sum = neighbors.Sum(x => x.Distance);
                   foreach (var cellNeighbor in cellNeighbors)
                   {
-                     cellNeighbor.Weight = Math.Pow(cellNeighbor.Distance, power) / Math.Pow(sum, power);
+                     cellNeighbor.Weight = Math.Pow(sum, power) / Math.Pow(cellNeighbor.Distance, power);
                   }
                }
             }

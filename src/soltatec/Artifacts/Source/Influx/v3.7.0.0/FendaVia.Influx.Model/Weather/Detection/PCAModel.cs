@@ -185,7 +185,7 @@ namespace FendaVia.Influx.Entities
         {
             base.OnSaveInfluxEntity(context);
 
-            WeatherTypeTimeSeriesReference.CreateTimeSeriesIfNotExists(ts => ts.Name = EntitiesResources.WeatherTypeTimeSeries);
+            WeatherTypeTimeSeriesReference.CreateTimeSeriesIfNotExists(ts => ts.Name = EntitiesResources.WeatherTypeTimeSeries).AssignModelSourceIfNotConfigured();
         }
 
         protected override void OnValidate(IObjectValidationContext context)
