@@ -1,7 +1,6 @@
 // Stand-in for the Em2s platform's entity base class and entity contract: every configured object
 // (entity) has an identifier, a name, an optional parent, attached properties and validation / save hooks.
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -289,8 +288,8 @@ namespace FendaVia.Em2s
             {
                 foreach (ValidationAttribute attribute in property.GetCustomAttributes<ValidationAttribute>(true))
                 {
-                    string name = property.GetCustomAttributes<DisplayNameAttribute>(true).Select(a => a.DisplayName).FirstOrDefault(n => !string.IsNullOrWhiteSpace(n)) ?? property.Name;
-                    ValidationResult result = attribute.GetValidationResult(property.GetValue(instance), new ValidationContext(instance) { DisplayName = name, MemberName = property.Name });
+                    var validationContext = new ValidationContext(instance) { DisplayName = AttributeHelper.GetDisplayName(property), MemberName = property.Name };
+                    ValidationResult result = attribute.GetValidationResult(property.GetValue(instance), validationContext);
                     if (result != ValidationResult.Success)
                     {
                         context.AddPropertyError(property, result.ErrorMessage);

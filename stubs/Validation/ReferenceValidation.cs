@@ -1,6 +1,5 @@
 // Stand-in for the Em2s platform's reference checks used in entity validation, and the lookup of an
 // entity's attached property.
-using System.ComponentModel;
 using System.Reflection;
 
 namespace FendaVia.Em2s.Configuration
@@ -28,8 +27,7 @@ namespace FendaVia.Em2s.Configuration
             {
                 return null;
             }
-            return property.GetCustomAttributes(true).OfType<DisplayNameAttribute>().Select(a => a.DisplayName).FirstOrDefault(n => !string.IsNullOrWhiteSpace(n))
-                ?? property.Name;
+            return AttributeHelper.GetDisplayName(property);
         }
     }
 }
