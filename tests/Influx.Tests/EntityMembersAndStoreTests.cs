@@ -67,8 +67,8 @@ namespace FendaVia.Influx.Tests
             }
         }
 
-        /// <summary>A zipped shapefile of one square catchment per name, in longitude/latitude (.proj).</summary>
-        private static byte[] Shapefile(string[] names)
+        /// <summary>A zipped shapefile of one square polygon per name (attribute NAME), in longitude/latitude (.proj).</summary>
+        internal static byte[] Shapefile(params string[] names)
         {
             string shapes = Directory.CreateTempSubdirectory("catchments-").FullName;
             try

@@ -23,12 +23,7 @@ namespace FendaVia.Influx.Tests
         {
             var smtp = new TcpListener(IPAddress.Loopback, 0);
             smtp.Start();
-            IConfiguration settings = new ConfigurationBuilder().AddConfiguration(ModuleHostRun.Settings).AddInMemoryCollection(new Dictionary<string, string>
-            {
-                ["Influx:Smtp:ServerAddress"] = "127.0.0.1",
-                ["Influx:Smtp:Port"] = ((IPEndPoint)smtp.LocalEndpoint).Port.ToString(),
-                ["Influx:Smtp:FromAddress"] = "influx@example.org",
-            }).Build();
+            IConfiguration settings = PlatformBehaviourTests.SmtpSettings(smtp);
             var level = new ScalarTimeSeries { Name = "Level", Source = new ManualScalarDataSource() };
             var eventType = new NonStandardEventType { Name = "Overflow" };
             eventType.WorkflowSettings.DisseminationOptions.Recipients.Add("ops@example.org");

@@ -1,4 +1,3 @@
-using System.IO.Compression;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Configuration;
@@ -13,9 +12,7 @@ using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.Entities;
 using Lordetro.Em2s.Application.Settings;
 using Microsoft.Extensions.DependencyInjection;
-using NetTopologySuite.Features;
 using Xunit;
-using Coordinate = NetTopologySuite.Geometries.Coordinate;
 
 namespace FendaVia.Influx.Tests
 {
@@ -24,19 +21,13 @@ namespace FendaVia.Influx.Tests
         [Fact]
         public async Task GeographicAreaShapefileImportedUnderAnOrganisationReachesTheEntityStore()
         {
-            string shapes = Directory.CreateTempSubdirectory("areas-").FullName;
             var organisation = new OrganizationalEntity { Name = "Metropolis" };
             ModuleHost host = await ModuleHostRun.StartOnAsync(organisation);
             try
             {
-                var ring = new[] { new Coordinate(2.30, 48.80), new Coordinate(2.40, 48.80), new Coordinate(2.40, 48.90), new Coordinate(2.30, 48.80) };
-                NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(
-                    new[] { new Feature(new NetTopologySuite.Geometries.GeometryFactory().CreatePolygon(ring), new AttributesTable { { "NAME", "Zone A" } }) }, Path.Combine(shapes, "areas.shp"));
-                ZipFile.CreateFromDirectory(shapes, shapes + ".zip");
-
                 var imports = host.ServiceProvider.GetRequiredService<IConfigurationImportService>();
                 imports.Initialize("GeographicArea");
-                imports.StartUpdate(organisation.Id, File.ReadAllBytes(shapes + ".zip"));
+                imports.StartUpdate(organisation.Id, EntityMembersAndStoreTests.Shapefile("Zone A"));
                 imports.ValidateImport();
 
                 var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
@@ -48,8 +39,6 @@ namespace FendaVia.Influx.Tests
             finally
             {
                 host.Close();
-                File.Delete(shapes + ".zip");
-                Directory.Delete(shapes, true);
             }
         }
 

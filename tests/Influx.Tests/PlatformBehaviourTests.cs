@@ -83,12 +83,7 @@ namespace FendaVia.Influx.Tests
         {
             var smtp = new TcpListener(IPAddress.Loopback, 0);
             smtp.Start();
-            IConfiguration settings = new ConfigurationBuilder().AddConfiguration(ModuleHostRun.Settings).AddInMemoryCollection(new Dictionary<string, string>
-            {
-                ["Influx:Smtp:ServerAddress"] = "127.0.0.1",
-                ["Influx:Smtp:Port"] = ((IPEndPoint)smtp.LocalEndpoint).Port.ToString(),
-                ["Influx:Smtp:FromAddress"] = "influx@example.org",
-            }).Build();
+            IConfiguration settings = SmtpSettings(smtp);
             var flow = new ScalarTimeSeries { Name = "F1 flow", Source = new ManualScalarDataSource() };
             flow.Alarms.Add(new ScalarTimeSeriesAlarm { Name = "F1 high flow", Mnemonic = "A1", Conditions = { new ThresholdAlarmCondition { Threshold = 5 } } });
             var alert = new MailAlert
@@ -123,6 +118,14 @@ namespace FendaVia.Influx.Tests
                 smtp.Stop();
             }
         }
+
+        /// <summary>The test settings, with mail sent through the SMTP sink <paramref name="smtp"/>.</summary>
+        internal static IConfiguration SmtpSettings(TcpListener smtp) => new ConfigurationBuilder().AddConfiguration(ModuleHostRun.Settings).AddInMemoryCollection(new Dictionary<string, string>
+        {
+            ["Influx:Smtp:ServerAddress"] = "127.0.0.1",
+            ["Influx:Smtp:Port"] = ((IPEndPoint)smtp.LocalEndpoint).Port.ToString(),
+            ["Influx:Smtp:FromAddress"] = "influx@example.org",
+        }).Build();
 
         /// <summary>Answers one SMTP dialogue and returns the mail's data (headers and body).</summary>
         internal static async Task<string> ReceiveMailAsync(TcpListener listener)
