@@ -25,14 +25,15 @@ namespace FendaVia.Influx.Client
 
         private async Task<IEnumerable<ClientTableRow>> ConvertRowsAsync(IEnumerable<TableRow> rows, CancellationToken cancellationToken = default(CancellationToken))
         {
-            return await Task.WhenAll(
+            var converted = await Task.WhenAll(
                 rows.Select(async r =>
                 {
                     var name = r.Name;
                     var cells = await this.ConvertCellsAsync(r.Values, cancellationToken);
                     return new ClientTableRow(name, cells);
-                })
-                .OrderBy(r => r.Result.Name));
+                }));
+
+            return converted.OrderBy(r => r.Name);
         }
 
         private async Task<IEnumerable<ClientTableCell>> ConvertCellsAsync(IEnumerable<TableCell> cells, CancellationToken cancellationToken = default(CancellationToken))
