@@ -127,7 +127,7 @@ namespace FendaVia.Influx.Indicators
 
             if (instance is Catchment || instance is CatchmentCollection)
             {
-                ScalarTimeSeries drainVolume = ((instance as Catchment).GetAttachedScalarTimeSeries("DrainVolume1h"));
+                ScalarTimeSeries drainVolume = instance.GetAttachedScalarTimeSeries("DrainVolume1h");
                 if (drainVolume is not null && !drainVolume.IsDisabled)
                 {
                     DataSample<double>[] dataSamples = await drainVolume.GetDataSamplesAsync<double>(startTime,
