@@ -31,7 +31,7 @@ public static class TileConverter
         var latigr = latitude * Math.PI / 180.0;
         var y = (tileCount * (1 - (Math.Log(Math.Tan(latigr) + 1.0 / Math.Cos(latigr)) / Math.PI)) / 2.0);
 
-        return new((double)Convert.ToInt32(x), (double)Convert.ToInt32(y), zoom);
+        return new(Math.Floor(x), Math.Floor(y), zoom);
     }
 
     public static Location ConvertToLocation(double x, double y, int zoom)
