@@ -218,6 +218,18 @@ public class UDScalarTimeSeriesDataSource : Lordetro.Em2s.Application.TimeSeries
             // pour pouvoir différencier un appel par défaut d'un appel qui a forcé le flag)
             timeSeriesQuery.IsValid = true;
             var instant = await timeSeries.GetDataSampleAsync(timeSeriesQuery, cancellationToken);
+            if (instant != null)
+            {
+                if (!instant.IsMissing && (Math.Abs(DataScale - 1) > DoubleComparisonTolerance || DataOffset != 0))
+                {
+                    instant = new DataSampleBuilder<double>(instant).WithValue(instant.Value * DataScale + DataOffset).Build();
+                }
+
+                if (TimeShift != TimeSpan.Zero)
+                {
+                    instant = new DataSampleBuilder<double>(instant).WithTime(instant.Time + TimeShift).Build();
+                }
+            }
 
             var conversionService = context.GetRequiredService<IFormattedDataSampleConverter>();
             var sample = conversionService.GetFormattedDataSample(timeSeries, instant);
@@ -298,7 +310,7 @@ public class UDScalarTimeSeriesDataSource : Lordetro.Em2s.Application.TimeSeries
     /// <returns>A <see cref="TimeSeriesDataSampleInstantQuery"/> to use to get data</returns>
     internal TimeSeriesDataSampleInstantQuery ConvertToQuery(IDataSourceContext context, DataSourceInstantQuery query)
     {
-        var timeSeriesQuery = new TimeSeriesDataSampleInstantQuery(context.Time.ToUniversalTime())
+        var timeSeriesQuery = new TimeSeriesDataSampleInstantQuery(context.Time.ToUniversalTime() - TimeShift)
         {
             DataType = GetDataSampleType(),
             Status = Status,
