@@ -98,7 +98,7 @@ namespace FendaVia.Influx.Execution
 
                 this.logger.LogInformation(StringHelper.FormatCurrentCulture(ExecutionResources.AddUserForcingRule, rule.TimeSeriesName, rule.Action, rule.Duration));
 
-                var validator = new UserDataValidator<double>(rule.StartTime, rule.EndTime, userRule, userRule.ReplaceValue);
+                var validator = new UserDataValidator<double>(userRule.StartTime, userRule.EndTime, userRule, userRule.ReplaceValue);
 
                 timeSeries.UserValidatorManager.Add(validator);
                 this.userRules.Add(userRule);
