@@ -357,8 +357,8 @@ namespace FendaVia.Influx.Client
             }
             else if (valueType.IsEnum)
             {
-                var x = value.GetType().GetMember(value.ToString()!)[0];
-                cell.Text = x.GetDisplayName().Value;
+                var x = value.GetType().GetMember(value.ToString()!).FirstOrDefault();
+                cell.Text = x != null ? x.GetDisplayName().Value : value.ToString();
             }
             else
             {
