@@ -22,7 +22,10 @@ using FendaVia.Influx.SpecializedRepositories.Sql;
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
-            optionsBuilder.UseSqlServer(this.connectionString);
+            if (this.connectionString != null)
+            {
+                optionsBuilder.UseSqlServer(this.connectionString);
+            }
         }
 
         public DbSet<VersionedStringRepositoryDatabase> VersionedStringRepository => this.Set<VersionedStringRepositoryDatabase>();
