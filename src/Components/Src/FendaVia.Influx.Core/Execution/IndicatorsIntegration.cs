@@ -17,7 +17,7 @@ namespace FendaVia.Influx.Execution
         public static DataSample<double>[] IntegrateDataSamples(DateTime start, DateTime end, TimeSpan step, IEnumerable<DataSample<double>> dataSamples)
         {
             ComputePeriod period = ComputePeriod.Create(start, end, step);
-            var sortedSamples = dataSamples.Where(d => d.IsValidAndNotMissing()).ToArray();
+            var sortedSamples = dataSamples.Where(d => d.IsValidAndNotMissing()).OrderBy(d => d.Time).ToArray();
             var outputSamples = new List<DataSample<double>>();
             DateTime lastComputedEnd = DateTime.MinValue;
             int sampleCursorIndex = 0;
