@@ -28,7 +28,12 @@ namespace FendaVia.Influx.Entities
         [Required]
         [LocalizableDisplayName(typeof(EntitiesResources), "Geometry")]
         [DataMember(Name = "Geometry")]
-        public string SerializedGeometry { get; set; }
+        public string SerializedGeometry
+        {
+            get { return serializedGeometry; }
+            set { serializedGeometry = value; polygon = null; }
+        }
+        private string serializedGeometry;
 
         /// <summary>
         /// Defines the Location of the collection system.
