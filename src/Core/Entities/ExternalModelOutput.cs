@@ -97,7 +97,7 @@ namespace FendaVia.Influx.Entities
 
                 if (splitted.Length >= 2)
                 {
-                    var time = DateTime.SpecifyKind(DateTime.ParseExact(splitted[0], externalModelFileFormat.DateTimeFormat, null), DateTimeKind.Utc);
+                    var time = DateTime.SpecifyKind(DateTime.ParseExact(splitted[0], externalModelFileFormat.DateTimeFormat, this.UseInvariantCulture ? CultureInfo.InvariantCulture : null), DateTimeKind.Utc);
                     var value = double.Parse(splitted[1].Replace(externalModelFileFormat.DecimalSeparator, "."), CultureInfo.InvariantCulture);
                     var validity = ClientDataSampleValidity.Valid;
 
