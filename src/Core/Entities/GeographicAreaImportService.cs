@@ -44,6 +44,7 @@ internal class GeographicAreaImportService : IConfigurationImport
     public void Import(IConfigurationImportContext context, byte[] fileContent)
     {
         this.context = context;
+        parent = null;
         Import(fileContent);
     }
 
@@ -80,7 +81,7 @@ internal class GeographicAreaImportService : IConfigurationImport
         try
         {
             var existingAreas = context.AllEntities.OfType<GeographicArea>()
-                                       .Where(o => o.Parent != null && o.Parent.Id == parent.Id)
+                                       .Where(o => parent != null && o.Parent != null && o.Parent.Id == parent.Id)
                                        .ToArray();
 
             ExtractZipContent(fileContent, temporaryDirectory);
