@@ -144,19 +144,25 @@ namespace FendaVia.Influx.Events
             average = new StandardEventOccurrenceQuantificationMethod(
                 dataList => dataList
                 .Where(data => !data.IsEmpty)
-                .Average(data => data.Value.Value)
+                .Select(data => data.Value.Value)
+                .DefaultIfEmpty()
+                .Average()
             );
 
             min = new StandardEventOccurrenceQuantificationMethod(
                 dataList => dataList
                 .Where(data => !data.IsEmpty)
-                .Min(data => data.Value.Value)
+                .Select(data => data.Value.Value)
+                .DefaultIfEmpty()
+                .Min()
             );
 
             max = new StandardEventOccurrenceQuantificationMethod(
                 dataList => dataList
                 .Where(data => !data.IsEmpty)
-                .Max(data => data.Value.Value)
+                .Select(data => data.Value.Value)
+                .DefaultIfEmpty()
+                .Max()
             );
 
             sum = new StandardEventOccurrenceQuantificationMethod(
