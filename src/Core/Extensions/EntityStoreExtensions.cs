@@ -79,7 +79,7 @@ public static class EntityStoreExtensions
     {
         ValidationHelper.IsNotNull(store);
 
-        return (TEntity)TryGetEntity(store, entityId);
+        return TryGetEntity(store, entityId) as TEntity;
     }
 
     /// <summary>
