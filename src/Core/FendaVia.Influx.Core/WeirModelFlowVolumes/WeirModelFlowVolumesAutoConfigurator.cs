@@ -19,11 +19,14 @@ namespace FendaVia.Influx
       {
         var modelFlow = item.ModelFlowEmbeddedTimeSeries;
 
-        modelFlow.HourlyVolumeTimeSeries = new ScalarTimeSeries { Name = $"{EntitiesResources.HourlyVolume} ({EntitiesResources.ModelFlow})" };
+        if (modelFlow.HourlyVolumeTimeSeries == null)
+          modelFlow.HourlyVolumeTimeSeries = new ScalarTimeSeries { Name = $"{EntitiesResources.HourlyVolume} ({EntitiesResources.ModelFlow})" };
+
         var timeSeries = item.ModelFlowEmbeddedTimeSeries;
 
-        timeSeries.DailyVolumeTimeSeries = new ScalarTimeSeries()
-          { Name = $"{EntitiesResources.DailyVolume} ({EntitiesResources.ModelFlow})" };
+        if (timeSeries.DailyVolumeTimeSeries == null)
+          timeSeries.DailyVolumeTimeSeries = new ScalarTimeSeries()
+            { Name = $"{EntitiesResources.DailyVolume} ({EntitiesResources.ModelFlow})" };
 
         context.UpdateEntity(item);
       }
