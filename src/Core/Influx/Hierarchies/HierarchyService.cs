@@ -159,9 +159,10 @@ namespace FendaVia.Influx.Hierarchies
 			}
 			foreach (var node in nodes)
 			{
-				if (HierarchyServiceExtension.GetFirstDescendantUsingDefaultHierarchy<TEntity>(this, node.Id).Count() > 0)
+				var descendants = GetFirstDescendantUsingDefaultHierarchyAndRightsFilter<TEntity>(node.Id).ToList();
+				if (descendants.Count > 0)
 				{
-					return filteredNodes.Select(e => e.Entity).OfType<TEntity>();
+					return descendants;
 				}
 			}
 			return new List<TEntity>();
