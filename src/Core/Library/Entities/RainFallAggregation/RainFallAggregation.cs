@@ -80,7 +80,7 @@ namespace FendaVia.Influx.Entities
                     var src = (RainFallAggregationSource)aggregation.Source;
                     var startTime = time;
                     var endTime = time;
-                    if (src.InputDataType is DataSamplesTypes.Hindcast or DataSamplesTypes.Best)
+                    if (src.InputDataType is DataSamplesTypes.Hindcast or DataSamplesTypes.Best or DataSamplesTypes.Observed)
                     {
                         startTime = time.Add(-src.AggregationPeriod).Add(-src.TimeShift);
                         endTime = time.Add(-src.TimeShift);
