@@ -69,7 +69,7 @@ namespace FendaVia.Influx.Services
 
                 foreach (var existingCollection in existingZone) // 3. Delete unused collection systems
                 {
-                    if (collectionSystemFromShapeFile.FirstOrDefault(c => c.Name == existingCollection.Name) == null)
+                    if (collectionSystemFromShapeFile.FirstOrDefault(c => c.Name.Trim().Equals(existingCollection.Name.Trim(), StringComparison.OrdinalIgnoreCase)) == null)
                     {
                         context.DeleteEntity(existingCollection);
                     }
@@ -79,7 +79,7 @@ namespace FendaVia.Influx.Services
                 {
                     // Trim shape name to restore if text trimed in shapefile.
                     string trimedName = newCollection.Name.Trim();
-                    var collectionFoundDb = existingZone.FirstOrDefault(c => c.Name.Equals(trimedName, StringComparison.OrdinalIgnoreCase));
+                    var collectionFoundDb = existingZone.FirstOrDefault(c => c.Name.Trim().Equals(trimedName, StringComparison.OrdinalIgnoreCase));
                     // 4.2. Search by zone name in ZoneCollectionSystem in DB
                     if (collectionFoundDb == null)
                     {
