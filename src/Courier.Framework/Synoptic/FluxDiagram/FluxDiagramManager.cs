@@ -149,7 +149,7 @@ namespace FendaVia.Influx.DataServices
         {
             return new FluxDiagram
             {
-                Id = newInfo.Id,
+                Id = toCopy.Id,
                 Name = newInfo.Name,
                 Description = newInfo.Description,
                 Parents = newInfo?.Parents,
