@@ -107,7 +107,7 @@ namespace FendaVia.Influx.Client
             this.AutoRange = (bool)configuration.Attribute("AutoRange");
             this.IsLogarithmic = (bool)configuration.Attribute("IsLogarithmic");
 
-            this.AggregationPeriod = TimeSpan.FromHours((double)configuration.Attribute("AggregationPeriod"));
+            this.AggregationPeriod = configuration.GetTimeSpanAttribute("AggregationPeriod");
 
             this.DataScale = (double)configuration.Attribute("DataScale");
             this.DataOffset = (double)configuration.Attribute("DataOffset");
