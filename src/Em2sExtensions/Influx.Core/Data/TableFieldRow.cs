@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace FendaVia.Em2s.TimeSeries;
@@ -81,7 +82,7 @@ public sealed class TableFieldRow
         object value = this[index];
         if (value != null)
         {
-            return (double)value;
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
         }
 
         return null;
