@@ -202,13 +202,13 @@ namespace FendaVia.Influx.Entities
         [DataMember(Name = "ModeledDownstreamLevelTimeSeries")]
         [ConfigurationPersistable]
         [LocalizableDisplayName (typeof(EntitiesResources) , "ModeledDownstreamLevelTimeSeries")]
-        [StandardInfluxQuantity(StandardQuantities.Flow)]
+        [StandardInfluxQuantity(StandardQuantities.WaterElevation)]
         ScalarTimeSeriesReference ModeledDownstreamLevelTimeSeriesReference { get; set; }
 
         [DataMember (Name = "ModeledUpstreamLevelTimeSeries")]
         [ConfigurationPersistable]
         [LocalizableDisplayName (typeof(EntitiesResources) , "ModeledUpstreamLevelTimeSeries")]
-        [StandardInfluxQuantity(StandardQuantities.Flow)]
+        [StandardInfluxQuantity(StandardQuantities.WaterElevation)]
         ScalarTimeSeriesReference ModeledUpstreamLevelTimeSeriesReference { get; set; }
 
         public ScalarTimeSeries ModeledDownstreamLevelTimeSeries
