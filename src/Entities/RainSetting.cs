@@ -217,13 +217,13 @@ public class RainSetting : InfluxAttachedProperty<RainArea>, IContextualValidata
             RainSetting rainSetting = currentRainArea.GetAttachedProperty<RainSetting>();
             currentRainArea = currentRainArea.Parent as RainArea;
 
-            if (rainSetting.RainfallModel != null)
+            if (!rainfallMethodFetched && rainSetting.RainfallModel != null)
             {
                 RainfallModel = rainSetting.RainfallModel;
                 rainfallMethodFetched = true;
             }
 
-            if (rainSetting.Classification != null)
+            if (!rainClassificationFetched && rainSetting.Classification != null)
             {
                 Classification = rainSetting.Classification;
                 rainClassificationFetched = true;
@@ -451,7 +451,7 @@ public class RainSetting : InfluxAttachedProperty<RainArea>, IContextualValidata
                 }
 
             }
-            else if (mapping is not AttachedScalarTimeSeriesMapping)
+            else if (!useTable && mapping is not AttachedScalarTimeSeriesMapping)
             {
                 DeleteAttachedTimeSeries<AttachedEntityMapping<KeyValueTableTimeSeries>>(context, Entity, tag);
 
