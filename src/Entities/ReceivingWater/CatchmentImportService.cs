@@ -67,7 +67,7 @@ namespace FendaVia.Influx.Entities
                 var catchments = ConvertShapeToCatchment();
                 foreach (var subCatchment in subcatchments)
                 {
-                    if (catchments.FirstOrDefault(c => c.Name == subCatchment.Name) == null)
+                    if (catchments.FirstOrDefault(c => subCatchment.Name.Equals(c.Name.Trim(), StringComparison.OrdinalIgnoreCase)) == null)
                     {
                         context.DeleteEntity(subCatchment);
                     }
