@@ -72,7 +72,11 @@ namespace FendaVia.Influx.DataScience
             public bool IsRecordVariable(Variable variable)
                 => variable.DimensionIds.Length > 0 && Dimensions[variable.DimensionIds[0]].Length == 0;
 
-            public long RecordSize => Variables.Where(IsRecordVariable).Sum(v => v.VSize);
+            public long RecordSize => Variables.Count(IsRecordVariable) == 1
+                ? Variables.Where(IsRecordVariable)
+                    .Select(v => v.DimensionIds.Skip(1).Aggregate((long)TypeSize(v.Type), (product, id) => product * Dimensions[id].Length))
+                    .Single()
+                : Variables.Where(IsRecordVariable).Sum(v => v.VSize);
         }
 
         public static int TypeSize(int type) => type switch
@@ -135,6 +139,12 @@ namespace FendaVia.Influx.DataScience
                 foreach (var variable in recordVariables)
                 {
                     int recordIndex = record;
+                    if (recordVariables.Count == 1)
+                    {
+                        writeData(writer, variable, recordIndex);
+                        continue;
+                    }
+
                     WriteWithPadding(writer, variable, () => writeData(writer, variable, recordIndex));
                 }
             }
