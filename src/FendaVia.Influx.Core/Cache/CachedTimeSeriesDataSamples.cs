@@ -136,8 +136,11 @@ internal sealed class CachedTimeSeriesDataSamples<TValue> : IDisposable
             await sync.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                return new TimeSeriesDataSamples<TValue>(timeSeries,
-                    samples.Values.Where(s => query.Contains(s.Time) && query.Accepts(s)).ToList());
+                if (query.StartTime >= cacheStart)
+                {
+                    return new TimeSeriesDataSamples<TValue>(timeSeries,
+                        samples.Values.Where(s => query.Contains(s.Time) && query.Accepts(s)).ToList());
+                }
             }
             finally
             {
