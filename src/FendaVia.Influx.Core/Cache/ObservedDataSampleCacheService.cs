@@ -120,7 +120,7 @@ public sealed class ObservedDataSampleCacheService<TValue> : IDataSampleCacheSer
             var container = dataContainer ?? await this.timeSeriesDataContainerManager.GetDefaultAsync(cancellationToken).ConfigureAwait(false);
             return this.cachedContainers.GetOrAdd(container.Id, (int _) =>
             {
-                ScalarTimeSeriesContainerCache<TValue> memoryCache = new ScalarTimeSeriesContainerCache<TValue>(dataContainer,
+                ScalarTimeSeriesContainerCache<TValue> memoryCache = new ScalarTimeSeriesContainerCache<TValue>(container,
                     innerTimeSeriesManager, this.realtimeCacheDepth);
                 return memoryCache;
             });
