@@ -80,7 +80,7 @@ namespace FendaVia.Influx.DataConnectors
             {
                 foreach (var acquisitionResult in acquisitionResults)
                 {
-                    dispatcher.AppendObservedCompute(lastAcquisitionTime.Value, currentTime,
+                    dispatcher.AppendObservedCompute(lastAcquisitionTime ?? DateTimeHelper.UtcMinValueInSeconds, currentTime,
                         acquisitionResult.AcquiredTimeSeries.Select(ats => ats.Instance));
                 }
             }
