@@ -140,7 +140,7 @@ namespace FendaVia.Influx.Entities.PerformanceIndicator
         /// </returns>
         public DateTime Compute(IInfluxTaskExecutionContext context, DateTime time, TimeSpan lookupPeriod)
         {
-            double weatherType = 0;
+            double weatherType = 1;
             DateTime hindcast = time;
             _ = ComputationWindow.Hindcast;
             // load time series
@@ -149,7 +149,7 @@ namespace FendaVia.Influx.Entities.PerformanceIndicator
             double currentDryWeatherDurationTimeSeries = 0;
             if (ComputationWindow.IsOverThreshold(rawRainDataSamples, time))
             {
-                weatherType = 1;
+                weatherType = 0;
                 DataSample<double> dryWeatherDurationTimeSeriesDataSample = DryWeatherDurationTimeSeries.GetDataSample(time);
                 if (dryWeatherDurationTimeSeriesDataSample != null && dryWeatherDurationTimeSeriesDataSample.IsValidAndNotMissing())
                 {
