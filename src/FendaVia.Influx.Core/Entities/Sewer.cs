@@ -84,7 +84,7 @@ namespace FendaVia.Influx.Entities
         {
             base.OnValidateVersionContext(entities, errors);
 
-            IEntityBase[] networkEntities = entities.Where(e => e.ParentId == Model.Id).ToArray();
+            IEntityBase[] networkEntities = entities.Where(e => Model != null && e.ParentId == Model.Id).ToArray();
 
             NetworkLink[] allLinks = networkEntities.OfType<NetworkLink>().ToArray();
 
