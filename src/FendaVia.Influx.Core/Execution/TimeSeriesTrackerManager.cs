@@ -72,13 +72,13 @@ namespace FendaVia.Influx.Execution
         public void AddToTrackerSimulation(Guid ownerId, int simulationId)
         {
             TrackerKey trackerKey = new TrackerKey(ownerId, simulationId);
-            if (trackers.ContainsKey(trackerKey))
-            {
-                return;
-            }
-
             lock (sync)
             {
+                if (trackers.ContainsKey(trackerKey))
+                {
+                    return;
+                }
+
                 TrackerRegistration registration =
                     registrationManager.Registrations.SingleOrDefault(registration => registration.OwnerId == ownerId);
                 if (registration == null)
@@ -127,8 +127,9 @@ namespace FendaVia.Influx.Execution
                 }
 
                 TimeSeriesTrackerChangeSet changes = trackers[trackerKey].GetChanges();
-                if (pendingChangeSet.ContainsKey(trackerKey))
+                if (pendingChangeSet.TryGetValue(trackerKey, out TimeSeriesTrackerChangeSet? previousChanges))
                 {
+                    changes = new TimeSeriesTrackerChangeSet(ownerId, effectiveSimulationId, [.. previousChanges.Changes.Concat(changes.Changes).GroupBy(c => c.TimeSeries).Select(g => new TimeSeriesTrackerChange(g.Key, g.Min(c => c.StartTime), g.Max(c => c.EndTime)))]);
                     pendingChangeSet.Remove(trackerKey);
                 }
 
