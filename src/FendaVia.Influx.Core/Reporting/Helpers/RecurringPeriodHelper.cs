@@ -206,6 +206,6 @@ public static class RecurringPeriodHelper
     var num = (int)dayOffset;
     if (dayOffset == (RecurringPeriodDayOffset)99)
       num = DateTime.DaysInMonth(year, (int)monthOffset);
-    return num;
+    return Math.Min(num, DateTime.DaysInMonth(year, (int)monthOffset));
   }
 }
