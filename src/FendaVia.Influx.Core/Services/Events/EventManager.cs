@@ -327,7 +327,18 @@ namespace FendaVia.Influx.Events
                                     this.cancellationTokenSource.Token,
                                     changes);
 
-                                generator.ProcessData(context);
+                                try
+                                {
+                                    generator.ProcessData(context);
+                                }
+                                catch (Exception ex) when (!this.cancellationTokenSource.IsCancellationRequested)
+                                {
+                                    TraceSource.TraceError(
+                                        EventsResources.ProcessDataSamplesChangesGeneralFailure.FormatCurrentCulture(
+                                            ex.Message));
+                                    TraceSource.TraceException(ex);
+                                    continue;
+                                }
                             }
 
                             this.timeSeriesTrackerManager.CommitChangeSet(changeSet);
