@@ -19,7 +19,7 @@ namespace FendaVia.Influx.SpecializedRepositories
             Types = new List<RainType>();
         }
 
-        public RainEvent(RainEventDatabase rainEvent)
+        public RainEvent(RainEventDatabase rainEvent) : this()
         {
             Id = rainEvent.Id;
             EntityId = rainEvent.EntityId;
