@@ -22,7 +22,7 @@ namespace FendaVia.Influx.TimeSeries.SpatialToSpatial
         public override DataSample<SpatialField> Compute(TimeSeriesInputsDataSamples inputDataSamples, DateTime time, IPeriodicComputeContext computeContext)
         {
             var tmp3D = GetPoint3DValuesFromDataSamples(inputDataSamples, time);
-            if (tmp3D.Count == 0)
+            if (tmp3D.Count < 3 || AreCollinear(tmp3D))
             {
                 TraceSource.TraceError(TimeSeriesResources.SpatialInterpolerNoInputValidDataSamples);
                 return DataSample<SpatialField>.CreateMissing(time);
@@ -30,6 +30,26 @@ namespace FendaVia.Influx.TimeSeries.SpatialToSpatial
 
             var interpoler = new Interpoler(tmp3D);
             return this.ComputeInterpolation(inputDataSamples, time, interpoler);
+        }
+
+        private static bool AreCollinear(List<Location3D> points)
+        {
+            var p0 = points[0];
+            for (int i = 1; i < points.Count; i++)
+            {
+                var dx = points[i].Longitude - p0.Longitude;
+                var dy = points[i].Latitude - p0.Latitude;
+                for (int j = i + 1; j < points.Count; j++)
+                {
+                    var cross = dx * (points[j].Latitude - p0.Latitude) - dy * (points[j].Longitude - p0.Longitude);
+                    if (cross != 0)
+                    {
+                        return false;
+                    }
+                }
+            }
+
+            return true;
         }
 
         private class Interpoler : ISpatialInterpolerFunction
