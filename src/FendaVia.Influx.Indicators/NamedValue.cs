@@ -37,14 +37,17 @@ namespace FendaVia.Influx.Indicators
         /// <summary>
         /// Gets the name of the value.
         /// </summary>
-        public string Name { get; }
+        [DataMember]
+        public string Name { get; private set; }
+        [DataMember]
         public bool IsValid { get; set; } = true;
 
         /// <summary>
         /// Gets the optional time of the value.
         /// </summary>
         /// <remarks>Based on the result of the computation.</remarks>
-        public DateTime Time { get;}
+        [DataMember]
+        public DateTime Time { get; private set; }
 
         /// <summary>
         /// Gets the optional standard quantity.
@@ -56,6 +59,7 @@ namespace FendaVia.Influx.Indicators
         /// </summary>
         /// <remarks>Inherits the DataSample Quality</remarks>
         #nullable enable
+        [DataMember]
         public DataSampleQuality? Quality { get; set; }
     }
 }
