@@ -58,7 +58,7 @@ public class ClientEntity
     public string FullName { get; set; }
 
     [DataMember]
-    public bool HasIdentityCard { get; }
+    public bool HasIdentityCard { get; private set; }
 
     [DataMember]
     public Location Location { get; set; }
