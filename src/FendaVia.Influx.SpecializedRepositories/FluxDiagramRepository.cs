@@ -103,13 +103,14 @@ public class FluxDiagramRepository(
         var newFluxDiagramDb = new VersionedStringRepositoryDatabase
         {
             Name = fluxDiagram.Name,
-            Id = Guid.NewGuid(),
+            Id = fluxDiagram.Id == Guid.Empty ? Guid.NewGuid() : fluxDiagram.Id,
             Description = fluxDiagram.Description,
             SerializedConfiguration = serializedConfiguration,
             RepositoryName = RepositoryName,
             StartConfigurationVersionId = 1
         };
         dataContext.VersionedStringRepository.Add(newFluxDiagramDb);
+        fluxDiagram.Id = newFluxDiagramDb.Id;
     }
 
     private void UpdateFluxDiagram(FluxDiagram fluxDiagram, VersionedStringRepositoryDatabase fluxDiagramDb)
