@@ -26,7 +26,7 @@ namespace FendaVia.Influx.TimeSeries
 
         public void Execute(IInfluxTaskExecutionContext context)
         {
-            ExecuteAsync(context).ConfigureAwait(false);
+            ExecuteAsync(context).ConfigureAwait(false).GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -172,6 +172,7 @@ namespace FendaVia.Influx.TimeSeries
                     currentSample = samples[currentIndex];
                     if (currentSample.Value != information.Validator.Value)
                     {
+                        ongoingInterval.End = currentSample.Time;
                         break;
                     }
 
