@@ -9,6 +9,7 @@ namespace FendaVia.Influx.Indicators
     /// </summary>
     public static class PeriodDataSamplesCalculatorFactory
     {
+        [ThreadStatic]
         private static Dictionary<AggregationFunction, IDataSamplesCalculator> calculators;
 
         /// <summary>Creates the calculator.</summary>
