@@ -21,15 +21,20 @@ namespace FendaVia.Influx.Indicators
             ScalarTimeSeries rainSeries = instance.GetRawRainTimeSeries();
             if (rainSeries != null)
             {
+                DateTime searchLimit = context
+                        .EndTime
+                        .RoundDate( TimeSpan.FromDays( 1 ) );
+                DateTime fetchStart = context.StartTime.RoundToBeginningOfMonth();
+                if (searchLimit.RoundToBeginningOfWeek() < fetchStart)
+                    fetchStart = searchLimit.RoundToBeginningOfWeek();
+                if (searchLimit.AddDays( -1 ) < fetchStart)
+                    fetchStart = searchLimit.AddDays( -1 );
                 var series = await rainSeries.GetDataSamplesAsync(
-                        context.StartTime.RoundToBeginningOfMonth(),
+                        fetchStart,
                         context.EndTime,
                         false,
                         TimeSeriesExtensionQueryFlags.Empty,
                         context.SnapshotTime ).ConfigureAwait(false);
-                DateTime searchLimit = context
-                        .EndTime
-                        .RoundDate( TimeSpan.FromDays( 1 ) );
 
                 return AreaIndicatorsComputation
                         .RainAggregation
@@ -151,6 +156,11 @@ namespace FendaVia.Influx.Indicators
             ValidationHelper.IsNotNull(context);
 
             var rainSeries = instance.GetRawRainTimeSeries();
+            if (rainSeries == null)
+            {
+                return Enumerable.Empty<DataSample<double>>();
+            }
+
             var rain = await rainSeries.GetDataSamplesAsync(
                 context.StartTime,
                 context.EndTime,
