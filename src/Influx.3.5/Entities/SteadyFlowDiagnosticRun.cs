@@ -99,7 +99,7 @@ public class SteadyFlowDiagnosticRun
                 }
 
                 var dailyHourlyProfileSamples = hourlyRainOverVolume.Where(s =>
-                    s.Time >= startDay && s.Time < computationInterval.EndTime).ToArray();
+                    s.Time >= startDay && s.Time < endDay).ToArray();
 
                 var hourlyRainOverVolumeList = new List<DataSample<double>>();
 
