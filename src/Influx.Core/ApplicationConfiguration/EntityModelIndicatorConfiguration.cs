@@ -72,6 +72,10 @@ public class EntityModelInstantIndicatorConfiguration : EntityModelIndicatorConf
             {
                 values.Add(value.Value);
             }
+            else
+            {
+                isValid = false;
+            }
         }
 
         if (values.Count > 0 && isValid)
