@@ -194,7 +194,7 @@ namespace FendaVia.Influx
         {
             var returnValue = new DataImportedResult();
 
-            var data = Encoding.UTF8.GetString(content).Split([ "\r\n" ], StringSplitOptions.RemoveEmptyEntries);
+            var data = Encoding.UTF8.GetString(content).Split([ "\r\n", "\n" ], StringSplitOptions.RemoveEmptyEntries);
             if (Startline - 1 >= data.Length)
             {
                 returnValue.Errors.Add(StringHelper.FormatInvariantCulture(SystemResourcesUI.InvalidFileNotEnoughLines, data.Length));
