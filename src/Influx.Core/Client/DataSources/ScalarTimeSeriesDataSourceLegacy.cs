@@ -82,7 +82,7 @@ public class ScalarTimeSeriesDataSourceLegacy : ScalarDataSource, IScalarTimeSer
 			throw new System.InvalidOperationException(FendaVia.Em2s.StringHelper.FormatCurrentCulture(ClientResources.ScalarTimeSeriesDataSourceUnableToLoadTimeSeries, TimeSeriesId, EntityId, EntityPropertyName));
 		}
 
-		using (context.ChangeAsyncQueryOptionsScopeUsingSimulationOrScenario(SimulationId))
+		using (context.ChangeAsyncQueryOptionsScopeUsingSimulationOrScenario(SimulationId, ScenarioId))
 		{
 			var instantQuery = new InstantTimeSeriesQuery(query.Time) { IsValid = true, IsMissing = false };
 			IReadOnlyList<DataSample<double>> samples = await timeSeries!.GetDataSamplesAsync(instantQuery).ConfigureAwait(false);
