@@ -30,6 +30,7 @@ namespace FendaVia.Influx
 
         public DataImportedDataSeries()
         {
+            dataSamples = new List<DataImportedDataSample>();
         }
 
         public DataImportedDataSeries(DataImportSeriesBase series, IReadOnlyList<DataImportedDataSample> dataSamples)
