@@ -71,7 +71,7 @@ namespace FendaVia.Influx.Entities.PerformanceIndicator
 			var localTime = time.ToLocalTime().Date;
 			var start = localTime.Add(this.SteadyVolumeWindow.StartTime);
 			var end = localTime.Add(this.SteadyVolumeWindow.EndTime);
-			if(end > time)
+			if(end > time.ToLocalTime())
 			{
 				start = start.AddDays(-1);
 				end = end.AddDays(-1);
