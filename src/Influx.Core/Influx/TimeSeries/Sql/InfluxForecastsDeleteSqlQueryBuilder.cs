@@ -104,16 +104,36 @@ public sealed class InfluxForecastsDeleteSqlQueryBuilder : IDisposable
         TimeSeriesBase timeSeriesBase,
         IEnumerable<int> dataContainersId)
     {
-        var dataContainerId = dataContainersId.First();
+        var dataContainerIds = dataContainersId.ToList();
 
         this.commandBuilder!.WriteKeyword("WHERE");
 
-        this.commandBuilder.WriteColumn(DataContainerIdColumnName, TimeSeriesInstanceAlias);
-        this.commandBuilder.WriteOperator("=");
-        this.commandBuilder.WriteParameter(
-            DataContainerIdParameterName,
-            DbType.Int32,
-            dataContainerId);
+        if (dataContainerIds.Count == 0)
+        {
+            this.commandBuilder.Write(1);
+            this.commandBuilder.WriteOperator("=");
+            this.commandBuilder.Write(0);
+        }
+        else
+        {
+            this.commandBuilder.WriteColumn(DataContainerIdColumnName, TimeSeriesInstanceAlias);
+            this.commandBuilder.WriteKeyword("IN");
+            this.commandBuilder.WriteOpenParenthesis();
+            for (var i = 0; i < dataContainerIds.Count; i++)
+            {
+                if (i > 0)
+                {
+                    this.commandBuilder.Write(",");
+                    this.commandBuilder.WriteSpace();
+                }
+
+                this.commandBuilder.WriteParameter(
+                    Invariant($"{DataContainerIdParameterName}{i}"),
+                    DbType.Int32,
+                    dataContainerIds[i]);
+            }
+            this.commandBuilder.WriteCloseParenthesis();
+        }
         this.commandBuilder.WriteLine();
 
         this.commandBuilder.WriteOperator("AND");
