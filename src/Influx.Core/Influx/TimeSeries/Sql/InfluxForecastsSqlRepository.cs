@@ -34,21 +34,26 @@ public sealed class InfluxForecastsSqlRepository : IInfluxForecastsSqlRepository
         IsNotNull(timeSeriesBase);
         IsNotNull(dataContainersId);
 
-        using var command = InfluxForecastDataSamplesDeleteSqlQueryBuilder.Build(
-            provider,
-            timeSeriesBase.Id,
-            dataContainersId.FirstOrDefault(),
-            deletionCriteria);
-
         using var connection = provider.CreateConnection() ??
             throw new InvalidOperationException("Cannot create connection");
 
         connection.ConnectionString = connectionString;
-        command.Connection = connection;
-        command.CommandTimeout = connection.ConnectionTimeout;
 
         await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
-        await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
+
+        foreach (var dataContainerId in dataContainersId)
+        {
+            using var command = InfluxForecastDataSamplesDeleteSqlQueryBuilder.Build(
+                provider,
+                timeSeriesBase.Id,
+                dataContainerId,
+                deletionCriteria);
+
+            command.Connection = connection;
+            command.CommandTimeout = connection.ConnectionTimeout;
+
+            await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
+        }
     }
 
     public async Task DeleteForecastsAsync(
