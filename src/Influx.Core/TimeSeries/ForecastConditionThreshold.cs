@@ -140,6 +140,8 @@ namespace FendaVia.Influx.TimeSeries
       double outputValue = DefaultValue;
       bool anyConditionComputed = false;
       List<DataSample<double>> forecastDataSamples = null;
+      List<DataSample<double>> outputDataSamples = null;
+      List<DataSample<double>> computedDataSamples = [];
 
       // Compute output value
       foreach (var condition in Conditions)
@@ -164,11 +166,13 @@ namespace FendaVia.Influx.TimeSeries
         if (forecastDataSamples.Count > 0)
         {
           anyConditionComputed = true;
+          computedDataSamples.AddRange(forecastDataSamples);
 
           if (condition.DetectThreshold(time, forecastDataSamples))
           {
             // Condition fulfilled
             outputValue = condition.OutputValue;
+            outputDataSamples = forecastDataSamples;
           }
         }
       }
@@ -178,8 +182,8 @@ namespace FendaVia.Influx.TimeSeries
         return InfluxDataSampleHelper.CreateRaw(
           time,
           outputValue,
-          ComputeMethodHelper.GetMergedValidity(forecastDataSamples),
-          DataSampleQualityMethod.Compute(forecastDataSamples));
+          ComputeMethodHelper.GetMergedValidity(outputDataSamples ?? computedDataSamples),
+          DataSampleQualityMethod.Compute(outputDataSamples ?? computedDataSamples));
       }
       else
       {
