@@ -44,6 +44,9 @@ namespace FendaVia.Influx.Client
 						case AggregationFunction.Sum:
 							value = data.Sum(d => d.Value);
 							break;
+						case AggregationFunction.None:
+							value = data.Last().Value;
+							break;
 						default:
 							throw new NotSupportedException(this.Aggregation.ToString());
 					}
