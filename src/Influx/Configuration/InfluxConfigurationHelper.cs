@@ -144,7 +144,7 @@ namespace FendaVia.Influx
             .Where(p => ReflectionTools.IsEntityCollection(p.PropertyType))
             .Select(p => new { Property = p, Instance = (IEnumerable<IEntityReference>)p.GetValue(entity) }).ToList();
 
-            if (propertiesWithReferenceAttribute.Where(c => c.Instance.Count() > 0).ToList().Count == 0)
+            if (references.Where(c => c.Count() > 0).ToList().Count == 0)
             {
 
                 List<string> propertiesName = new List<string>();
