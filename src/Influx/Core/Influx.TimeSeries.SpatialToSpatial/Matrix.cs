@@ -266,6 +266,11 @@ namespace FendaVia.Influx.TimeSeries.SpatialToSpatial
                         }
                     }
 
+                    if (resolution[i, i] == 0)
+                    {
+                        throw new MatrixException(TimeSeriesResources.InvertMatrixComputationError);
+                    }
+
                     identity.MultiplyRow(i, 1 / resolution[i, i]);
                     resolution.MultiplyRow(i, 1 / resolution[i, i]);
                     for (int j = i + 1; j < resolution.Rows; j++)
