@@ -89,6 +89,6 @@ public static class ConfigurationExportHelper
     {
         if (entity.Location == null) return string.Empty;
 
-        return $"{entity.Location.Latitude}{PropertiesInObjectSeparator}{entity.Location.Longitude}";
+        return FormattableString.Invariant($"{entity.Location.Latitude}{PropertiesInObjectSeparator}{entity.Location.Longitude}");
     }
 }
