@@ -7,7 +7,7 @@ namespace FendaVia.Influx.Configuration.Export.Exporters;
 internal class CsvFileConfigurationExporter
 {
     public const string TimeStampFormat = "yyyyMMddHHmmssffff";
-    public MimeType MimeType { get; } = new MimeType("application", "vnd.openxmlformats-officedocument.spreadsheetml.sheet");
+    public MimeType MimeType { get; } = new MimeType("text", "csv");
 
     private readonly string cellsSeparator;
     private readonly Encoding encoding = Encoding.UTF8;
