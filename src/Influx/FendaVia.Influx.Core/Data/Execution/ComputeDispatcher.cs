@@ -49,7 +49,7 @@ namespace FendaVia.Influx.Execution
                 this.maxDegreeOfParallelism = 2;
             }
 
-            this.DeleteExistingDataSamples = false;
+            this.DeleteExistingDataSamples = deleteExistingDataSamples;
         }
 
         /// <summary>
