@@ -224,7 +224,7 @@ namespace FendaVia.Influx.TimeSeries
 
         private double InterpolateValueAtTime(DateTime searchedTime, DataSample<double>? first, DataSample<double>? second)
         {
-            if (first?.Time == null || second?.Time == null || first.Time > DateTime.Now || second.Time > DateTime.Now)
+            if (first?.Time == null || second?.Time == null)
                 return 0;
 
             var valueChangeOverTime = second.Value - first.Value;
