@@ -21,7 +21,7 @@ public abstract class InfluxTimeSeriesDataConnectorSource<TValue> : TimeSeriesSo
 	/// <summary>
 	/// An object to lock for thread safe time of last received value initializations.
 	/// </summary>
-	readonly object timeOfLastReceivedValueInitializedLock;
+	object timeOfLastReceivedValueInitializedLock;
 
 	/// <summary>
 	/// The time of the last received forecast value.
@@ -325,6 +325,16 @@ public abstract class InfluxTimeSeriesDataConnectorSource<TValue> : TimeSeriesSo
 	{
 		this.DataUnitReference = new EntityReference<Unit>();
 		this.DataScale = 1d;
+	}
+
+	/// <summary>
+	/// Creates the lock object before deserialization, as constructors are not called.
+	/// </summary>
+	/// <param name="context">The streaming context.</param>
+	[OnDeserializing]
+	void OnDeserializingCreateLock(StreamingContext context)
+	{
+		this.timeOfLastReceivedValueInitializedLock = new object();
 	}
 
 	#endregion
