@@ -56,7 +56,14 @@ public class ProjectionSystem: EntityBase
     {
         if (projectionInfo == null)
         {
-            projectionInfo = ProjectionInfo.FromProj4String(Proj4);
+            if (Esri != null)
+            {
+                projectionInfo = ProjectionInfo.FromEsriString(Esri);
+            }
+            else
+            {
+                projectionInfo = ProjectionInfo.FromProj4String(Proj4);
+            }
         }
         double[] coordinates = { horizontalvalue, verticalValue };
         var z = new double[1];
