@@ -283,7 +283,7 @@ namespace FendaVia.Influx.DataServices
 
             if (mustNotBeWhiteSpace)
             {
-                ValidationHelper.IsNotNullOrWhiteSpace(fieldName, null);
+                ValidationHelper.IsNotNullOrWhiteSpace(value, null);
             }
             else
             {
@@ -669,7 +669,7 @@ namespace FendaVia.Influx.DataServices
                 path = fileName + ".png";
             }
 
-            var fileInformation = new FileInfo(GetFullPathInsideDirectory(directoryRepository, path));
+            var fileInformation = new FileInfo(GetFullPathInsideDirectory(imagesDirectoryRepository, path));
 
             return fileInformation.LastWriteTimeUtc;
         }
