@@ -131,7 +131,8 @@ public class GateDataCoherenceModel : Model, IScheduledTask
             try
             {
                 await ApplyDataCoherenceValidationQueriesAsync(validationQueries[i], dispatcher,
-                    context.CancellationToken).ContinueWith(_ => SaveModelFaultTimeSeries(context.CurrentTime, false, dispatcher));
+                    context.CancellationToken);
+                SaveModelFaultTimeSeries(context.CurrentTime, false, dispatcher);
             }
             catch (Exception ex)
             {
@@ -607,7 +608,7 @@ public class GateDataCoherenceModel : Model, IScheduledTask
 
             if (samplesForExternalSerie.Any())
                 samplesForExternalSeries.Add(new SamplesWithNumericConditions(samplesForExternalSerie,
-                    seriesWithCondition.Select(swc => swc.NumericCondition).ToArray()));
+                    new[] { serieWithCondition.NumericCondition }));
         }
 
         return samplesForExternalSeries;
