@@ -181,7 +181,7 @@ public abstract class PeriodicAggregationBase : PeriodicComputeMethodBase<double
     private DataSampleQuality ComputeResultQuality(IDataSample[] original, DataSample<double>[] filtered)
     {
         var originalDataQuality = DataSampleQualityMethod.Compute(filtered);
-        var resultHasEstimates = original.Length != filtered.Length;
+        var resultHasEstimates = original.OfType<DataSample<double>>().Any(d => !d.IsNotMissing());
         var resultQuality = originalDataQuality.WithEstimated(resultHasEstimates);
 
         if (AggregationFunction == PeriodicAggregationFunction.Integral
