@@ -96,7 +96,8 @@ namespace FendaVia.Influx.TimeSeries
 
       foreach (var intervalWithMatchingConditions in matchingIntervals)
       {
-        var intervalTime = new DateTime(intervalWithMatchingConditions.StartTime.Year, intervalWithMatchingConditions.StartTime.Month, intervalWithMatchingConditions.StartTime.Day, time.Hour, intervalWithMatchingConditions.StartTime.Minute, intervalWithMatchingConditions.StartTime.Second, DateTimeKind.Utc);
+        var localIntervalStart = intervalWithMatchingConditions.StartTime.ToLocalTime();
+        var intervalTime = new DateTime(localIntervalStart.Year, localIntervalStart.Month, localIntervalStart.Day, time.ToLocalTime().Hour, localIntervalStart.Minute, localIntervalStart.Second, DateTimeKind.Local).ToUniversalTime();
         var optionalDataSampleOfTheHistHour = samples.SingleOrDefault(e => e.Time == intervalTime);
 
         if (optionalDataSampleOfTheHistHour != null && optionalDataSampleOfTheHistHour.IsValidAndNotMissing())
@@ -216,7 +217,7 @@ namespace FendaVia.Influx.TimeSeries
         DataSample<double> lastBeforeSample = dataSamples.LastOrDefault(s => s.Time <= startTime);
         if (lastBeforeSample != null)
         {
-          result.Add(lastBeforeSample);
+          result.Insert(0, lastBeforeSample);
         }
       }
 
