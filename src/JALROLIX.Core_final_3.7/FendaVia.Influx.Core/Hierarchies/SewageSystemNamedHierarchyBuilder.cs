@@ -36,16 +36,17 @@ internal sealed class SewageSystemNamedHierarchyBuilder : INamedHierarchyBuilder
 
     private Guid GetParentOrganizationalEntity(EntityBase entity)
     {
+        var result = Guid.Empty;
         while (entity.Parent != null)
         {
             entity = entity.Parent;
             if (entity is OrganizationalEntity)
             {
-                return entity.Id;
+                result = entity.Id;
             }
         }
 
-        return Guid.Empty;
+        return result;
     }
 
     private List<FendaVia.Em2s.Hierarchies.HierarchyNode> GetSewageSystemEntities(EntityBase parent)
