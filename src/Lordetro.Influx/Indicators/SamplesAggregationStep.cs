@@ -163,6 +163,11 @@ namespace FendaVia.Influx.Indicators
                         // Do NOT continue to ensure last samples added by IncludePreviousValidDataSample will be considered
                         break;
                     }
+
+                    if (context.IncludeDataSampleOnIntervalEnd && DateTime.Compare(sample.Time, context.ComputePeriod.Intervals[intervalCursor - 1].EndTime) == 0)
+                    {
+                        intervalCursor--;
+                    }
                 }
 
                 samplesToComputeByIntervals[intervalCursor].AddLast(sample);
