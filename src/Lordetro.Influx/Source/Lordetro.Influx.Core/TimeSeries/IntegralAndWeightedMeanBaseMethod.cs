@@ -107,7 +107,7 @@ namespace FendaVia.Influx.TimeSeries
 			DataSampleQuality quality;
 			if(validCount == count)
 				quality = DataSampleQuality.Raw;
-			else if(validCount * 0.8 >= count)
+			else if((count - validCount) * 100 <= count * ValidityThreshold)
 				quality = DataSampleQuality.Reconstructed;
 			else
 				quality = DataSampleQuality.Missing;
