@@ -171,7 +171,7 @@ namespace FendaVia.Influx.TimeSeries
             previousSample = InfluxDataSampleHelper.CreateRaw(startTime, previousSample.Value, true, DataSampleQuality.Good);
          }
 
-         foreach (var currentSample in dataSamples.Where(e => e.Time >= startTime && e.Time < endTime))
+         foreach (var currentSample in filteredSortedSamples.Where(e => e.Time >= startTime && e.Time < endTime))
          {
             if (previousSample.Value == signalValue)
             {
@@ -223,7 +223,7 @@ namespace FendaVia.Influx.TimeSeries
             }
          }
 
-         foreach (var currentSample in dataSamples.Where(e => e.Time > startTime && e.Time < endTime))
+         foreach (var currentSample in filteredSortedSamples.Where(e => e.Time > startTime && e.Time < endTime))
          {
             if (currentSample.Value == signalValue)
             {
