@@ -45,7 +45,7 @@ namespace FendaVia.Influx
 
                 var list = new List<WebFileInfo>();
 
-                string remotePath = "." + uri.AbsolutePath;
+                string remotePath = "." + Uri.UnescapeDataString(uri.AbsolutePath);
                 if (!client.Exists(remotePath))
                 {
                     return [];
@@ -77,7 +77,7 @@ namespace FendaVia.Influx
             using (var client = CreateClient(uri))
             {
                 client.Connect();
-                client.DownloadFile("." + uri.AbsolutePath, output);
+                client.DownloadFile("." + Uri.UnescapeDataString(uri.AbsolutePath), output);
             }
         }
 
@@ -93,7 +93,7 @@ namespace FendaVia.Influx
             using (var client = CreateClient(uri))
             {
                 client.Connect();
-                client.UploadFile(input, "." + uri.AbsolutePath);
+                client.UploadFile(input, "." + Uri.UnescapeDataString(uri.AbsolutePath));
             }
         }
 
