@@ -206,7 +206,7 @@ namespace FendaVia.Influx
                 .Select(t => new
                 {
                     t.TimeSeries,
-                    DataSamples = t.TimeSeries.GetValidDataSamples(context.CurrentTime - t.HindcastDuration, context.CurrentTime, true, TimeSeriesExtensionQueryFlags.Empty, null)
+                    DataSamples = t.TimeSeries?.GetValidDataSamples(context.CurrentTime - t.HindcastDuration, context.CurrentTime, true, TimeSeriesExtensionQueryFlags.Empty, null) ?? Array.Empty<DataSample<double>>()
                 })
                 .ToList();
 
