@@ -397,7 +397,7 @@ public class PumpingStationOld : Station, IWaterFlow, IInstantDisplayValidity, I
         if (!ReferenceFlowReference.Id.HasValue)
         {
             if (MeasuredOutcomingFlow != null) ReferenceFlow = MeasuredOutcomingFlow;
-            if (TheoricalFlow?.FlowTimeSeries?.IsCodedComputeMethod == true) ReferenceFlow = TheoricalFlow;
+            else if (TheoricalFlow?.FlowTimeSeries?.IsCodedComputeMethod == true) ReferenceFlow = TheoricalFlow;
         }
     }
 
