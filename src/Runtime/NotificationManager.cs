@@ -72,7 +72,7 @@ namespace FendaVia.Influx.Execution
                 var notificationsToRemove = notifications.Where(n => n.ThreadName == threadName && n.TypeName == newNotification.TypeName && !n.ClientIdentifier.HasValue).Count() - 2000;
                 if(notificationsToRemove > 0)
                 {
-                    var toRemove = notifications.Take(notificationsToRemove); // take oldest
+                    var toRemove = notifications.Where(n => n.ThreadName == threadName && n.TypeName == newNotification.TypeName && !n.ClientIdentifier.HasValue).Take(notificationsToRemove).ToList(); // take oldest
                     notifications.RemoveItems(toRemove);
                 }
                 notifications.Add(newNotification);
@@ -116,7 +116,10 @@ namespace FendaVia.Influx.Execution
             var limit = InfluxEnvironment.TickCount - aliveDelayMilliseconds;
             this.notifications.RemoveAll(n => n.TickCount < limit && n.ClientIdentifier.HasValue);
 
-            this.clients.Values.Where(c => c.TickCount < limit).ToList().ForEach(c => this.clients.Remove(c.Identifier));
+            lock (syncClients)
+            {
+                this.clients.Values.Where(c => c.TickCount < limit).ToList().ForEach(c => this.clients.Remove(c.Identifier));
+            }
         }
 
         private class NotificationItem
