@@ -66,6 +66,11 @@ namespace FendaVia.Influx.Client
     {
       get
       {
+        if (this.Value == null)
+        {
+          return null;
+        }
+
         switch (this.BinaryCompression)
         {
           case GridCompression.None:
