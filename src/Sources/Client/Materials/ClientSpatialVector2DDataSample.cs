@@ -141,8 +141,8 @@ namespace FendaVia.Influx.Client
             var value = field[j, k, 0];
             if (value != null)
             {
-              var gray = Convert.ToInt32((value.X - minValue) * ratio);
-              var intensity = Convert.ToInt32((value.Y - minValue) * ratio);
+              var gray = Math.Min(Convert.ToInt32((value.X - minValue) * ratio), 0xFFFFFF);
+              var intensity = Math.Min(Convert.ToInt32((value.Y - minValue) * ratio), 0xFFFFFF);
               // x
               var colorX = Color.FromArgb(gray);
               var indexX = (k * bitmapData.Stride) + (j * 4);
