@@ -49,6 +49,7 @@ namespace FendaVia.Em2s
     /// <summary>
     /// Gets a binary representation of <see cref="CellsType"/>.
     /// </summary>
+    [DataMember]
     [IgnoreEntityGenerator]
     [LocalizableDisplayName(typeof(TimeSeriesResources), "SpatialGridSerializedCellsType")]
     internal byte[] SerializedCellsType
