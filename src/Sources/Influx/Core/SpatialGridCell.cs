@@ -12,13 +12,13 @@ namespace FendaVia.Em2s
   {
     #region Fields
 
-    private readonly Location topLeft;
+    private Location topLeft;
 
-    private readonly Location topRight;
+    private Location topRight;
 
-    private readonly Location bottomRight;
+    private Location bottomRight;
 
-    private readonly Location bottomLeft;
+    private Location bottomLeft;
     #endregion    
 
     #region Constructors
@@ -55,6 +55,10 @@ namespace FendaVia.Em2s
       {
         return this.topLeft;
       }
+      private set
+      {
+        this.topLeft = value;
+      }
     }
 
     /// <summary>
@@ -66,6 +70,10 @@ namespace FendaVia.Em2s
       get
       {
         return this.topRight;
+      }
+      private set
+      {
+        this.topRight = value;
       }
     }
 
@@ -79,6 +87,10 @@ namespace FendaVia.Em2s
       {
         return this.bottomRight;
       }
+      private set
+      {
+        this.bottomRight = value;
+      }
     }
 
     /// <summary>
@@ -90,6 +102,10 @@ namespace FendaVia.Em2s
       get
       {
         return this.bottomLeft;
+      }
+      private set
+      {
+        this.bottomLeft = value;
       }
     }
     #endregion
