@@ -146,7 +146,7 @@ namespace FendaVia.Influx.Spatial
         {
             var cellAverageX = cell.Vertices.Average(vertex => vertex.Longitude);
             var cellAverageY = cell.Vertices.Average(vertex => vertex.Latitude);
-            var startPoint = mercatorToImageConverter.ToPoint(new Location(cellAverageX, cellAverageY));
+            var startPoint = mercatorToImageConverter.ToPoint(new Location(cellAverageY, cellAverageX));
             var vectorAngleRadians = -value.AngleRadians - gridAngle;
 
             var vectorLineEndX = startPoint.X +
