@@ -170,6 +170,12 @@ namespace FendaVia.Influx.Spatial
                     var gridPointY = this.HorizontalFirstPoint + (y * cosRightAngle) + (x * cosAngle);
                     var gridPointX = this.VerticalFirstPoint + (y * sinRightAngle) + (x * sinAngle);
 
+                    if (this.Projection != null) {
+                        var location = this.Projection.ConvertToWgs(gridPointY, gridPointX);
+                        gridPointX = location.Latitude;
+                        gridPointY = location.Longitude;
+                    }
+
                     latitude[column, row] = Convert.ToSingle(gridPointX);
                     longitude[column, row] = Convert.ToSingle(gridPointY);
 
