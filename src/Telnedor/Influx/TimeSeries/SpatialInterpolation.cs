@@ -135,6 +135,10 @@ namespace FendaVia.Influx.TimeSeries
                     {
                         valueAtCell = valueAtCell / totalWeight;
                     }
+                    else
+                    {
+                        valueAtCell = null;
+                    }
                 }
 
                 spatialField[dep.Column, dep.Row] = valueAtCell;
