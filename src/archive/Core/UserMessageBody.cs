@@ -76,9 +76,9 @@ namespace FendaVia.Influx
 
 				int parameter = 0;
 
-				if (text.Contains(':'))
+				if (text.IndexOfAny(new char[] { ':', ',' }) >= 0)
 				{
-					parameter = int.Parse(text.Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries)[0], CultureInfo.InvariantCulture);
+					parameter = int.Parse(text.Split(new char[] { ':', ',' }, StringSplitOptions.RemoveEmptyEntries)[0], CultureInfo.InvariantCulture);
 				}
 				else
 				{
