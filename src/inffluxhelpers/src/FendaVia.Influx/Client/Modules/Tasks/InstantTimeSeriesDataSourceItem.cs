@@ -178,7 +178,7 @@ namespace FendaVia.Influx.Client
 
             foreach (TimeSpan interval in intervals)
             {
-                DateTime[] forecastDatesPeriod = (await timeSeries.GetForecastsAsync(new ForecastIntervalQuery(queryTime, queryTime)).ConfigureAwait(false)).Select(f => f.Time).ToArray();
+                DateTime[] forecastDatesPeriod = (await timeSeries.GetForecastsAsync(new ForecastIntervalQuery(queryTime - interval, queryTime)).ConfigureAwait(false)).Select(f => f.Time).ToArray();
 
                 if (forecastDatesPeriod.Length > 0)
                 {
