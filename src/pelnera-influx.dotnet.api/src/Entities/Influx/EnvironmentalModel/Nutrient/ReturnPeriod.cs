@@ -92,11 +92,9 @@ namespace FendaVia.Influx.Entities
                     //else we compute a interpolation or extrapolation 
                     ReturnPeriodInput lowerInput = inputs.Inputs.OrderBy(e => e.AccumulationPeriod)
                                                                 .ThenBy(e => e.Accumulation)
-                                                                .LastOrDefault(e => e.AccumulationPeriod < accumulationPeriod
-                                                                                 && e.Accumulation <= accumulation);
+                                                                .LastOrDefault(e => e.AccumulationPeriod < accumulationPeriod);
                     ReturnPeriodInput upperInput = inputs.Inputs.OrderBy(e => e.AccumulationPeriod)
-                                                                .FirstOrDefault(e => e.AccumulationPeriod > accumulationPeriod
-                                                                                  && e.Accumulation >= accumulation);
+                                                                .FirstOrDefault(e => e.AccumulationPeriod > accumulationPeriod);
 
                     if (lowerInput != null && upperInput != null)
                     {
