@@ -118,7 +118,7 @@ namespace FendaVia.Influx.Entities
                     validity = dataSample.IsValid ? ClientDataSampleValidity.Valid : ClientDataSampleValidity.Invalid;
                 }
 
-                var timeString = dataSample.Time.ToString(dateTimeFormat);
+                var timeString = dataSample.Time.ToString(dateTimeFormat, this.UseInvariantCulture ? CultureInfo.InvariantCulture : null);
 
                 stringBuilder.AppendLine($"{timeString}{dataSeparator}{valueString}{dataSeparator}{validity}");
             }
