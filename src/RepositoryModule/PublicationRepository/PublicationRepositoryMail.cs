@@ -68,7 +68,7 @@ namespace FendaVia.Influx {
         /// </summary>
         /// <param name="context">Validation context.</param>
         public void Validate(IObjectValidationContext context) {
-            var regex = new Regex(@"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
+            var regex = new Regex(@"^([a-zA-Z0-9_\-\.\+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$");
             foreach (string recipient in this.Recipients) {
                 if (!regex.IsMatch(recipient)) {
                     context.AddError(new ObjectValidationError(
