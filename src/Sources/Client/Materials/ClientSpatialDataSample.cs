@@ -159,7 +159,7 @@ namespace FendaVia.Influx.Client
             var value = field[x, y, 0];
             if (value != null)
             {
-              var color = Color.FromArgb((int)((value - minValue) * RatioToCompleteDataRange));
+              var color = Color.FromArgb(Math.Min((int)((value - minValue) * RatioToCompleteDataRange), 0xFFFFFF));
 
               var index1 = (y * bitmapData.Stride) + (x * 4);
               pixelValues[index1] = color.B;          //B
