@@ -35,6 +35,36 @@ namespace FendaVia.Influx.Tests
                 Assert.Equal("Zone A", area.Name);
                 Assert.Equal(organisation.Id, area.Parent.Id);
                 Assert.Contains(area.Polygon.ExteriorRing, l => Math.Abs(l.Latitude - 48.90) < 1e-6 && Math.Abs(l.Longitude - 2.40) < 1e-6);
+
+                // An import with no target adds its areas beside those that have a parent.
+                imports.Initialize("GeographicArea");
+                imports.StartImport(EntityMembersAndStoreTests.Shapefile("Zone B"));
+                imports.ValidateImport();
+
+                Assert.Equal(new[] { "Zone A", "Zone B" }, store.GetEntities<GeographicArea>().Select(a => a.Name).OrderBy(n => n));
+                Assert.Null(store.GetEntities<GeographicArea>().Single(a => a.Name == "Zone B").Parent);
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public async Task CsvImportReadsTheSamplesOfAFileWithUnixLineEnds()
+        {
+            var level = new ScalarTimeSeries { Name = "Level", Source = new ManualScalarDataSource() };
+            var import = new CSVDataImport { Name = "Levels", Startline = 2, HeaderLine = 1 };
+            import.Series.Add(new CSVDataImportSeriesIndex { DisplayName = "Level", TimeSeries = level, DateTimeColumnNumber = 1, ValueColumnNumber = 2 });
+            ModuleHost host = await ModuleHostRun.StartOnAsync(level, import);
+            try
+            {
+                var parser = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>().GetEntities<CSVDataImport>().Single();
+
+                DataImportedResult result = parser.Parse(System.Text.Encoding.UTF8.GetBytes("Date;Level\n01/05/2024 00:00:00;1.5\n01/05/2024 01:00:00;2\n"));
+
+                Assert.Empty(result.Errors);
+                Assert.Equal(new[] { 1.5, 2 }, result.ImportedSeries.Single().Samples.Select(s => s.Value));
             }
             finally
             {
@@ -66,17 +96,23 @@ namespace FendaVia.Influx.Tests
                 {
                     await gauge.PrecipitationTimeSeries.SaveDataSamplesAsync(new[] { new DataSample<double>(time.AddMinutes(10), rain) });
                 }
+                // In the next hour only two gauges have rain, too few for a map.
+                foreach (var gauge in store.GetEntities<RainGaugeWithoutIndex>().OrderBy(g => g.Name).Take(2))
+                {
+                    await gauge.PrecipitationTimeSeries.SaveDataSamplesAsync(new[] { new DataSample<double>(time.AddMinutes(70), 2.0) });
+                }
 
                 var series = store.GetEntities<SpatialTimeSeries>().Single();
                 using (var dispatcher = host.ServiceProvider.GetRequiredService<IComputeDispatcherFactory>().Create("Isohyets"))
                 {
-                    dispatcher.AppendObservedCompute(time, time.AddHours(1), new[] { series });
+                    dispatcher.AppendObservedCompute(time, time.AddHours(2), new[] { series });
                     dispatcher.Flush();
                 }
 
                 SpatialField map = (await series.GetDataSampleAsync(new InstantTimeSeriesQuery(time))).Value;
                 var wettest = (from x in Enumerable.Range(0, 3) from y in Enumerable.Range(0, 3) orderby map[x, y] descending select (x, y)).First();
                 Assert.True(wettest.x >= 1 && wettest.y >= 1, $"wettest cell {wettest}");
+                Assert.True((await series.GetDataSampleAsync(new InstantTimeSeriesQuery(time.AddHours(1)))).IsMissing);
             }
             finally
             {

@@ -3,6 +3,7 @@ using FendaVia.Em2s.Execution;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.ForecastData;
 using FendaVia.Influx.Entities;
+using FendaVia.Influx.Entities.PerformanceIndicator;
 using FendaVia.Influx.Example;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Spatial;
@@ -44,6 +45,28 @@ namespace FendaVia.Influx.Tests
                 await ModuleHostRun.PollAsync(() => model.ExecutionFaultTimeSeries.GetDataSamples(Hour, DateTime.UtcNow.AddMinutes(1)).LastOrDefault());
                 Assert.Equal(new[] { 0d }, model.ExecutionFaultTimeSeries.GetDataSamples(Hour, DateTime.UtcNow.AddMinutes(1)).Select(s => s.Value));
                 Assert.Equal(new[] { 1d, 0d, 1d }, model.WeatherTypeTimeSeries.GetDataSamples(Hour, Hour.AddHours(2)).Select(s => s.Value));
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public async Task WeatherIndicatorSavesAnHourWithoutRainAsDryWeather()
+        {
+            ScalarTimeSeries rain = Series("Rain");
+            var scheduler = new PerformanceIndicatorScheduler { Name = "Performance" };
+            var weather = new WeatherIndicator { Name = "Weather", Parent = scheduler, RawRainTimeSeries = rain };
+            ModuleHost host = await ModuleHostRun.StartOnAsync(rain, scheduler, weather);
+            try
+            {
+                WeatherIndicator indicator = Get<WeatherIndicator>(host, weather);
+
+                RunTask(host, "Performance");
+
+                DataSample<double> weatherType = await ModuleHostRun.PollAsync(() => indicator.WeatherTypeTimeSeries.GetDataSamples(Hour, DateTime.UtcNow.AddMinutes(1)).LastOrDefault());
+                Assert.Equal(1d, weatherType.Value);
             }
             finally
             {
@@ -100,15 +123,20 @@ namespace FendaVia.Influx.Tests
                 {
                     field[x, 0] = field[x, 1] = x;
                 }
+                // An hour later only the south-west cell has rain: the cells whose neighbours have none get none either.
+                var sparse = new SpatialField(4, 2);
+                sparse[0, 0] = 1;
                 using (var dispatcher = host.ServiceProvider.GetRequiredService<IComputeDispatcherFactory>().Create("Rain model"))
                 {
                     Get<SpatialTimeSeries>(host, input).Source.SaveDataSample(InfluxDataSampleHelper.CreateRaw(Hour, field));
-                    dispatcher.AppendObservedCompute(Hour, Hour, Get<SpatialTimeSeries>(host, input));
+                    Get<SpatialTimeSeries>(host, input).Source.SaveDataSample(InfluxDataSampleHelper.CreateRaw(Hour.AddHours(1), sparse));
+                    dispatcher.AppendObservedCompute(Hour, Hour.AddHours(1), Get<SpatialTimeSeries>(host, input));
                 }
 
                 SpatialField result = Get<SpatialTimeSeries>(host, interpolated).GetDataSamples(Hour, Hour).Single().Value;
 
                 Assert.Equal(new[] { 0.14, 0.26, 0.89, 1.11, 1.89, 2.11, 2.74, 2.86 }, Enumerable.Range(0, 8).Select(x => Math.Round(result[x, 1].Value, 2)));
+                Assert.Null(Get<SpatialTimeSeries>(host, interpolated).GetDataSamples(Hour.AddHours(1), Hour.AddHours(1)).Single().Value[7, 3]);
             }
             finally
             {

@@ -107,7 +107,7 @@ namespace FendaVia.Influx.Tests
                 var store = host.ServiceProvider.GetRequiredService<IExecutionEntityStore>();
                 GeographicArea rainArea = store.GetEntities<GeographicArea>().Single();
                 ScalarTimeSeries rawRain = rainArea.GetRawRainTimeSeries();
-                rawRain.Source.SaveDataSamples(new[] { new DataSample<double>(day.AddHours(6), 1.5), new DataSample<double>(day.AddHours(7), 2.5) });
+                rawRain.Source.SaveDataSamples(new[] { new DataSample<double>(day.AddHours(-12), 3.0), new DataSample<double>(day.AddHours(6), 1.5), new DataSample<double>(day.AddHours(7), 2.5) });
 
                 IEnumerable<DataSample<double>> accumulation = await host.ServiceProvider.GetRequiredService<IIndicatorManager>()
                     .GetScalarIndicatorDataAsync(RainAreaIndicators.RainAccumulationIndicator, rainArea.Id, day, day.AddDays(1), null, null);
@@ -115,6 +115,10 @@ namespace FendaVia.Influx.Tests
                 Assert.NotNull(rainArea.GetAttachedScalarTimeSeries($"{rainArea.Id}_{model.Id}_Radar"));
                 Assert.NotNull(rainArea.GetWeatherTimeSeries());
                 Assert.Equal(4.0, Assert.Single(accumulation).Value);
+                // On the first of the month, yesterday's rain lies in the month before.
+                IEnumerable<DoubleNamedValue> calendar = await host.ServiceProvider.GetRequiredService<IIndicatorManager>()
+                    .GetInstantIndicatorDataAsync(RainAreaIndicators.CalendarRainAccumulationKpiIndicator, rainArea.Id, day, day.AddHours(8));
+                Assert.Equal(3.0, calendar.Single(v => v.Name == "Yesterday").Value);
             }
             finally
             {
