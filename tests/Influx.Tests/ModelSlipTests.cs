@@ -13,7 +13,7 @@ using Xunit;
 
 namespace FendaVia.Influx.Tests
 {
-    /// <summary>Models that gave wrong results through a first-commit slip (issue 23, points 3 to 5).</summary>
+    /// <summary>Models that gave wrong results through a slip in their code.</summary>
     public class ModelSlipTests
     {
         /// <summary>An hour that is over (yesterday 10:00 UTC).</summary>

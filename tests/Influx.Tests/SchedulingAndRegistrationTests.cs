@@ -11,7 +11,7 @@ using Xunit;
 
 namespace FendaVia.Influx.Tests
 {
-    /// <summary>Tasks and services the module schedules or registers from its configuration (issue 15).</summary>
+    /// <summary>Tasks and services the module schedules or registers from its configuration.</summary>
     public class SchedulingAndRegistrationTests
     {
         private static readonly PeriodSpan EverySecond = new PeriodSpan(1, PeriodSpanUnit.Second);

@@ -204,7 +204,7 @@ public static class RecurringPeriodHelper
   private static int GetDayOffset(int year, Month monthOffset, RecurringPeriodDayOffset dayOffset)
   {
     var num = (int)dayOffset;
-    if (dayOffset == (RecurringPeriodDayOffset)99)
+    if (dayOffset == RecurringPeriodDayOffset.LastDay)
       num = DateTime.DaysInMonth(year, (int)monthOffset);
     return Math.Min(num, DateTime.DaysInMonth(year, (int)monthOffset));
   }
