@@ -220,15 +220,7 @@ public class UDScalarTimeSeriesDataSource : Lordetro.Em2s.Application.TimeSeries
             var instant = await timeSeries.GetDataSampleAsync(timeSeriesQuery, cancellationToken);
             if (instant != null)
             {
-                if (!instant.IsMissing && (Math.Abs(DataScale - 1) > DoubleComparisonTolerance || DataOffset != 0))
-                {
-                    instant = new DataSampleBuilder<double>(instant).WithValue(instant.Value * DataScale + DataOffset).Build();
-                }
-
-                if (TimeShift != TimeSpan.Zero)
-                {
-                    instant = new DataSampleBuilder<double>(instant).WithTime(instant.Time + TimeShift).Build();
-                }
+                instant = ScaleAndShift([instant]).Single();
             }
 
             var conversionService = context.GetRequiredService<IFormattedDataSampleConverter>();
@@ -356,6 +348,25 @@ public class UDScalarTimeSeriesDataSource : Lordetro.Em2s.Application.TimeSeries
     /// <returns></returns>
     private List<DataSample<double>> ProcessDataSamples(DataSourceIntervalQuery query, List<DataSample<double>> dataSamples, Stopwatch sw, TimeSeriesDataSamplesIntervalQuery timeSeriesQuery, Microsoft.Extensions.Logging.ILogger<ScalarTimeSeriesDataSource> logger, ScalarTimeSeries timeSeries)
     {
+        dataSamples = ScaleAndShift(dataSamples);
+
+        if (query.EnableDataSimplification && dataSamples.Count > DataSimplificationSampleCount)
+        {
+            sw.Restart();
+            var originalCount = dataSamples.Count;
+            dataSamples = DataSampleHelper.SimplifyDataSample(timeSeriesQuery.StartTime, timeSeriesQuery.EndTime, dataSamples.ToArray(), DataSimplificationSampleCount, 0.1).ToList();
+            sw.Stop();
+            logger.LogDebug("Signal simplification reduced from {OriginalCount} to {DataSamplesCount} for '{TimeSeriesFullName}' in {DurationMs} ms", originalCount, dataSamples.Count, timeSeries.GetFullName(), sw.ElapsedMilliseconds);
+        }
+
+        return dataSamples;
+    }
+
+    /// <summary>
+    /// Applies the data scale and offset to the values and the time shift to the times.
+    /// </summary>
+    private List<DataSample<double>> ScaleAndShift(List<DataSample<double>> dataSamples)
+    {
         // Process datasamples
         if (Math.Abs(DataScale - 1) > DoubleComparisonTolerance || DataOffset != 0)
         {
@@ -365,15 +376,6 @@ public class UDScalarTimeSeriesDataSource : Lordetro.Em2s.Application.TimeSeries
         if (TimeShift != TimeSpan.Zero)
         {
             dataSamples = dataSamples.ConvertAll(ds => new DataSampleBuilder<double>(ds).WithTime(ds.Time + TimeShift).Build());
-        }
-
-        if (query.EnableDataSimplification && dataSamples.Count > DataSimplificationSampleCount)
-        {
-            sw.Restart();
-            var originalCount = dataSamples.Count;
-            dataSamples = DataSampleHelper.SimplifyDataSample(timeSeriesQuery.StartTime, timeSeriesQuery.EndTime, dataSamples.ToArray(), DataSimplificationSampleCount, 0.1).ToList();
-            sw.Stop();
-            logger.LogDebug("Signal simplification reduced from {OriginalCount} to {DataSamplesCount} for '{TimeSeriesFullName}' in {DurationMs} ms", originalCount, dataSamples.Count, timeSeries.GetFullName(), sw.ElapsedMilliseconds);
         }
 
         return dataSamples;
