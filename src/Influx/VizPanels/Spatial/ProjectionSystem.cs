@@ -34,17 +34,7 @@ public class ProjectionSystem: EntityBase
 
     public Location3D ConvertToWgs(double horizontalvalue, double verticalValue)
     {
-        if (projectionInfo == null)
-        {
-            if (Esri != null)
-            {
-                projectionInfo = ProjectionInfo.FromEsriString(Esri);
-            }
-            else
-            {
-                projectionInfo = ProjectionInfo.FromProj4String(Proj4);
-            }
-        }
+        InitializeProjectionInfo();
         double[] coordinates = { horizontalvalue, verticalValue };
         var z = new double[1];
 
@@ -53,6 +43,21 @@ public class ProjectionSystem: EntityBase
     }
 
     public double[] ConvertToPlannar(double horizontalvalue, double verticalValue)
+    {
+        InitializeProjectionInfo();
+        double[] coordinates = { horizontalvalue, verticalValue };
+        var z = new double[1];
+
+        Reproject.ReprojectPoints(coordinates, z, KnownCoordinateSystems.Geographic.World.WGS1984,
+                                  projectionInfo, 0,
+                                  1);
+        return new[] { coordinates[1], coordinates[0] };
+    }
+
+    /// <summary>
+    /// Builds the projection from its Esri definition, or else from its Proj4 string, on first use.
+    /// </summary>
+    private void InitializeProjectionInfo()
     {
         if (projectionInfo == null)
         {
@@ -65,13 +70,6 @@ public class ProjectionSystem: EntityBase
                 projectionInfo = ProjectionInfo.FromProj4String(Proj4);
             }
         }
-        double[] coordinates = { horizontalvalue, verticalValue };
-        var z = new double[1];
-
-        Reproject.ReprojectPoints(coordinates, z, KnownCoordinateSystems.Geographic.World.WGS1984,
-                                  projectionInfo, 0,
-                                  1);
-        return new[] { coordinates[1], coordinates[0] };
     }
 
     protected override void OnValidate(IObjectValidationContext context)
