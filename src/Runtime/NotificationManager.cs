@@ -69,10 +69,11 @@ namespace FendaVia.Influx.Execution
             lock (syncNotifications)
             {
                 var newNotification = new NotificationItem(threadName, notification);
-                var notificationsToRemove = notifications.Where(n => n.ThreadName == threadName && n.TypeName == newNotification.TypeName && !n.ClientIdentifier.HasValue).Count() - 2000;
+                var sameNotifications = notifications.Where(n => n.ThreadName == threadName && n.TypeName == newNotification.TypeName && !n.ClientIdentifier.HasValue).ToList();
+                var notificationsToRemove = sameNotifications.Count - 2000;
                 if(notificationsToRemove > 0)
                 {
-                    var toRemove = notifications.Where(n => n.ThreadName == threadName && n.TypeName == newNotification.TypeName && !n.ClientIdentifier.HasValue).Take(notificationsToRemove).ToList(); // take oldest
+                    var toRemove = sameNotifications.Take(notificationsToRemove); // take oldest
                     notifications.RemoveItems(toRemove);
                 }
                 notifications.Add(newNotification);
