@@ -12,7 +12,7 @@ namespace FendaVia.Influx
         private Dictionary<StandardQuantities, StandardQuantity>? standardQuantitiesCache;
         private Dictionary<Type, EntityBase> singletonCache = new Dictionary<Type, EntityBase>();
         private Dictionary<Guid, EntityBase> entitiesCache = new Dictionary<Guid, EntityBase>();
-        private HashSet<Type> loadedEntityTypes = new HashSet<Type>();
+        private readonly HashSet<Type> loadedEntityTypes = new HashSet<Type>();
         private readonly IEntitySavingContext context;
 
         public InfluxEntitySaveChangesContext(IEntitySavingContext context)
@@ -50,17 +50,15 @@ namespace FendaVia.Influx
 
         public TEntity[] GetEntities<TEntity>() where TEntity : EntityBase
         {
-            IEnumerable<TEntity> result = entitiesCache.Values.OfType<TEntity>();
             if (!loadedEntityTypes.Contains(typeof(TEntity)))
             {
                 ObjectCriteria query = new ObjectCriteria();
                 this.AppendTypeToQuery(query, typeof(TEntity));
                 var entities = this.Repository.Get(query).OfType<TEntity>();
-                entities.ForEach(entity => { if (!entitiesCache.ContainsKey(entity.Id)) entitiesCache.Add(entity.Id, entity); });
+                entities.ForEach(entity => entitiesCache.TryAdd(entity.Id, entity));
                 loadedEntityTypes.Add(typeof(TEntity));
-                result = entitiesCache.Values.OfType<TEntity>();
             }
-            return result.ToArray();
+            return entitiesCache.Values.OfType<TEntity>().ToArray();
         }
 
         public TEntity[] GetChildren<TEntity>(Guid parentId) where TEntity : EntityBase
