@@ -72,10 +72,13 @@ namespace FendaVia.Influx.DataScience
             public bool IsRecordVariable(Variable variable)
                 => variable.DimensionIds.Length > 0 && Dimensions[variable.DimensionIds[0]].Length == 0;
 
+            /// <summary>The bytes of a variable's data (of one record, for a record variable), before padding.</summary>
+            public long DataSize(Variable variable)
+                => variable.DimensionIds.Where((id, index) => !(index == 0 && Dimensions[id].Length == 0))
+                    .Aggregate((long)TypeSize(variable.Type), (product, id) => product * Dimensions[id].Length);
+
             public long RecordSize => Variables.Count(IsRecordVariable) == 1
-                ? Variables.Where(IsRecordVariable)
-                    .Select(v => v.DimensionIds.Skip(1).Aggregate((long)TypeSize(v.Type), (product, id) => product * Dimensions[id].Length))
-                    .Single()
+                ? DataSize(Variables.Single(IsRecordVariable))
                 : Variables.Where(IsRecordVariable).Sum(v => v.VSize);
         }
 
@@ -107,9 +110,7 @@ namespace FendaVia.Influx.DataScience
         {
             foreach (var variable in header.Variables)
             {
-                long count = variable.DimensionIds.Where((id, index) => !(index == 0 && header.Dimensions[id].Length == 0))
-                    .Aggregate(1L, (product, id) => product * header.Dimensions[id].Length);
-                variable.VSize = Pad4(count * TypeSize(variable.Type));
+                variable.VSize = Pad4(header.DataSize(variable));
             }
 
             long headerSize = MeasureHeader(header);
