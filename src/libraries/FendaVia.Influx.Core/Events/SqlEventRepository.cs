@@ -247,7 +247,10 @@ namespace FendaVia.Influx.Events
 
                         long eventId = reader.GetInt64(6);
 
-                        result[eventId].AddOccurrence(eventOccurrence);
+                        if (result.TryGetValue(eventId, out EventPersistenceInfo eventPersistenceInfo))
+                        {
+                            eventPersistenceInfo.AddOccurrence(eventOccurrence);
+                        }
                     }
                 }
             }
