@@ -24,11 +24,9 @@ namespace FendaVia.Influx.Indicators
                 DateTime searchLimit = context
                         .EndTime
                         .RoundDate( TimeSpan.FromDays( 1 ) );
-                DateTime fetchStart = context.StartTime.RoundToBeginningOfMonth();
-                if (searchLimit.RoundToBeginningOfWeek() < fetchStart)
-                    fetchStart = searchLimit.RoundToBeginningOfWeek();
-                if (searchLimit.AddDays( -1 ) < fetchStart)
-                    fetchStart = searchLimit.AddDays( -1 );
+                DateTime fetchStart = DateTimeExtensions.Min(
+                        context.StartTime.RoundToBeginningOfMonth(),
+                        DateTimeExtensions.Min( searchLimit.RoundToBeginningOfWeek(), searchLimit.AddDays( -1 ) ) );
                 var series = await rainSeries.GetDataSamplesAsync(
                         fetchStart,
                         context.EndTime,

@@ -123,7 +123,7 @@ public sealed class InfluxForecastsDeleteSqlQueryBuilder : IDisposable
             {
                 if (i > 0)
                 {
-                    this.commandBuilder.Write(",");
+                    this.commandBuilder.WriteColumnSeparator();
                     this.commandBuilder.WriteSpace();
                 }
 
