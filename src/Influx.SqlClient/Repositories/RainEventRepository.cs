@@ -96,8 +96,8 @@ namespace FendaVia.Influx.SpecializedRepositories
             item.Qualification = rainEvent.SerializeAccumulations();
 
             repository.SaveChanges();
-            rainEventChangeListenerService.PushChange(rainEvent);
             rainEvent.Id = item.Id;
+            rainEventChangeListenerService.PushChange(rainEvent);
         }
 
         public void DeleteRainEvent(long eventId)
