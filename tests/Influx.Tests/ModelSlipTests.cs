@@ -115,7 +115,15 @@ namespace FendaVia.Influx.Tests
                 SpatialGrid = fine,
                 ComputeMethod = new SpatialToSpatialInterpolationInstantMethod { InputTimeSeries = input, Interpoler = new SpatialToSpatialIDWSpatialField { Power = 2, MaxNeighbors = 4 } },
             };
-            ModuleHost host = await ModuleHostRun.StartOnAsync(coarse, fine, input, interpolated);
+            // A grid of more than 32767 cells, an ordinary size for a raster, gets its cell dependencies saved too.
+            var large = new RectangularRegularySpacedSpatialGrid { Name = "Large", Rows = 128, Columns = 256, HorizontalFirstPoint = 2, VerticalFirstPoint = 48, HorizontalIncrement = 0.0015625, VerticalIncrement = 0.0015625 };
+            var interpolatedLarge = new SpatialTimeSeries
+            {
+                Name = "Large rain",
+                SpatialGrid = large,
+                ComputeMethod = new SpatialToSpatialInterpolationInstantMethod { InputTimeSeries = input, Interpoler = new SpatialToSpatialIDWSpatialField { Power = 2, MaxNeighbors = 4 } },
+            };
+            ModuleHost host = await ModuleHostRun.StartOnAsync(coarse, fine, large, input, interpolated, interpolatedLarge);
             try
             {
                 var field = new SpatialField(4, 2);
@@ -137,6 +145,7 @@ namespace FendaVia.Influx.Tests
 
                 Assert.Equal(new[] { 0.14, 0.26, 0.89, 1.11, 1.89, 2.11, 2.74, 2.86 }, Enumerable.Range(0, 8).Select(x => Math.Round(result[x, 1].Value, 2)));
                 Assert.Null(Get<SpatialTimeSeries>(host, interpolated).GetDataSamples(Hour.AddHours(1), Hour.AddHours(1)).Single().Value[7, 3]);
+                Assert.Single(Get<SpatialTimeSeries>(host, interpolatedLarge).GetDataSamples(Hour, Hour));
             }
             finally
             {

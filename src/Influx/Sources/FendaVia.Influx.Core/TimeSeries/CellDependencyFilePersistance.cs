@@ -70,8 +70,8 @@ namespace FendaVia.Influx.TimeSeries
       {
          using var ms = new MemoryStream();
          using var writer = new BinaryWriter(ms);
-         writer.Write((byte)1); //VERSION
-         writer.Write(System.Convert.ToInt16(dependencies.Length));
+         writer.Write((byte)2); //VERSION
+         writer.Write(dependencies.Length);
          foreach (var dependency in dependencies)
          {
             writer.Write(System.Convert.ToInt16(dependency.Column));
@@ -93,7 +93,7 @@ namespace FendaVia.Influx.TimeSeries
          using var ms = new MemoryStream(data);
          using var reader = new BinaryReader(ms);
          var version = reader.ReadByte();
-         var dependenciesLength = reader.ReadInt16();
+         var dependenciesLength = version == 1 ? reader.ReadInt16() : reader.ReadInt32();
          var dependencies = new List<CellDependency>();
          for (int k = 0; k < dependenciesLength; k++)
          {
