@@ -28,7 +28,7 @@ namespace FendaVia.Influx.Indicators
             context.IsNotNull();
             timeSeries.IsNotNull();
 
-            var computePeriod = context.ComputePeriod;
+            var computePeriod = aggregationPeriod.HasValue ? new IndicatorComputeContext(context.ServiceProvider, context.StartTime, context.EndTime, aggregationPeriod.Value).ComputePeriod : context.ComputePeriod;
 
             var samples = await timeSeries.GetDataSamplesAsync(computePeriod.StartTime, computePeriod.EndTime, true, TimeSeriesExtensionQueryFlags.Empty, context.SnapshotTime);
             return InfluxDataSampleHelper.AggregateDataSamples(computePeriod, aggregationFunction, samples, replaceValueMissing);
