@@ -8,6 +8,6 @@ namespace FendaVia.Influx.Operation
         [EnumMember] Other = 0,
         [EnumMember] Inspect = 1,
         [EnumMember] Clean = 2,
-        [EnumMember] Repair = 2
+        [EnumMember] Repair = 3
     }
 }
