@@ -16,6 +16,8 @@ namespace FendaVia.Influx
     [ExcludeFromCodeCoverage]
     internal sealed class UdSftpProvider : IWebFileProvider
     {
+        private static readonly object KnownHostsLock = new object();
+
         private readonly NetworkCredential credentials;
 
         public UdSftpProvider(NetworkCredential credentials)
@@ -110,10 +112,32 @@ namespace FendaVia.Influx
         {
             int port = uri.Port == -1 ? 22 : uri.Port;
 
-            return new SftpClient(
+            var client = new SftpClient(
                 new ConnectionInfo(uri.Host, port, credentials.UserName, [
                     new PasswordAuthenticationMethod(credentials.UserName, credentials.Password)
                 ]));
+            client.HostKeyReceived += (sender, e) => e.CanTrust = IsKnownHostKey(port == 22 ? uri.Host : $"[{uri.Host}]:{port}", e);
+            return client;
+        }
+
+        /// <summary>
+        /// Trusts the host key recorded for the host in the data directory's known_hosts file (OpenSSH format);
+        /// the key of a host met for the first time is recorded there.
+        /// </summary>
+        private static bool IsKnownHostKey(string host, Renci.SshNet.Common.HostKeyEventArgs e)
+        {
+            string path = Path.Combine(InfluxEnvironment.DataDirectory, "known_hosts");
+            string line = $"{host} {e.HostKeyName} {System.Convert.ToBase64String(e.HostKey)}";
+            lock (KnownHostsLock)
+            {
+                string[] known = File.Exists(path) ? File.ReadAllLines(path).Where(l => l.StartsWith(host + " ")).ToArray() : [];
+                if (known.Length == 0)
+                {
+                    File.AppendAllLines(path, [line]);
+                }
+
+                return known.Length == 0 || known.Contains(line);
+            }
         }
     }
 }
