@@ -134,9 +134,10 @@ namespace FendaVia.Influx
                 if (known.Length == 0)
                 {
                     File.AppendAllLines(path, [line]);
+                    return true;
                 }
 
-                return known.Length == 0 || known.Contains(line);
+                return known.Contains(line);
             }
         }
     }
