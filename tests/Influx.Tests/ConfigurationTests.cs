@@ -1,3 +1,4 @@
+using FendaVia.Influx.Configuration.Export;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Example;
 using FendaVia.Influx.Execution;
@@ -23,6 +24,26 @@ namespace FendaVia.Influx.Tests
                 Assert.NotNull(flowMeter.DailyVolumeTimeSeries);
                 Assert.Single(store.GetEntities<InfluxGlobalSettings>());
                 Assert.Equal("m3/s", host.ServiceProvider.GetRequiredService<IQuantityService>().GetQuantity(StandardQuantities.Flow).Unit.Mnemonic);
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public async Task FlowMeterExportKeepsANameHoldingTheSeparatorInOneCell()
+        {
+            ModuleHost host = await ModuleHostRun.StartOnAsync(new FlowMeter { Name = "F1; \"north\"" });
+            try
+            {
+                var exports = host.ServiceProvider.GetRequiredService<IConfigurationExportManager>();
+
+                AsyncFileProcessorResult file = exports.DownloadExportsResult(new ConfigurationExportQuery { Names = new[] { "Export definition label flow meter" } });
+
+                string[] lines = System.Text.Encoding.UTF8.GetString(file.Content).TrimStart('\uFEFF').Split(Environment.NewLine);
+                // The name is one quoted cell, its quotes doubled.
+                Assert.StartsWith("\"F1; \"\"north\"\"\";", lines[1]);
             }
             finally
             {

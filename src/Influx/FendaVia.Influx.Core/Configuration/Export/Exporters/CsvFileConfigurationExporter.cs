@@ -26,7 +26,7 @@ internal class CsvFileConfigurationExporter
             using (StreamWriter streamWriter = new StreamWriter(memoryStream, encoding))
             {
                 foreach (string line in export.Lines
-                    .SelectNonNull(line => string.Join(cellsSeparator, line.Cells.SelectNonNull())))
+                    .SelectNonNull(line => string.Join(cellsSeparator, line.Cells.SelectNonNull().Select(QuoteCell))))
                 {
                     streamWriter.WriteLine(line);
                 }
@@ -34,4 +34,8 @@ internal class CsvFileConfigurationExporter
             return memoryStream.ToArray();
         }
     }
+
+    /// <summary>A cell holding the separator, a quote or a line break is quoted, its quotes doubled, so that it stays one cell.</summary>
+    private string QuoteCell(string cell)
+        => cell.Contains(cellsSeparator) || cell.IndexOfAny(new[] { '"', '\r', '\n' }) >= 0 ? "\"" + cell.Replace("\"", "\"\"") + "\"" : cell;
 }
