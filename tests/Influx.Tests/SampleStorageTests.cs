@@ -79,6 +79,17 @@ namespace FendaVia.Influx.Tests
                 Assert.True(await ModuleHostRun.WaitUntilAsync(() => Rows(host, "TimeSeriesDataSampleDouble", raw.Id) == 1 && Rows(host, "TimeSeriesForecastDouble", raw.Id) == 1));
                 Assert.Equal(recent, (await loaded.GetDataSamplesAsync(new IntervalTimeSeriesQuery(old, recent))).Single().Time);
                 Assert.Equal(recent, (await loaded.GetForecastsAsync(new ForecastIntervalQuery(old, recent))).Single().Time);
+
+                // An offline simulation's container made after the first run is left alone by the next run.
+                TimeSeriesDataContainer offline = await host.ServiceProvider.GetRequiredService<ITimeSeriesDataContainerManager>().CreateAsync("OfflineSimulation_1");
+                var samples = host.ServiceProvider.GetRequiredService<ITimeSeriesManager>();
+                await samples.SaveDataSamplesAsync(new[] { new TimeSeriesDataSamples<double>(loaded, new[] { old.CreateRaw(4d) }) }, offline);
+                await loaded.SaveDataSamplesAsync(new[] { old.CreateRaw(1d) });
+
+                tasks.StartNewTask(tasks.GetTasks().Single(t => t.Name == "Purge").Id, new TaskServiceExecutionOptions());
+
+                Assert.True(await ModuleHostRun.WaitUntilAsync(() => Rows(host, "TimeSeriesDataSampleDouble", raw.Id) < 3));
+                Assert.Equal(2, Rows(host, "TimeSeriesDataSampleDouble", raw.Id));
             }
             finally
             {

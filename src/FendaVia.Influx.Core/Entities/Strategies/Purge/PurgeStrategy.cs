@@ -196,8 +196,7 @@ namespace FendaVia.Influx
         /// <param name="context">The context.</param>
         public void Execute(IInfluxTaskExecutionContext context)
         {
-            // Create the purge task
-            if (purgeTask == null)
+            // Create the purge task, at each run: simulations and offline containers made since the last run are kept too
             {
                 IInfluxTimeSeriesDataContainerManager containerManager = context.ServiceProvider.GetService<IInfluxTimeSeriesDataContainerManager>();
                 IEnumerable<Em2s.TimeSeries.TimeSeriesDataContainer> containers = context.ServiceProvider.GetService<IInfluxSimulationManager>().GetSimulations()
