@@ -266,7 +266,7 @@ public static class EntityStoreExtensions
         ValidationHelper.IsNotNull(store);
         ValidationHelper.IsNotNull(entity);
 
-        return store.Entities.Any(e=>e.Parent == entity);
+        return store.Entities.Any(e=>e.Parent == entity && e is TDescendant);
     }
 
     public static void AddEntities(this IExecutionEntityStore store, params EntityBase[] entities)
