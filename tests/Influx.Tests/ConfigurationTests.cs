@@ -41,7 +41,7 @@ namespace FendaVia.Influx.Tests
 
                 AsyncFileProcessorResult file = exports.DownloadExportsResult(new ConfigurationExportQuery { Names = new[] { "Export definition label flow meter" } });
 
-                string[] lines = System.Text.Encoding.UTF8.GetString(file.Content).TrimStart('\uFEFF').Split(Environment.NewLine);
+                string[] lines = System.Text.Encoding.UTF8.GetString(file.Content).Split(Environment.NewLine);
                 // The name is one quoted cell, its quotes doubled.
                 Assert.StartsWith("\"F1; \"\"north\"\"\";", lines[1]);
             }

@@ -20,8 +20,6 @@ namespace FendaVia.Influx
     [LocalizableDisplayName(typeof(SystemResourcesUI), "Purge")]
     public sealed class PurgeStrategy : InfluxSettingsEntity, IScheduledTaskOptions
     {
-        private PurgeTask purgeTask;
-
         /// <summary>
         /// Represents the default purge strategy
         /// </summary>
@@ -197,6 +195,7 @@ namespace FendaVia.Influx
         public void Execute(IInfluxTaskExecutionContext context)
         {
             // Create the purge task, at each run: simulations and offline containers made since the last run are kept too
+            PurgeTask purgeTask;
             {
                 IInfluxTimeSeriesDataContainerManager containerManager = context.ServiceProvider.GetService<IInfluxTimeSeriesDataContainerManager>();
                 IEnumerable<Em2s.TimeSeries.TimeSeriesDataContainer> containers = context.ServiceProvider.GetService<IInfluxSimulationManager>().GetSimulations()
