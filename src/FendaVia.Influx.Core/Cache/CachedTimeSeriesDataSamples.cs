@@ -114,7 +114,7 @@ internal sealed class CachedTimeSeriesDataSamples<TValue> : IDisposable
                     : samples.Values.LastOrDefault(s => s.Time <= query.Time && query.Accepts(s));
 
                 // after the query time, the cache holds every sample; before it, an older sample may lie before the cache
-                if (found != null || query.AfterTime)
+                if (query.Time >= cacheStart && (found != null || query.AfterTime))
                 {
                     return new TimeSeriesDataSamples<TValue>(timeSeries, found == null ? Array.Empty<DataSample<TValue>>() : new[] { found });
                 }
