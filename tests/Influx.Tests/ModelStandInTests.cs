@@ -1,3 +1,4 @@
+using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
@@ -118,7 +119,15 @@ namespace FendaVia.Influx.Tests
                 // On the first of the month, yesterday's rain lies in the month before.
                 IEnumerable<DoubleNamedValue> calendar = await host.ServiceProvider.GetRequiredService<IIndicatorManager>()
                     .GetInstantIndicatorDataAsync(RainAreaIndicators.CalendarRainAccumulationKpiIndicator, rainArea.Id, day, day.AddHours(8));
-                Assert.Equal(3.0, calendar.Single(v => v.Name == "Yesterday").Value);
+                DoubleNamedValue yesterday = calendar.Single(v => v.Name == "Yesterday");
+                Assert.Equal(3.0, yesterday.Value);
+                // Sent to clients through the data contract serializer, the value keeps its name and time.
+                var serializer = new DataContractSerializer(typeof(NamedValue));
+                using var stream = new MemoryStream();
+                serializer.WriteObject(stream, yesterday);
+                stream.Position = 0;
+                var sent = (DoubleNamedValue)serializer.ReadObject(stream)!;
+                Assert.Equal((yesterday.Name, yesterday.Time, 3.0), (sent.Name, sent.Time, sent.Value));
             }
             finally
             {
