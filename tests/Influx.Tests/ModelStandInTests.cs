@@ -1,4 +1,3 @@
-using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
@@ -122,11 +121,7 @@ namespace FendaVia.Influx.Tests
                 DoubleNamedValue yesterday = calendar.Single(v => v.Name == "Yesterday");
                 Assert.Equal(3.0, yesterday.Value);
                 // Sent to clients through the data contract serializer, the value keeps its name and time.
-                var serializer = new DataContractSerializer(typeof(NamedValue));
-                using var stream = new MemoryStream();
-                serializer.WriteObject(stream, yesterday);
-                stream.Position = 0;
-                var sent = (DoubleNamedValue)serializer.ReadObject(stream)!;
+                var sent = SerializationHelper.DeserializeWithDataContract<DoubleNamedValue>(SerializationHelper.SerializeWithDataContract(yesterday));
                 Assert.Equal((yesterday.Name, yesterday.Time, 3.0), (sent.Name, sent.Time, sent.Value));
             }
             finally
